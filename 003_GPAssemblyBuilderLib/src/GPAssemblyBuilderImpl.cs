@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Diagnostics;
+using System.Linq;
 using System.IO;
 using System.Xml;
 using System.Reflection;
@@ -177,7 +178,7 @@ namespace GPAssemblyBuilderLib
             }
 
             // If the output directory has been specified, then prepend that to the assembly output filename.
-            if (m_outputDirectory != null)
+            if (!string.IsNullOrEmpty(m_outputDirectory))
                 cplrParams.OutputAssembly = m_outputDirectory + @"\" + m_assemblyName + ".dll";
             else
                 cplrParams.OutputAssembly = m_assemblyName + ".dll";
@@ -196,7 +197,7 @@ namespace GPAssemblyBuilderLib
                 // "MyTools.cs", while the assembly stays "My Tools.dll".
                 string outputFileName = m_assemblyName.Replace(" ", "") + "." + objCSharpCodePrivoder.FileExtension;
                 string sourceFile;
-                if (m_outputDirectory == null)
+                if (string.IsNullOrEmpty(m_outputDirectory))
                     sourceFile = outputFileName;
                 else
                     sourceFile = Path.Combine(m_outputDirectory, outputFileName);
@@ -221,9 +222,9 @@ namespace GPAssemblyBuilderLib
 
             if (!m_bSilent)
             {
-                if (cr.Errors.Count > 0)
+                if (cr.Errors.HasErrors)
                 {
-                    string errText = cr.Errors[0].ToString();
+                    string errText = cr.Errors.Cast<System.CodeDom.Compiler.CompilerError>().First(ce => !ce.IsWarning).ToString();
                     m_compileError = errText.Substring(errText.LastIndexOf(":") + 2);
 
                     // Display compilation errors.
@@ -239,9 +240,9 @@ namespace GPAssemblyBuilderLib
             }
             // This is checked again outside the silent test so the error text is also kept in
             // silent mode, which the IDE path relies on. A failed build writes no config file.
-            if (cr.Errors.Count > 0)
+            if (cr.Errors.HasErrors)
             {
-                string errText = cr.Errors[0].ToString();
+                string errText = cr.Errors.Cast<System.CodeDom.Compiler.CompilerError>().First(ce => !ce.IsWarning).ToString();
                 // Keeps the text after the last colon and its following space, e.g. "a.cs(3,5):
                 // error CS0103: The name 'x' does not exist" gives "The name 'x' does not exist".
                 m_compileError = errText.Substring(errText.LastIndexOf(":") + 2);
@@ -256,7 +257,7 @@ namespace GPAssemblyBuilderLib
         private void CreateConfigFile(string filename)
         {
             // Create app.config file for assembly
-            string toolLoc = m_bAllESRI ? "[SYSTEMTOOLBOXLOCATION]" : Path.GetDirectoryName(m_toolboxFullName);
+            string toolLoc = m_bAllESRI ? "[SYSTEMTOOLBOXLOCATION]" : Path.GetDirectoryName(Path.GetFullPath(m_toolboxFullName));
             XmlDocument config = new XmlDocument();
             // The directory is the folder holding the .tbx file, e.g. "C:\tb\Tools.tbx" gives
             // "C:\tb". System toolbox builds write a placeholder token instead.
@@ -366,6 +367,8 @@ namespace GPAssemblyBuilderLib
             // progress dialog responsive. The worker closes the dialog through Done.
             GPIDEWorkerThread oWorkerTh = new GPIDEWorkerThread(args, m_progUI, this);
             System.Threading.Thread thWorker = new System.Threading.Thread(new System.Threading.ThreadStart(oWorkerTh.WorkerThreadProc));
+            // The dialog's handle must exist before the worker can reach Invoke.
+            IntPtr progHandle = m_progUI.Handle;
             thWorker.Start();
             
             m_progUI.ShowDialog(args.form);
@@ -521,9 +524,11 @@ namespace GPAssemblyBuilderLib
 
             // Save off the key settings.
             string version = m_version;
-            // Reset at the end of each pass clears the version and the source-file flag, so they
-            // are saved here and restored at the start of every pass.
+            // Reset at the end of each pass clears the version, the source-file flag, the key file
+            // and the delay-sign flag, so they are saved here and restored at the start of every pass.
             bool bOutputFiles = m_bOutputFiles;
+            string keyFile = m_keyFile;
+            bool bDelaySign = m_bDelaySign;
 
             if (!Directory.Exists(m_outputDirectory))
                 Directory.CreateDirectory(m_outputDirectory);
@@ -545,6 +550,8 @@ namespace GPAssemblyBuilderLib
                 m_toolboxName = tbxFileInfo.Name.Replace(".tbx", "");
                 m_version = version;
                 m_bOutputFiles = bOutputFiles;
+                m_keyFile = keyFile;
+                m_bDelaySign = bDelaySign;
 
                 // The result is not checked here; Compile still runs and reports its own errors.
                 CreateClassesFromToolbox();

@@ -1,0 +1,51 @@
+// Stand-in for the SDK's gacutil.exe (see README: stubs/). Mono's own gacutil refuses
+// delay-signed assemblies; this one does the one thing GPAssemblyBuilder /e asks of it:
+//   gacutil /i <assembly> [/f]   copies a strongly named assembly into the cache folder
+//   %ASSEMBLY_CACHE_DIR%/<name>/<version>__<publickeytoken>/. A delay-signed assembly is taken
+//   only when sn -Vr recorded it for skip verification; /f overwrites an installed copy.
+using System;
+using System.IO;
+using System.Reflection;
+
+class GacTool
+{
+    static int Main(string[] args)
+    {
+        if (args.Length < 2 || args[0] != "/i")
+        {
+            Console.Error.WriteLine("Usage: gacutil /i <assembly> [/f]");
+            return 1;
+        }
+        string cache = Environment.GetEnvironmentVariable("ASSEMBLY_CACHE_DIR");
+        if (string.IsNullOrEmpty(cache))
+        {
+            Console.Error.WriteLine("ASSEMBLY_CACHE_DIR is not set.");
+            return 1;
+        }
+        AssemblyName name = AssemblyName.GetAssemblyName(args[1]);
+        byte[] token = name.GetPublicKeyToken();
+        if (token == null || token.Length == 0)
+        {
+            Console.Error.WriteLine("Failure adding assembly to the cache: Attempt to install an assembly without a strong name");
+            return 1;
+        }
+        string tokenText = BitConverter.ToString(token).Replace("-", "").ToLowerInvariant();
+        string list = Path.Combine(cache, "skipverification.txt");
+        bool skipVerification = File.Exists(list) && Array.IndexOf(File.ReadAllLines(list), name.Name + "," + tokenText) >= 0;
+        if (!skipVerification && !new Mono.Security.StrongName(name.GetPublicKey()).Verify(args[1]))
+        {
+            Console.Error.WriteLine("Failure adding assembly to the cache: Strong name signature could not be verified.");
+            return 1;
+        }
+        string target = Path.Combine(cache, name.Name, name.Version + "__" + tokenText, Path.GetFileName(args[1]));
+        if (File.Exists(target) && Array.IndexOf(args, "/f") < 0)
+        {
+            Console.WriteLine("Assembly is already in the cache: {0}", name.Name);
+            return 0;
+        }
+        Directory.CreateDirectory(Path.GetDirectoryName(target));
+        File.Copy(args[1], target, true);
+        Console.WriteLine("Assembly successfully added to the cache");
+        return 0;
+    }
+}
