@@ -28,6 +28,20 @@ namespace ESRI.ArcGIS.Integration.VS2005
         public bool ShutdownWhenFail;
     }
 
+    /// <summary>
+    /// The license code of a project: where it starts and shuts down, its variable and class.
+    /// EraseCodeFirst deletes the found code before new code is written.
+    /// </summary>
+    class LicenseCodeParts
+    {
+        public CodeElement EntryPointClass;
+        public StartupCodePart StartUp;
+        public CodeBracket Shutdown;
+        public CodeVariable LicenseVariable;
+        public ProjectItem LicenseInitializeClass;
+        public bool EraseCodeFirst;
+    }
+
     class AOInitializeSymbol
     {
         /// <summary>
@@ -153,7 +167,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                             {
                                 // insert a new line above the end of the method body
                                 such.StartOfLine();
-                                such.InsertNewLine(1);
+                                ((EditPoint2)such).InsertNewLine(1);
                                 such.LineUp(1);
                                 such.StartOfLine();
                             }
@@ -165,7 +179,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                 // lie past the startup point. A new line is added so the shutdown
                                 // point follows the startup code.
                                 such.EndOfLine();
-                                such.InsertNewLine(1);
+                                ((EditPoint2)such).InsertNewLine(1);
                             }
 
                             sd.StartPoint = such.CreateEditPoint();
@@ -279,7 +293,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                     // When text follows the end point, the line is split so the
                                     // replacement does not run into that text.
                                     if (!startupEnd.AtEndOfLine)
-                                        startupEnd.InsertNewLine(1);
+                                        ((EditPoint2)startupEnd).InsertNewLine(1);
                                                 
                                     // This replaces the old startup block, or inserts at an empty
                                     // range, with the newly built code.
@@ -298,7 +312,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                     // This split is done for the same reason as on the startup
                                     // side.
                                     if (!shutdownEnd.AtEndOfLine)
-                                        shutdownEnd.InsertNewLine(1);
+                                        ((EditPoint2)shutdownEnd).InsertNewLine(1);
 
                                     shutdownStart.ReplaceText(parts.Shutdown.EndPoint, shutdownCode, replaceOptions);
 

@@ -1172,6 +1172,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			this.Text = "ArcGIS Class Wizard";
 			this.HelpButtonClicked += new System.ComponentModel.CancelEventHandler(this.AddClassWizard_HelpButtonClicked);
 			this.Load += new System.EventHandler(this.AddClassWizard_Load);
+			this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.AddClassWizard_HelpRequested);
 			this.splitPage.Panel1.ResumeLayout(false);
 			this.splitPage.Panel1.PerformLayout();
 			this.splitPage.Panel2.ResumeLayout(false);

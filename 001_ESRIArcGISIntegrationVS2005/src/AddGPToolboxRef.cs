@@ -390,6 +390,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			this.tbAssemblyVersion.Name = "tbAssemblyVersion";
 			this.tbAssemblyVersion.Size = new System.Drawing.Size(168, 20);
 			this.tbAssemblyVersion.TabIndex = 4;
+			this.tbAssemblyVersion.TextChanged += new System.EventHandler(this.tbAssemblyVersion_TextChanged);
 			// 
 			// tbNamespace
 			// 

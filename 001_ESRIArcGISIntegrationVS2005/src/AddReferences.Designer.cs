@@ -261,6 +261,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             this.tvwReferences.Size = new System.Drawing.Size(306, 100);
             this.tvwReferences.TabIndex = 10;
             this.tvwReferences.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvwReferences_AfterSelect);
+            this.tvwReferences.BeforeCollapse += new System.Windows.Forms.TreeViewCancelEventHandler(this.tvwReferences_BeforeCollapse);
             // 
             // lvwNamespace
             // 
@@ -361,6 +362,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             this.Text = "Add ArcGIS Reference";
             this.VisibleChanged += new System.EventHandler(this.AddReferences_VisibleChanged);
             this.Load += new System.EventHandler(this.AddReferences_Load);
+            this.HelpRequested += new System.Windows.Forms.HelpEventHandler(this.AddReferences_HelpRequested);
             this.splitMain.Panel1.ResumeLayout(false);
             this.splitMain.Panel2.ResumeLayout(false);
             this.splitMain.ResumeLayout(false);

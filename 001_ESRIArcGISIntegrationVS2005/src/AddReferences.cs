@@ -197,7 +197,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     // variable is overwritten even when the selection is now empty.
                     if (p.Globals.get_VariableExists(EsriImportCache) || esriCache.Count >0)
                     {
-                        p.Globals.set_VariableValue(EsriImportCache, string.Join("|", esriCache.ToArray()));
+                        p.Globals[EsriImportCache] = string.Join("|", esriCache.ToArray());
                         // An emptied selection is written as an empty string and is no longer
                         // persisted with the project.
                         p.Globals.set_VariablePersists(EsriImportCache, (esriCache.Count>0));
@@ -603,7 +603,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             }
             else if (p.Globals.get_VariableExists(EsriImportCache))
             {
-                object persistValues = p.Globals.get_VariableValue(EsriImportCache);
+                object persistValues = p.Globals[EsriImportCache];
                 if (persistValues != null)
                     nsList = (persistValues.ToString()).Split('|');
             }

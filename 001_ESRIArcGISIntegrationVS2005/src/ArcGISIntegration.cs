@@ -40,6 +40,52 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		public ArcGISIntegration()
 		{
 		}
+
+        /// <summary>
+        /// Called by the shell when the package is sited: creates the commands, hooks the toolbox,
+        /// build, solution and project item events and prepares the error list.
+        /// </summary>
+        protected override void Initialize()
+        {
+            base.Initialize();
+
+            this.ToolboxInitialized += new EventHandler(OnToolboxInitialized);
+            this.ToolboxUpgraded += new EventHandler(OnToolboxUpgraded);
+            this.m_errorProv = new ErrorListProvider(this);
+            this.m_bArcGISPresent = InstallConfiguration.ArcGISSDKInstalled(ArcGISProduct.Unknown);
+
+            OleMenuCommandService mcs = GetService(typeof(IMenuCommandService)) as OleMenuCommandService;
+            if (mcs != null)
+            {
+                AddCommand(mcs, PkgCmdIDList.cmdidArcGISRef, ArcGISReferenceCallback, solutionContextItem_BeforeQueryStatus);
+                AddCommand(mcs, PkgCmdIDList.cmdidCategory, ComponentCategoryCallBack, componentCategory_BeforeQueryStatus);
+                AddCommand(mcs, PkgCmdIDList.cmdidLicense, LicenseCallBack, licenseChecking_BeforeQueryStatus);
+                AddCommand(mcs, PkgCmdIDList.cmdidGPToolbox, ArcGISToolboxCallback, solutionContextItem_BeforeQueryStatus);
+                AddCommand(mcs, PkgCmdIDList.cmdidUsingDirectives, UsingDirectiveCallback, insertUsingItem_BeforeQueryStatus);
+                AddCommand(mcs, PkgCmdIDList.cmdidIdentityImpersonation, ImpersonationCallback, projectMenuItem_BeforeQueryStatus);
+            }
+
+            DTE ide = this.IDE;
+            if (ide != null)
+            {
+                this.m_evnts = (Events2)ide.Events;
+                this.m_Buildevnts = this.m_evnts.BuildEvents;
+                this.m_Buildevnts.OnBuildBegin += new _dispBuildEvents_OnBuildBeginEventHandler(Buildevnts_OnBuildBegin);
+                this.m_Buildevnts.OnBuildProjConfigBegin += new _dispBuildEvents_OnBuildProjConfigBeginEventHandler(BuildEvents_OnBuildProjConfigBegin);
+                this.m_Solnevents = this.m_evnts.SolutionEvents;
+                this.m_Solnevents.ProjectAdded += new _dispSolutionEvents_ProjectAddedEventHandler(SolutionEvents_ProjectAdded);
+                this.m_Solnevents.AfterClosing += new _dispSolutionEvents_AfterClosingEventHandler(m_Solnevents_AfterClosing);
+                this.m_prjItemEvents = this.m_evnts.ProjectItemsEvents;
+                this.m_prjItemEvents.ItemAdded += new _dispProjectItemsEvents_ItemAddedEventHandler(ProjectItemsEvents_ItemAdded);
+            }
+        }
+
+        private static void AddCommand(OleMenuCommandService mcs, uint commandId, EventHandler callback, EventHandler beforeQueryStatus)
+        {
+            OleMenuCommand command = new OleMenuCommand(callback, new CommandID(GuidList.guidArcGISIntegrationCmdSet, (int)commandId));
+            command.BeforeQueryStatus += beforeQueryStatus;
+            mcs.AddCommand(command);
+        }
         /// <summary>
         /// Looks a string up through the shell resource manager first and falls back to the
         /// assembly's own PackageResources; the fallback returns null when neither source has the
@@ -397,7 +443,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 }
                 else
                 {//License file needs to be in the solution working dir in order for this command to work: Add license information
-                    if (!File.Exists(Path.Combine(PackageUtility.SDKPackageXMLDir, "licenseInfo.xml")))
+                    if (!File.Exists(Path.Combine(PackageUtility.SDKPackageXMLDir, "licenseinfo.xml")))
                     {
                         mc.Enabled = false;
                     }
@@ -489,7 +535,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             ProjectItems pis = IDEWorker.GetSelectedProjectItems(ide);
             if (pis == null)
             {
-                MessageBox.Show("Unknown error", "Cannot find selected project or project items.");
+                MessageBox.Show("Cannot find selected project or project items.", "Unknown error");
                 return;
             }
             ArrayList eligibleClasses = null;

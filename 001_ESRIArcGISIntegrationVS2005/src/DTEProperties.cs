@@ -41,9 +41,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 ppTag.let_Value(prjBuildAction.prjBuildActionContent);
                 Property ppCopyToOutput = projItem.Properties.Item("CopyToOutputDirectory");
                 if (alwaysCopy)
-                    ppCopyToOutput.let_Value(__COPYTOOUTPUTSTATE.copyAlways);
+                    ppCopyToOutput.let_Value(__COPYTOOUTPUTSTATE.COPYTOOUTPUTSTATE_Always);
                 else
-                    ppCopyToOutput.let_Value(__COPYTOOUTPUTSTATE.copyIfNewer);
+                    ppCopyToOutput.let_Value(__COPYTOOUTPUTSTATE.COPYTOOUTPUTSTATE_PreserveNewestFile);
             }
             catch { }
         }

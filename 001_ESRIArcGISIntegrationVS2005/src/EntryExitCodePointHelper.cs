@@ -149,7 +149,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
       if (formClass.Language == CodeModelLanguageConstants.vsCMLanguageVB)
       {
         // If same method bound in the header
-        string commentString = ParseFunctionHeader(testFunc);
+        string commentString = ParseVBEventHandles(testFunc);
         // The header remainder must be exactly this text, so a Handles clause that lists several
         // events does not match here. In that case the check falls through to the designer
         // binding.

@@ -20,7 +20,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		public static object GetDTEPersist(EnvDTE.DTE ide, string varName)
 		{
 			if (ide.Globals.get_VariableExists(varName))
-				return ide.Globals.get_VariableValue(varName);
+				return ide.Globals[varName];
 			else
 				return null;
 		}
@@ -30,7 +30,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// </summary>
 		public static void SetDTEPersist(DTE ide, string varName, object inVal)
 		{			
-			((_DTE)ide).Globals.set_VariableValue(varName, inVal);
+			((_DTE)ide).Globals[varName] = inVal;
 			((_DTE)ide).Globals.set_VariablePersists(varName, true);
 		}
 
@@ -40,7 +40,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// </summary>
 		public static void ResetDTEPersist(DTE ide, string varName)
 		{
-			((_DTE)ide).Globals.set_VariableValue(varName, null);
+			((_DTE)ide).Globals[varName] = null;
 			((_DTE)ide).Globals.set_VariablePersists(varName, false);
 		}
 
@@ -1009,8 +1009,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				{
 					// The help system is activated before a topic is shown; a topic counts as
 					// shown only on S_OK.
-					helpSys.ActivateHelpSystem(0);
-					int hr = helpSys.DisplayTopicFromIdentifier(keyword, 0, 0);
+					helpSys.ActivateHelpSystem(IntPtr.Zero);
+					int hr = helpSys.DisplayTopicFromIdentifier(keyword, IntPtr.Zero, IntPtr.Zero);
 					if (hr == Microsoft.VisualStudio.VSConstants.S_OK)
 						bOK = true;
 				}
@@ -1032,8 +1032,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				IVsHelpSystem helpSys = GetVSHelp(ide);
 				if (helpSys != null)
 				{
-					helpSys.ActivateHelpSystem(0);
-					int hr = helpSys.DisplayTopicFromURL(URL, 0);
+					helpSys.ActivateHelpSystem(IntPtr.Zero);
+					int hr = helpSys.DisplayTopicFromURL(URL, IntPtr.Zero);
 					if (hr == Microsoft.VisualStudio.VSConstants.S_OK)
 						bOK = true;
 				}

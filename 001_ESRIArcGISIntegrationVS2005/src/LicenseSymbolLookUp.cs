@@ -27,6 +27,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         protected const string CSShutdownComments = "//" + CommentShutdownWarning;
         protected const string CodeProductEnum = "esriLicenseProductCode.";
         protected const string CodeExtensionEnum = "esriLicenseExtensionCode.";
+        protected const string VBLanguage = CodeModelLanguageConstants.vsCMLanguageVB;
                 
         private const string LicenseFileName = LicenseClassName;
         private const string MessageLicenseShutdown = "This application could not initialize with the correct ArcGIS license and will shutdown.";
@@ -184,6 +185,24 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 }
             }
             return false;
+        }
+
+        /// <summary>
+        /// The span of the shutdown call that belongs to the startup function; this base knows no
+        /// code pattern and finds none.
+        /// </summary>
+        public virtual CodeBracket ShutdownCodeBracket(CodeFunction startupFunction, CodeVariable variable)
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The startup call of the variable with its product and extension codes; this base knows
+        /// no code pattern and finds none.
+        /// </summary>
+        public virtual StartupCodePart ParseRequestCodes(CodeElement parseElement, CodeVariable variable)
+        {
+            return null;
         }
 
         public string ConstructStartupCode(CodeFunction startupFunction, CodeVariable aoInitVariable, string[] prods, string[] exts, bool shutdown)

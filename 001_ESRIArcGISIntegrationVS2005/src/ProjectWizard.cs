@@ -198,12 +198,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
         public bool ShouldAddProjectItem(string filePath)
         {
-            throw new System.Exception("The method or operation is not implemented.");
+            return true;
         }
 
         public void ProjectItemFinishedGenerating(ProjectItem projectItem)
         {
-            throw new System.Exception("The method or operation is not implemented.");
         }
 
         #endregion

@@ -9,6 +9,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
   using System.IO;
   using System.Reflection;
 
+  using Microsoft.VisualStudio;
   using Microsoft.VisualStudio.Shell;
   using Microsoft.VisualStudio.Shell.Interop;
   using Microsoft.VisualStudio.OLE.Interop;
@@ -652,7 +653,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
           {
             // tab items not valid, because something's changed
             // remove tab or remove ESRI controls (if mixed)
-            if (!RemoveTouchedItems(category, toolboxService))
+            if (RemoveTouchedItems(category, toolboxService))
             {
               toolbox.RemoveTab(category);
               toolboxService.Refresh();

@@ -1,0 +1,11 @@
+using System;
+
+namespace $safeprojectname$
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+        }
+    }
+}
