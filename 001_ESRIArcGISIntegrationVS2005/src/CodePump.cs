@@ -140,9 +140,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
                             break;// done to examining rest of document - exit with alreadyinlist set to false
 
                         VirtualPoint keep = sel.BottomPoint;
-                        // Extends the selection to the start of the document so the text before
-                        // the match can be checked for a comment marker.
-                        sel.MoveToAbsoluteOffset(1, true);
+                        // Extends the selection to the start of the match's line so the text
+                        // before the match on that line can be checked for a comment marker.
+                        sel.StartOfLine(vsStartOfLineOptions.vsStartOfLineOptionsFirstColumn, true);
                         // Any comment marker before the match means it is in a comment, so the
                         // search continues from the end of that line.
                         if (sel.Text.IndexOf(strg) < 0)

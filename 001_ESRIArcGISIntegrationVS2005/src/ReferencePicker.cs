@@ -233,7 +233,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                     // Icon 2 marks a missing assembly and is kept. The others switch between 1 for
                     // existing and 0 for new.
                     if (item.ImageIndex != 2) // "Assembly not found" icon
-                        item.ImageIndex = item.StateImageIndex = (m_projReferences.Contains(item.Name) ? 1 : 0); // "Existing" or "New" Icon
+                        item.ImageIndex = item.StateImageIndex = (m_projReferences.Contains(item.SubItems[1].Text) ? 1 : 0); // "Existing" or "New" Icon
                 }
             }
         }

@@ -1,7 +1,7 @@
 using System;
 using System.Configuration;
 using System.IO;
-using System.Web.Configuration;
+using System.Xml;
 
 namespace ESRI.ArcGIS.Integration.VS2005
 {
@@ -20,29 +20,40 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// <summary>
 		/// Makes the site impersonate the user (domain\user when a domain is given): writes
 		/// system.web/identity, replacing any identity there, protected with the configuration
-		/// system's default provider when encrypt is set. A site without web.config gets a plain
-		/// one first. False when it cannot be written.
+		/// system's default protected configuration provider when encrypt is set. A site without
+		/// web.config gets a plain one first. False when it cannot be written.
 		/// </summary>
 		public bool UpdateIdentity(string user, string password, string domain, bool encrypt)
 		{
 			try
 			{
-				if (!File.Exists(m_configFile))
-					File.WriteAllText(m_configFile, PlainWebConfig);
+				XmlDocument doc = new XmlDocument();
+				doc.PreserveWhitespace = true;
+				if (File.Exists(m_configFile))
+					doc.Load(m_configFile);
+				else
+					doc.LoadXml(PlainWebConfig);
 
-				ExeConfigurationFileMap map = new ExeConfigurationFileMap();
-				map.ExeConfigFilename = m_configFile;
-				Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
-				IdentitySection identity = (IdentitySection)config.GetSection("system.web/identity");
-				if (identity.SectionInformation.IsProtected)
-					identity.SectionInformation.UnprotectSection();
-				identity.Impersonate = true;
-				identity.UserName = string.IsNullOrEmpty(domain) ? user : domain + "\\" + user;
-				identity.Password = password;
+				XmlElement systemWeb = doc.DocumentElement["system.web"];
+				if (systemWeb == null)
+					systemWeb = (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement("system.web"));
+				foreach (XmlNode old in systemWeb.SelectNodes("identity"))
+					systemWeb.RemoveChild(old);
+
+				XmlElement identity = doc.CreateElement("identity");
+				identity.SetAttribute("impersonate", "true");
+				identity.SetAttribute("userName", string.IsNullOrEmpty(domain) ? user : domain + "\\" + user);
+				identity.SetAttribute("password", password);
 				if (encrypt)
-					identity.SectionInformation.ProtectSection(null);
-				identity.SectionInformation.ForceSave = true;
-				config.Save(ConfigurationSaveMode.Modified);
+				{
+					ProtectedConfigurationProvider provider = ProtectedConfiguration.Providers[ProtectedConfiguration.DefaultProvider];
+					XmlNode encrypted = provider.Encrypt(identity);
+					identity = doc.CreateElement("identity");
+					identity.SetAttribute("configProtectionProvider", provider.Name);
+					identity.AppendChild(doc.ImportNode(encrypted, true));
+				}
+				systemWeb.AppendChild(identity);
+				doc.Save(m_configFile);
 				return true;
 			}
 			catch (Exception ex)

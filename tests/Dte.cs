@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using EnvDTE;
+using Moq;
+
+namespace Tests
+{
+    /// <summary>Moq'd automation objects of the IDE.</summary>
+    internal static class Dte
+    {
+        public const string CSharpKind = "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}";
+
+        /// <summary>Properties whose values can be read and set (Value or let_Value) by name.</summary>
+        public static Properties Properties(Dictionary<string, object> values)
+        {
+            Mock<Properties> props = new Mock<Properties>();
+            foreach (string name in new List<string>(values.Keys))
+            {
+                string key = name;
+                Mock<Property> prop = new Mock<Property>();
+                prop.SetupGet(p => p.Value).Returns(() => values[key]);
+                prop.SetupSet(p => p.Value = It.IsAny<object>()).Callback((object v) => values[key] = v);
+                prop.Setup(p => p.let_Value(It.IsAny<object>())).Callback((object v) => values[key] = v);
+                props.Setup(p => p.Item(key)).Returns(prop.Object);
+            }
+            return props.Object;
+        }
+
+        public static Mock<Project> Project(string kind, Dictionary<string, object> properties, object projectObject)
+        {
+            Mock<Project> project = new Mock<Project>();
+            project.SetupGet(p => p.Kind).Returns(kind);
+            project.SetupGet(p => p.Properties).Returns(Properties(properties));
+            project.SetupGet(p => p.Object).Returns(projectObject);
+            return project;
+        }
+    }
+}
