@@ -30,18 +30,18 @@ namespace Tests
             return ((TextPoint)point).AbsoluteCharOffset - 1;
         }
 
-        private int LineStart(int pos)
+        internal int LineStart(int pos)
         {
             return pos == 0 ? 0 : ToString().LastIndexOf('\n', pos - 1) + 1;
         }
 
-        private int LineEnd(int pos)
+        internal int LineEnd(int pos)
         {
             int end = ToString().IndexOf('\n', pos);
             return end < 0 ? Text.Length : end;
         }
 
-        private int MoveLines(int pos, int count)
+        internal int MoveLines(int pos, int count)
         {
             int column = pos - LineStart(pos);
             int start = LineStart(pos);
@@ -52,50 +52,14 @@ namespace Tests
             return Math.Min(start + column, LineEnd(start));
         }
 
-        private string Between(int a, int b)
+        internal string Between(int a, int b)
         {
             return ToString().Substring(Math.Min(a, b), Math.Abs(b - a));
         }
 
         public EditPoint2 Point(int offset)
         {
-            int[] pos = { offset };
-            Mock<EditPoint2> point = new Mock<EditPoint2>();
-            point.SetupGet(p => p.AbsoluteCharOffset).Returns(() => pos[0] + 1);
-            point.SetupGet(p => p.Line).Returns(() => ToString().Substring(0, pos[0]).Split('\n').Length);
-            point.SetupGet(p => p.LineCharOffset).Returns(() => pos[0] - LineStart(pos[0]) + 1);
-            point.SetupGet(p => p.LineLength).Returns(() => LineEnd(pos[0]) - LineStart(pos[0]));
-            point.SetupGet(p => p.AtEndOfDocument).Returns(() => pos[0] >= Text.Length);
-            point.Setup(p => p.CreateEditPoint()).Returns(() => Point(pos[0]));
-            point.Setup(p => p.LessThan(It.IsAny<TextPoint>())).Returns((TextPoint other) => pos[0] < Offset(other));
-            point.Setup(p => p.GreaterThan(It.IsAny<TextPoint>())).Returns((TextPoint other) => pos[0] > Offset(other));
-            point.Setup(p => p.EqualTo(It.IsAny<TextPoint>())).Returns((TextPoint other) => pos[0] == Offset(other));
-            point.Setup(p => p.StartOfLine()).Callback(() => pos[0] = LineStart(pos[0]));
-            point.Setup(p => p.EndOfLine()).Callback(() => pos[0] = LineEnd(pos[0]));
-            point.Setup(p => p.LineDown(It.IsAny<int>())).Callback((int n) => pos[0] = MoveLines(pos[0], n));
-            point.Setup(p => p.LineUp(It.IsAny<int>())).Callback((int n) => pos[0] = MoveLines(pos[0], -n));
-            point.Setup(p => p.CharLeft(It.IsAny<int>())).Callback((int n) => pos[0] = Math.Max(0, pos[0] - n));
-            point.Setup(p => p.CharRight(It.IsAny<int>())).Callback((int n) => pos[0] = Math.Min(Text.Length, pos[0] + n));
-            point.Setup(p => p.MoveToPoint(It.IsAny<TextPoint>())).Callback((TextPoint other) => pos[0] = Offset(other));
-            point.Setup(p => p.GetText(It.IsAny<object>())).Returns((object to) =>
-                to is int ? Between(pos[0], Math.Min(Text.Length, pos[0] + (int)to)) : Between(pos[0], Offset(to)));
-            point.Setup(p => p.Insert(It.IsAny<string>())).Callback((string s) =>
-            {
-                Text.Insert(pos[0], s);
-                pos[0] += s.Length;
-            });
-            point.Setup(p => p.InsertNewLine(It.IsAny<int>())).Callback((int n) =>
-            {
-                for (int i = 0; i < n; i++)
-                    Text.Insert(pos[0]++, "\n");
-            });
-            point.Setup(p => p.Delete(It.IsAny<object>())).Callback((object to) =>
-            {
-                int end = to is int ? pos[0] + (int)to : Offset(to);
-                Text.Remove(Math.Min(pos[0], end), Math.Abs(end - pos[0]));
-                pos[0] = Math.Min(pos[0], end);
-            });
-            return point.Object;
+            return new FakePoint(this, offset);
         }
 
         public EditPoint2 End
@@ -161,5 +125,73 @@ namespace Tests
             });
             return sel.Object;
         }
+    }
+
+    /// <summary>An edit point of a FakeText; one class serves every view (TextPoint, EditPoint, EditPoint2).</summary>
+    internal class FakePoint : EditPoint2
+    {
+        private readonly FakeText text;
+        private int pos;
+
+        public FakePoint(FakeText text, int pos)
+        {
+            this.text = text;
+            this.pos = pos;
+        }
+
+        public bool EqualTo(TextPoint Point) { return pos == FakeText.Offset(Point); }
+        public bool LessThan(TextPoint Point) { return pos < FakeText.Offset(Point); }
+        public bool GreaterThan(TextPoint Point) { return pos > FakeText.Offset(Point); }
+        public bool TryToShow(vsPaneShowHow How, object PointOrCount) { throw new NotImplementedException(); }
+        public CodeElement get_CodeElement(vsCMElement Scope) { throw new NotImplementedException(); }
+        public EditPoint CreateEditPoint() { return new FakePoint(text, pos); }
+        public void CharLeft(int Count) { pos = Math.Max(0, pos - Count); }
+        public void CharRight(int Count) { pos = Math.Min(text.Text.Length, pos + Count); }
+        public void EndOfLine() { pos = text.LineEnd(pos); }
+        public void StartOfLine() { pos = text.LineStart(pos); }
+        public void EndOfDocument() { throw new NotImplementedException(); }
+        public void StartOfDocument() { throw new NotImplementedException(); }
+        public void WordLeft(int Count) { throw new NotImplementedException(); }
+        public void WordRight(int Count) { throw new NotImplementedException(); }
+        public void LineUp(int Count) { pos = text.MoveLines(pos, -Count); }
+        public void LineDown(int Count) { pos = text.MoveLines(pos, Count); }
+        public void MoveToPoint(TextPoint Point) { pos = FakeText.Offset(Point); }
+        public void MoveToLineAndOffset(int Line, int Offset) { throw new NotImplementedException(); }
+        public void MoveToAbsoluteOffset(int Offset) { throw new NotImplementedException(); }
+        public void SetBookmark() { throw new NotImplementedException(); }
+        public void ClearBookmark() { throw new NotImplementedException(); }
+        public bool NextBookmark() { throw new NotImplementedException(); }
+        public bool PreviousBookmark() { throw new NotImplementedException(); }
+        public void PadToColumn(int Column) { throw new NotImplementedException(); }
+        public void Insert(string Text) { text.Text.Insert(pos, Text); pos += Text.Length; }
+        public void InsertFromFile(string File) { throw new NotImplementedException(); }
+        public string GetText(object PointOrCount) { return PointOrCount is int ? text.Between(pos, Math.Min(text.Text.Length, pos + (int)PointOrCount)) : text.Between(pos, FakeText.Offset(PointOrCount)); }
+        public string GetLines(int Start, int ExclusiveEnd) { throw new NotImplementedException(); }
+        public void Copy(object PointOrCount, bool Append) { throw new NotImplementedException(); }
+        public void Cut(object PointOrCount, bool Append) { throw new NotImplementedException(); }
+        public void Delete(object PointOrCount) { int end = PointOrCount is int ? pos + (int)PointOrCount : FakeText.Offset(PointOrCount); text.Text.Remove(Math.Min(pos, end), Math.Abs(end - pos)); pos = Math.Min(pos, end); }
+        public void Paste() { throw new NotImplementedException(); }
+        public bool ReadOnly(object PointOrCount) { throw new NotImplementedException(); }
+        public bool FindPattern(string Pattern, int vsFindOptionsValue, ref EditPoint EndPoint, ref TextRanges Tags) { throw new NotImplementedException(); }
+        public bool ReplacePattern(TextPoint Point, string Pattern, string Replace, int vsFindOptionsValue, ref TextRanges Tags) { throw new NotImplementedException(); }
+        public void Indent(TextPoint Point, int Count) { throw new NotImplementedException(); }
+        public void Unindent(TextPoint Point, int Count) { throw new NotImplementedException(); }
+        public void SmartFormat(TextPoint Point) { }
+        public void OutlineSection(object PointOrCount) { throw new NotImplementedException(); }
+        public void ReplaceText(object PointOrCount, string Text, int Flags) { throw new NotImplementedException(); }
+        public void ChangeCase(object PointOrCount, vsCaseOptions How) { throw new NotImplementedException(); }
+        public void DeleteWhitespace(vsWhitespaceOptions Direction) { throw new NotImplementedException(); }
+        public void InsertNewLine(int Count) { Insert(new string('\n', Count)); }
+        public DTE DTE { get { throw new NotImplementedException(); } }
+        public TextDocument Parent { get { throw new NotImplementedException(); } }
+        public int Line { get { return text.Between(0, pos).Split('\n').Length; } }
+        public int LineCharOffset { get { return pos - text.LineStart(pos) + 1; } }
+        public int AbsoluteCharOffset { get { return pos + 1; } }
+        public int DisplayColumn { get { throw new NotImplementedException(); } }
+        public bool AtEndOfDocument { get { return pos >= text.Text.Length; } }
+        public bool AtStartOfDocument { get { throw new NotImplementedException(); } }
+        public bool AtEndOfLine { get { throw new NotImplementedException(); } }
+        public bool AtStartOfLine { get { return pos == text.LineStart(pos); } }
+        public int LineLength { get { return text.LineEnd(pos) - text.LineStart(pos); } }
     }
 }

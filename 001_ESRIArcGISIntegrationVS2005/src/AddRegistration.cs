@@ -194,7 +194,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				CodeFunction func = member as CodeFunction;
 				if (func == null)
 					continue;
-				foreach (CodeElement attribute in func.Attributes)
+				foreach (CodeAttribute attribute in func.Attributes)
 				{
 					if (attribute.Name.EndsWith("ComRegisterFunction") || attribute.Name.EndsWith("ComRegisterFunctionAttribute")
 						|| attribute.Name.EndsWith("ComUnregisterFunction") || attribute.Name.EndsWith("ComUnregisterFunctionAttribute"))

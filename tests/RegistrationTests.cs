@@ -1,0 +1,199 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.IO;
+using ESRI.ArcGIS.Integration.VS2005;
+using EnvDTE;
+using EnvDTE80;
+using Moq;
+using VSLangProj;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Component category registration: eligible classes, the category and base component data, and the code.</summary>
+    public class RegistrationTests
+    {
+        private const string MxCommands = "{BB6548F1-DD6A-44AE-8F01-847E60D3F436}";
+        private const string MxExtension = "{17814360-69F4-43E8-AAA3-C9D4E1F44866}";
+        private const string GxCommands = "{8F3F4A48-DEC2-4138-A0BD-C3ECC8F1AFA2}";
+
+        private static CodeElements Elements(params object[] items)
+        {
+            Mock<CodeElements> elements = new Mock<CodeElements>();
+            elements.SetupGet(e => e.Count).Returns(items.Length);
+            elements.Setup(e => e.GetEnumerator()).Returns(() => items.GetEnumerator());
+            return elements.Object;
+        }
+
+        private static CodeAttribute Attribute(string fullName, string value)
+        {
+            Mock<CodeAttribute> attribute = new Mock<CodeAttribute>();
+            attribute.SetupGet(a => a.FullName).Returns(fullName);
+            attribute.SetupGet(a => a.Name).Returns(fullName.Substring(fullName.LastIndexOf('.') + 1));
+            attribute.SetupGet(a => a.Value).Returns(value);
+            return attribute.Object;
+        }
+
+        private static CodeClass Class(bool isAbstract, vsCMAccess access, params CodeAttribute[] attributes)
+        {
+            Mock<CodeClass> cclass = new Mock<CodeClass>();
+            cclass.SetupGet(c => c.IsAbstract).Returns(isAbstract);
+            cclass.SetupGet(c => c.Access).Returns(access);
+            cclass.SetupGet(c => c.Attributes).Returns(Elements(attributes));
+            return cclass.Object;
+        }
+
+        [Fact]
+        public void EligibleClassesArePublicConcreteCOMClasses()
+        {
+            const string CSharp = CodeModelLanguageConstants.vsCMLanguageCSharp, VB = CodeModelLanguageConstants.vsCMLanguageVB;
+            Assert.True(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic), CSharp));
+            Assert.True(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic, Attribute("System.Runtime.InteropServices.ComVisibleAttribute", "true")), CSharp));
+            Assert.False(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic, Attribute("System.Runtime.InteropServices.ComVisibleAttribute", "false")), CSharp));
+            Assert.False(IDEWorker.IsEligibleCOMClass(Class(true, vsCMAccess.vsCMAccessPublic), CSharp));
+            Assert.False(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessProject), CSharp));
+            Assert.True(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic, Attribute("Microsoft.VisualBasic.ComClassAttribute", "")), VB));
+            Assert.False(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic), VB));
+        }
+
+        [Fact]
+        public void CategoriesAreReadWithTheirGroups()
+        {
+            ComponentCategoryPicker picker = new ComponentCategoryPicker();
+
+            Assert.Equal(new[] { "*Common", "ArcCatalog", "ArcMap", "Controls" }, picker.FilterGroups);
+            Assert.Equal("MxCommands", picker.CategoryFriendlyName(MxCommands));
+            Assert.Equal(new[] { "*Common", "ArcMap" }, picker.Groups(MxCommands));
+            Assert.Equal(MxExtension, picker.CategoryByUtilityClass("MxExtension").GUID.ToString("B").ToUpperInvariant());
+            Assert.Equal(true, picker.Category(MxExtension).CustomProperties["LoadOnStartup"]);
+            // The stand-in install has Desktop and Engine: both categories of *Common apply.
+            Assert.Equal(new[] { "{349E13F9-53ED-4012-B15F-7E84F4680522}", MxCommands }, ToArray(picker.GetCategories(new[] { "*Common" }, true)));
+            Assert.Equal(new[] { MxExtension, GxCommands, MxCommands }, ToArray(picker.GetCategories(new[] { "ArcMap", "ArcCatalog" }, false)));
+        }
+
+        private static string[] ToArray(StringCollection collection)
+        {
+            string[] items = new string[collection.Count];
+            collection.CopyTo(items, 0);
+            Array.Sort(items, StringComparer.Ordinal);
+            return items;
+        }
+
+        [Fact]
+        public void BaseComponentsAreOfferedForTheInstalledProducts()
+        {
+            CustomizationHelper engineOnly = new CustomizationHelper(new[] { ArcGISProduct.Engine });
+            Assert.Equal(new[] { "Commands" }, engineOnly.Groups(ArcGISProduct.Unknown));
+            Assert.Null(engineOnly.GetCustomization("Catalog Command"));
+
+            CustomizationHelper helper = new CustomizationHelper(new[] { ArcGISProduct.Desktop, ArcGISProduct.Engine });
+            Assert.Equal(new[] { "ArcCatalog", "Commands" }, helper.Groups(ArcGISProduct.Desktop));
+            Assert.Equal(new[] { "Base Command", "Base Tool" }, ToArray(helper.Bases(ArcGISProduct.Engine, "Commands")));
+            CustomizationBase tool = helper.GetCustomization("Base Tool");
+            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }, tool.RequiredInterfaces);
+            Assert.Empty(tool.OptionalInterfaces);
+            Assert.False(tool.ApplicableProduct(ArcGISProduct.Server));
+            Assert.Equal(new[] { "{349E13F9-53ED-4012-B15F-7E84F4680522}" }, tool.ComponentCategories(ArcGISProduct.Engine));
+            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI" }, tool.Assemblies(new StringCollection { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }));
+        }
+
+        /// <summary>A C# class in a FakeText, in a class library project whose references and imports are recorded.</summary>
+        private static CodeClass CodeClassIn(FakeText text, List<string> imports, List<string> references)
+        {
+            Mock<FileCodeModel2> model = new Mock<FileCodeModel2>();
+            model.SetupGet(m => m.CodeElements).Returns(Elements());
+            model.Setup(m => m.AddImport(It.IsAny<string>(), It.IsAny<object>(), It.IsAny<string>())).Callback((string ns, object pos, string alias) => imports.Add(ns));
+            Mock<References> refs = new Mock<References>();
+            refs.Setup(r => r.Add(It.IsAny<string>())).Callback((string file) => references.Add(Path.GetFileName(file))).Returns((Reference)null);
+            Mock<VSProject> vsProject = new Mock<VSProject>();
+            vsProject.SetupGet(p => p.References).Returns(refs.Object);
+            Mock<Project> project = Dte.Project(Dte.CSharpKind, new Dictionary<string, object>
+            {
+                { "OutputType", (int)prjOutputType.prjOutputTypeLibrary }, { "ProjectType", (int)prjProjectType.prjProjectTypeLocal },
+            }, vsProject.Object);
+            Mock<ConfigurationManager> configs = new Mock<ConfigurationManager>();
+            configs.Setup(c => c.GetEnumerator()).Returns(() => new ArrayList().GetEnumerator());
+            project.SetupGet(p => p.ConfigurationManager).Returns(configs.Object);
+            Mock<ProjectItem> item = new Mock<ProjectItem>();
+            item.SetupGet(i => i.FileCodeModel).Returns(model.Object);
+            item.SetupGet(i => i.ContainingProject).Returns(project.Object);
+
+            Mock<CodeClass> cclass = new Mock<CodeClass>();
+            cclass.SetupGet(c => c.Language).Returns(CodeModelLanguageConstants.vsCMLanguageCSharp);
+            cclass.SetupGet(c => c.FullName).Returns("Tools.Zoom");
+            cclass.SetupGet(c => c.StartPoint).Returns(() => text.Point(0));
+            cclass.SetupGet(c => c.EndPoint).Returns(() => text.End);
+            cclass.SetupGet(c => c.Members).Returns(Elements());
+            cclass.SetupGet(c => c.ProjectItem).Returns(item.Object);
+            return cclass.Object;
+        }
+
+        [Fact]
+        public void RegistrationCodeIsWrittenAndReadBack()
+        {
+            FakeText text = new FakeText("public class Zoom\n{\n}");
+            List<string> imports = new List<string>(), references = new List<string>();
+            CodeClass cclass = CodeClassIn(text, imports, references);
+            ComponentCategoryPicker picker = new ComponentCategoryPicker();
+            CodeClassCategory written = new CodeClassCategory(cclass);
+            picker.Select(written, new StringCollection { MxCommands, MxExtension });
+            written.SetCustomProperty(MxExtension, "LoadOnStartup", false);
+
+            picker.OutputCode(cclass);
+
+            Assert.Equal(new[] { "ESRI.ArcGIS.ADF.CATIDs" }, imports.ToArray());
+            Assert.Equal(new[] { "ESRI.ArcGIS.ADF.dll" }, references.ToArray());
+            CodeClassCategory read = AddRegistration.ReadRegistration(cclass, picker);
+            Assert.Equal(IntegrationVersion.VS2005, read.CodeVersion);
+            Assert.False(read.CodeDeletionWarning);
+            Assert.Equal(new[] { MxExtension, MxCommands }, ToArray(read.CheckedCategories));
+            Assert.Equal(false, read.GetCustomProperty(MxExtension, "LoadOnStartup"));
+            Assert.Equal("#region", read.ReplaceStartPoint.CreateEditPoint().GetText(7));
+            Assert.Equal(text.Text.Length - 2, FakeText.Offset(read.ReplaceEndPoint));
+
+            // The written class compiles against the install's category classes.
+            CompilerParameters options = new CompilerParameters(new[] { Path.Combine(InstallConfiguration.ArcGISInstallDotNet(ArcGISProduct.Unknown), "ESRI.ArcGIS.ADF.dll") });
+            CompilerResults results = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(options, "using ESRI.ArcGIS.ADF.CATIDs;\n" + text);
+            Assert.False(results.Errors.HasErrors, text.ToString());
+        }
+
+        [Fact]
+        public void ExistingRegistrationIsReplacedWithTheCheckedCategories()
+        {
+            FakeText text = new FakeText("public class Zoom\n{\n}");
+            CodeClass cclass = CodeClassIn(text, new List<string>(), new List<string>());
+            ComponentCategoryPicker picker = new ComponentCategoryPicker();
+            picker.Select(new CodeClassCategory(cclass), new StringCollection { GxCommands });
+            picker.OutputCode(cclass);
+
+            new AddRegistration().DoRegistration(null, new ArrayList { cclass }, false);
+
+            string code = text.ToString();
+            Assert.Equal(code.IndexOf("#region"), code.LastIndexOf("#region"));
+            Assert.Contains("GxCommands.Register(regKey);", code);
+            Assert.Equal(code.IndexOf("GxCommands.Register(regKey);"), code.LastIndexOf("GxCommands.Register(regKey);"));
+        }
+
+        [Fact]
+        public void RegistrationFunctionsOfTheUsersOwnAreMarkedForAWarning()
+        {
+            FakeText text = new FakeText("public class Zoom\n{\n[ComRegisterFunction]\nstatic void Reg(Type t)\n{\nMxCommands.Register(regKey);\n}\n}");
+            CodeClass cclass = CodeClassIn(text, new List<string>(), new List<string>());
+            Mock<CodeFunction> register = new Mock<CodeFunction>();
+            register.As<CodeElement>();
+            register.SetupGet(f => f.Attributes).Returns(Elements(Attribute("System.Runtime.InteropServices.ComRegisterFunctionAttribute", "")));
+            register.SetupGet(f => f.StartPoint).Returns(text.Point(19));
+            register.SetupGet(f => f.EndPoint).Returns(text.Point(text.Text.Length - 2));
+            Mock.Get(cclass).SetupGet(c => c.Members).Returns(Elements(register.Object));
+
+            CodeClassCategory read = AddRegistration.ReadRegistration(cclass, new ComponentCategoryPicker());
+
+            Assert.Equal(IntegrationVersion.Custom, read.CodeVersion);
+            Assert.True(read.CodeDeletionWarning);
+            Assert.Equal(new[] { MxCommands }, ToArray(read.CheckedCategories));
+        }
+    }
+}
