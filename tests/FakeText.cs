@@ -52,6 +52,76 @@ namespace Tests
             return Math.Min(start + column, LineEnd(start));
         }
 
+        private static bool IsWordChar(char c)
+        {
+            return char.IsLetterOrDigit(c) || c == '_';
+        }
+
+        /// <summary>The start of the next word; a line end is a stop of its own, as in the editor.</summary>
+        internal int WordRight(int pos)
+        {
+            string text = ToString();
+            if (pos < text.Length && text[pos] == '\n')
+                pos++;
+            else if (pos < text.Length && IsWordChar(text[pos]))
+                while (pos < text.Length && IsWordChar(text[pos]))
+                    pos++;
+            else if (pos < text.Length && !char.IsWhiteSpace(text[pos]))
+                pos++;
+            while (pos < text.Length && (text[pos] == ' ' || text[pos] == '\t'))
+                pos++;
+            return pos;
+        }
+
+        internal int WordLeft(int pos)
+        {
+            string text = ToString();
+            while (pos > 0 && char.IsWhiteSpace(text[pos - 1]))
+                pos--;
+            if (pos > 0 && IsWordChar(text[pos - 1]))
+                while (pos > 0 && IsWordChar(text[pos - 1]))
+                    pos--;
+            else if (pos > 0)
+                pos--;
+            return pos;
+        }
+
+        /// <summary>The editor's find syntax as a .NET pattern: :Zs blank, :Wh white space, {} tagged group, # and @ lazy repeats, &lt; &gt; word edges.</summary>
+        internal static string ToRegex(string pattern)
+        {
+            StringBuilder regex = new StringBuilder();
+            bool inClass = false;
+            for (int i = 0; i < pattern.Length; i++)
+            {
+                char c = pattern[i];
+                string rest = pattern.Substring(i);
+                if (c == '\\' && i + 1 < pattern.Length)
+                    regex.Append(c).Append(pattern[++i]);
+                else if (rest.StartsWith(":Zs") || rest.StartsWith(":Wh"))
+                {
+                    string set = rest.StartsWith(":Zs") ? " \\t" : "\\s";
+                    regex.Append(inClass ? set : "[" + set + "]");
+                    i += 2;
+                }
+                else if (c == '[' || c == ']')
+                {
+                    inClass = c == '[';
+                    regex.Append(c);
+                }
+                else if (inClass)
+                    regex.Append(c);
+                else if (c == '{' || c == '}')
+                    regex.Append(c == '{' ? '(' : ')');
+                else if (c == '#' || c == '@')
+                    regex.Append(c == '#' ? "+?" : "*?");
+                else if (c == '<' || c == '>')
+                    regex.Append("\\b");
+                else
+                    regex.Append(c);
+            }
+            return regex.ToString();
+        }
+
         internal string Between(int a, int b)
         {
             return ToString().Substring(Math.Min(a, b), Math.Abs(b - a));
@@ -115,8 +185,7 @@ namespace Tests
             TextRanges ranges = null;
             sel.Setup(s => s.FindPattern(It.IsAny<string>(), It.IsAny<int>(), ref ranges)).Returns((string pattern, int options, TextRanges r) =>
             {
-                string regex = pattern.Replace(":Wh", @"\s").Replace("[:Zs]", "[ \t]").Replace("<", @"\b");
-                System.Text.RegularExpressions.Match m = new Regex(regex).Match(ToString(), Math.Max(anchor[0], active[0]));
+                System.Text.RegularExpressions.Match m = new Regex(ToRegex(pattern)).Match(ToString(), Math.Max(anchor[0], active[0]));
                 if (!m.Success)
                     return false;
                 anchor[0] = m.Index;
@@ -149,10 +218,10 @@ namespace Tests
         public void CharRight(int Count) { pos = Math.Min(text.Text.Length, pos + Count); }
         public void EndOfLine() { pos = text.LineEnd(pos); }
         public void StartOfLine() { pos = text.LineStart(pos); }
-        public void EndOfDocument() { throw new NotImplementedException(); }
-        public void StartOfDocument() { throw new NotImplementedException(); }
-        public void WordLeft(int Count) { throw new NotImplementedException(); }
-        public void WordRight(int Count) { throw new NotImplementedException(); }
+        public void EndOfDocument() { pos = text.Text.Length; }
+        public void StartOfDocument() { pos = 0; }
+        public void WordLeft(int Count) { for (int i = 0; i < Count; i++) pos = text.WordLeft(pos); }
+        public void WordRight(int Count) { for (int i = 0; i < Count; i++) pos = text.WordRight(pos); }
         public void LineUp(int Count) { pos = text.MoveLines(pos, -Count); }
         public void LineDown(int Count) { pos = text.MoveLines(pos, Count); }
         public void MoveToPoint(TextPoint Point) { pos = FakeText.Offset(Point); }
@@ -172,13 +241,13 @@ namespace Tests
         public void Delete(object PointOrCount) { int end = PointOrCount is int ? pos + (int)PointOrCount : FakeText.Offset(PointOrCount); text.Text.Remove(Math.Min(pos, end), Math.Abs(end - pos)); pos = Math.Min(pos, end); }
         public void Paste() { throw new NotImplementedException(); }
         public bool ReadOnly(object PointOrCount) { throw new NotImplementedException(); }
-        public bool FindPattern(string Pattern, int vsFindOptionsValue, ref EditPoint EndPoint, ref TextRanges Tags) { throw new NotImplementedException(); }
+        public bool FindPattern(string Pattern, int vsFindOptionsValue, ref EditPoint EndPoint, ref TextRanges Tags) { System.Text.RegularExpressions.Match m = new Regex(FakeText.ToRegex(Pattern)).Match(text.ToString(), pos); if (!m.Success) return false; pos = m.Index; EndPoint = new FakePoint(text, m.Index + m.Length); return true; }
         public bool ReplacePattern(TextPoint Point, string Pattern, string Replace, int vsFindOptionsValue, ref TextRanges Tags) { throw new NotImplementedException(); }
         public void Indent(TextPoint Point, int Count) { throw new NotImplementedException(); }
         public void Unindent(TextPoint Point, int Count) { throw new NotImplementedException(); }
         public void SmartFormat(TextPoint Point) { }
         public void OutlineSection(object PointOrCount) { throw new NotImplementedException(); }
-        public void ReplaceText(object PointOrCount, string Text, int Flags) { throw new NotImplementedException(); }
+        public void ReplaceText(object PointOrCount, string Text, int Flags) { Delete(PointOrCount); Insert(Text); }
         public void ChangeCase(object PointOrCount, vsCaseOptions How) { throw new NotImplementedException(); }
         public void DeleteWhitespace(vsWhitespaceOptions Direction) { throw new NotImplementedException(); }
         public void InsertNewLine(int Count) { Insert(new string('\n', Count)); }
@@ -190,7 +259,7 @@ namespace Tests
         public int DisplayColumn { get { throw new NotImplementedException(); } }
         public bool AtEndOfDocument { get { return pos >= text.Text.Length; } }
         public bool AtStartOfDocument { get { throw new NotImplementedException(); } }
-        public bool AtEndOfLine { get { throw new NotImplementedException(); } }
+        public bool AtEndOfLine { get { return pos == text.LineEnd(pos); } }
         public bool AtStartOfLine { get { return pos == text.LineStart(pos); } }
         public int LineLength { get { return text.LineEnd(pos) - text.LineStart(pos); } }
     }
