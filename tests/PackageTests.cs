@@ -48,5 +48,35 @@ namespace Tests
             Assert.False(PackageUtility.FolderWritePermission(Path.Combine(dir, "missing")));
             Assert.False(PackageUtility.FileWritePermission(Path.Combine(dir, "missing.txt")));
         }
+    
+
+        [Fact]
+        public void TheFormsFindTheirImagesAndImageLists()
+        {
+            // Each form reads its .resx (images, icons, image lists) while it is built.
+            using (new ReferencePicker())
+            using (new AddClassWizard())
+            using (new AddLicense())
+            {
+            }
+        }
+
+        [Fact]
+        public void TheCommandTableNamesThePackagesCommands()
+        {
+            System.Xml.XmlDocument vsct = new System.Xml.XmlDocument();
+            vsct.Load(Path.Combine(Toolboxes.RepoRoot, "001_ESRIArcGISIntegrationVS2005", "ArcGISIntegration.vsct"));
+            System.Xml.XmlNamespaceManager ns = new System.Xml.XmlNamespaceManager(vsct.NameTable);
+            ns.AddNamespace("v", "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable");
+            Func<string, string> symbol = xpath => vsct.SelectSingleNode(xpath, ns).Value;
+
+            Assert.Equal(typeof(ArcGISIntegration).GUID, new Guid(symbol("//v:GuidSymbol[@name='guidArcGISIntegrationPkg']/@value")));
+            Assert.Equal(GuidList.guidArcGISIntegrationCmdSet, new Guid(symbol("//v:GuidSymbol[@name='guidArcGISIntegrationCmdSet']/@value")));
+            foreach (System.Reflection.FieldInfo id in typeof(PkgCmdIDList).GetFields())
+            {
+                Assert.Equal((uint)id.GetValue(null), Convert.ToUInt32(symbol("//v:IDSymbol[@name='" + id.Name + "']/@value"), 16));
+                Assert.NotNull(vsct.SelectSingleNode("//v:Button[@id='" + id.Name + "']", ns));
+            }
+        }
     }
 }

@@ -195,5 +195,32 @@ namespace Tests
             Assert.True(read.CodeDeletionWarning);
             Assert.Equal(new[] { MxCommands }, ToArray(read.CheckedCategories));
         }
+    
+
+        [Fact]
+        public void TheClassImplementsTheBaseComponentsInterfaces()
+        {
+            FakeText text = new FakeText("public class Zoom\n{\n}");
+            List<string> references = new List<string>();
+            CodeClass cclass = CodeClassIn(text, new List<string>(), references);
+            List<string> implemented = new List<string>();
+            Mock.Get(cclass).Setup(c => c.AddImplementedInterface(It.IsAny<object>(), -1)).Returns((object name, object position) =>
+            {
+                implemented.Add((string)name);
+                Mock<CodeInterface> itf = new Mock<CodeInterface>();
+                itf.SetupGet(i => i.Members).Returns(Elements());
+                return itf.Object;
+            });
+            CustomizationBase tool = new CustomizationHelper(new[] { ArcGISProduct.Engine }).GetCustomization("Base Tool");
+            StringCollection interfaces = new StringCollection();
+            interfaces.AddRange(tool.RequiredInterfaces);
+
+            ClassConstructor ctor = new ClassConstructor();
+            ctor.CheckCOMAttribute = false;
+            Assert.True(ctor.ImplementInterfaces(cclass, tool.Assemblies(interfaces), interfaces));
+
+            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }, implemented.ToArray());
+            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.dll" }, references.ToArray());
+        }
     }
 }
