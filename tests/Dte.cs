@@ -25,6 +25,16 @@ namespace Tests
             return props.Object;
         }
 
+        /// <summary>A code model collection of the items (1-based Item, as in the IDE).</summary>
+        public static CodeElements Elements(params object[] items)
+        {
+            Mock<CodeElements> elements = new Mock<CodeElements>();
+            elements.SetupGet(e => e.Count).Returns(items.Length);
+            elements.Setup(e => e.GetEnumerator()).Returns(() => items.GetEnumerator());
+            elements.Setup(e => e.Item(It.IsAny<object>())).Returns((object i) => (CodeElement)items[(int)i - 1]);
+            return elements.Object;
+        }
+
         public static Mock<Project> Project(string kind, Dictionary<string, object> properties, object projectObject)
         {
             Mock<Project> project = new Mock<Project>();

@@ -19,15 +19,6 @@ namespace Tests
         private static readonly string[] Products = { "esriLicenseProductCodeEngine", "esriLicenseProductCodeArcView" };
         private static readonly string[] Extensions = { "esriLicenseExtensionCodeNetwork" };
 
-        private static CodeElements Elements(params object[] items)
-        {
-            Mock<CodeElements> elements = new Mock<CodeElements>();
-            elements.SetupGet(e => e.Count).Returns(items.Length);
-            elements.Setup(e => e.GetEnumerator()).Returns(() => items.GetEnumerator());
-            elements.Setup(e => e.Item(It.IsAny<object>())).Returns((object i) => (CodeElement)items[(int)i - 1]);
-            return elements.Object;
-        }
-
         private static ProjectItem ItemOf(prjOutputType output)
         {
             Mock<ProjectItem> item = new Mock<ProjectItem>();
@@ -65,7 +56,7 @@ namespace Tests
             func.SetupGet(f => f.Parent).Returns(parent);
             func.SetupGet(f => f.Access).Returns(vsCMAccess.vsCMAccessPublic);
             func.SetupGet(f => f.ProjectItem).Returns(ItemOf(output));
-            func.SetupGet(f => f.Parameters).Returns(Elements(parameters));
+            func.SetupGet(f => f.Parameters).Returns(Dte.Elements(parameters));
             Mock<CodeTypeRef> voidType = new Mock<CodeTypeRef>();
             voidType.SetupGet(t => t.TypeKind).Returns(vsCMTypeRef.vsCMTypeRefVoid);
             func.SetupGet(f => f.Type).Returns(voidType.Object);
@@ -170,7 +161,7 @@ namespace Tests
             }
             Mock<CodeClass> cls = new Mock<CodeClass>();
             cls.SetupGet(c => c.Name).Returns(name);
-            cls.SetupGet(c => c.Members).Returns(Elements(members.ToArray()));
+            cls.SetupGet(c => c.Members).Returns(Dte.Elements(members.ToArray()));
             return cls.Object;
         }
 
@@ -204,8 +195,8 @@ namespace Tests
             main.Setup(f => f.GetStartPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(text.ToString().IndexOf("{\n") + 2));
             main.Setup(f => f.GetEndPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(bodyEnd));
             main.SetupGet(f => f.EndPoint).Returns(text.Point(bodyEnd + 1));
-            program.SetupGet(c => c.Parts).Returns(Elements(program.Object));
-            program.As<CodeClass>().SetupGet(c => c.Members).Returns(Elements(main.Object));
+            program.SetupGet(c => c.Parts).Returns(Dte.Elements(program.Object));
+            program.As<CodeClass>().SetupGet(c => c.Members).Returns(Dte.Elements(main.Object));
 
             StartupCodePart found = new PackageSymbols().ParseRequestCodes(null, Variable(program.Object));
 
@@ -236,7 +227,7 @@ namespace Tests
             ns.Setup(n => n.GetEndPoint(vsCMPart.vsCMPartHeader)).Returns(file.Point(file.ToString().IndexOf('\n', header)));
             ns.As<CodeElement>().SetupGet(e => e.Kind).Returns(vsCMElement.vsCMElementNamespace);
             Mock<FileCodeModel> model = new Mock<FileCodeModel>();
-            model.SetupGet(m => m.CodeElements).Returns(Elements(ns.Object));
+            model.SetupGet(m => m.CodeElements).Returns(Dte.Elements(ns.Object));
             Mock<ProjectItem> added = new Mock<ProjectItem>();
             added.SetupGet(i => i.FileCodeModel).Returns(model.Object);
             items.Setup(i => i.AddFromTemplate(template, "LicenseInitializer.cs")).Returns(added.Object);

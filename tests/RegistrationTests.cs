@@ -20,14 +20,6 @@ namespace Tests
         private const string MxExtension = "{17814360-69F4-43E8-AAA3-C9D4E1F44866}";
         private const string GxCommands = "{8F3F4A48-DEC2-4138-A0BD-C3ECC8F1AFA2}";
 
-        private static CodeElements Elements(params object[] items)
-        {
-            Mock<CodeElements> elements = new Mock<CodeElements>();
-            elements.SetupGet(e => e.Count).Returns(items.Length);
-            elements.Setup(e => e.GetEnumerator()).Returns(() => items.GetEnumerator());
-            return elements.Object;
-        }
-
         private static CodeAttribute Attribute(string fullName, string value)
         {
             Mock<CodeAttribute> attribute = new Mock<CodeAttribute>();
@@ -42,7 +34,7 @@ namespace Tests
             Mock<CodeClass> cclass = new Mock<CodeClass>();
             cclass.SetupGet(c => c.IsAbstract).Returns(isAbstract);
             cclass.SetupGet(c => c.Access).Returns(access);
-            cclass.SetupGet(c => c.Attributes).Returns(Elements(attributes));
+            cclass.SetupGet(c => c.Attributes).Returns(Dte.Elements(attributes));
             return cclass.Object;
         }
 
@@ -104,7 +96,7 @@ namespace Tests
         private static CodeClass CodeClassIn(FakeText text, List<string> imports, List<string> references)
         {
             Mock<FileCodeModel2> model = new Mock<FileCodeModel2>();
-            model.SetupGet(m => m.CodeElements).Returns(Elements());
+            model.SetupGet(m => m.CodeElements).Returns(Dte.Elements());
             model.Setup(m => m.AddImport(It.IsAny<string>(), It.IsAny<object>(), It.IsAny<string>())).Callback((string ns, object pos, string alias) => imports.Add(ns));
             Mock<References> refs = new Mock<References>();
             refs.Setup(r => r.Add(It.IsAny<string>())).Callback((string file) => references.Add(Path.GetFileName(file))).Returns((Reference)null);
@@ -126,7 +118,7 @@ namespace Tests
             cclass.SetupGet(c => c.FullName).Returns("Tools.Zoom");
             cclass.SetupGet(c => c.StartPoint).Returns(() => text.Point(0));
             cclass.SetupGet(c => c.EndPoint).Returns(() => text.End);
-            cclass.SetupGet(c => c.Members).Returns(Elements());
+            cclass.SetupGet(c => c.Members).Returns(Dte.Elements());
             cclass.SetupGet(c => c.ProjectItem).Returns(item.Object);
             return cclass.Object;
         }
@@ -184,10 +176,10 @@ namespace Tests
             CodeClass cclass = CodeClassIn(text, new List<string>(), new List<string>());
             Mock<CodeFunction> register = new Mock<CodeFunction>();
             register.As<CodeElement>();
-            register.SetupGet(f => f.Attributes).Returns(Elements(Attribute("System.Runtime.InteropServices.ComRegisterFunctionAttribute", "")));
+            register.SetupGet(f => f.Attributes).Returns(Dte.Elements(Attribute("System.Runtime.InteropServices.ComRegisterFunctionAttribute", "")));
             register.SetupGet(f => f.StartPoint).Returns(text.Point(19));
             register.SetupGet(f => f.EndPoint).Returns(text.Point(text.Text.Length - 2));
-            Mock.Get(cclass).SetupGet(c => c.Members).Returns(Elements(register.Object));
+            Mock.Get(cclass).SetupGet(c => c.Members).Returns(Dte.Elements(register.Object));
 
             CodeClassCategory read = AddRegistration.ReadRegistration(cclass, new ComponentCategoryPicker());
 
@@ -208,7 +200,7 @@ namespace Tests
             {
                 implemented.Add((string)name);
                 Mock<CodeInterface> itf = new Mock<CodeInterface>();
-                itf.SetupGet(i => i.Members).Returns(Elements());
+                itf.SetupGet(i => i.Members).Returns(Dte.Elements());
                 return itf.Object;
             });
             CustomizationBase tool = new CustomizationHelper(new[] { ArcGISProduct.Engine }).GetCustomization("Base Tool");

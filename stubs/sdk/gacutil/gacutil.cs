@@ -16,28 +16,24 @@ class GacTool
             Console.Error.WriteLine("Usage: gacutil /i <assembly> [/f]");
             return 1;
         }
-        string cache = Environment.GetEnvironmentVariable("ASSEMBLY_CACHE_DIR");
-        if (string.IsNullOrEmpty(cache))
-        {
-            Console.Error.WriteLine("ASSEMBLY_CACHE_DIR is not set.");
+        string cache = AssemblyCache.Folder();
+        if (cache == null)
             return 1;
-        }
         AssemblyName name = AssemblyName.GetAssemblyName(args[1]);
-        byte[] token = name.GetPublicKeyToken();
-        if (token == null || token.Length == 0)
+        string entry = AssemblyCache.Entry(name);
+        if (entry == null)
         {
             Console.Error.WriteLine("Failure adding assembly to the cache: Attempt to install an assembly without a strong name");
             return 1;
         }
-        string tokenText = BitConverter.ToString(token).Replace("-", "").ToLowerInvariant();
-        string list = Path.Combine(cache, "skipverification.txt");
-        bool skipVerification = File.Exists(list) && Array.IndexOf(File.ReadAllLines(list), name.Name + "," + tokenText) >= 0;
+        string list = AssemblyCache.SkipVerificationList(cache);
+        bool skipVerification = File.Exists(list) && Array.IndexOf(File.ReadAllLines(list), entry) >= 0;
         if (!skipVerification && !new Mono.Security.StrongName(name.GetPublicKey()).Verify(args[1]))
         {
             Console.Error.WriteLine("Failure adding assembly to the cache: Strong name signature could not be verified.");
             return 1;
         }
-        string target = Path.Combine(cache, name.Name, name.Version + "__" + tokenText, Path.GetFileName(args[1]));
+        string target = Path.Combine(cache, name.Name, name.Version + "__" + entry.Substring(entry.IndexOf(',') + 1), Path.GetFileName(args[1]));
         if (File.Exists(target) && Array.IndexOf(args, "/f") < 0)
         {
             Console.WriteLine("Assembly is already in the cache: {0}", name.Name);

@@ -15,22 +15,17 @@ class StrongNameTool
             Console.Error.WriteLine("Usage: sn -Vr <assembly>");
             return 1;
         }
-        string cache = Environment.GetEnvironmentVariable("ASSEMBLY_CACHE_DIR");
-        if (string.IsNullOrEmpty(cache))
-        {
-            Console.Error.WriteLine("ASSEMBLY_CACHE_DIR is not set.");
+        string cache = AssemblyCache.Folder();
+        if (cache == null)
             return 1;
-        }
-        AssemblyName name = AssemblyName.GetAssemblyName(args[1]);
-        byte[] token = name.GetPublicKeyToken();
-        if (token == null || token.Length == 0)
+        string entry = AssemblyCache.Entry(AssemblyName.GetAssemblyName(args[1]));
+        if (entry == null)
         {
             Console.Error.WriteLine("{0} is not a strongly named assembly.", args[1]);
             return 1;
         }
-        string entry = name.Name + "," + BitConverter.ToString(token).Replace("-", "").ToLowerInvariant();
         Directory.CreateDirectory(cache);
-        string list = Path.Combine(cache, "skipverification.txt");
+        string list = AssemblyCache.SkipVerificationList(cache);
         if (!File.Exists(list) || Array.IndexOf(File.ReadAllLines(list), entry) < 0)
             File.AppendAllText(list, entry + Environment.NewLine);
         Console.WriteLine("Verification entry added for assembly '{0}'", entry);
