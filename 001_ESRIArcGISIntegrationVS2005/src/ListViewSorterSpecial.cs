@@ -10,11 +10,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
 	/// </summary>
 	internal class ListViewSorterSpecial : IComparer
 	{
-		private ListView m_listView;
-
+		/// <summary>The items compared carry everything it needs; the list view is not kept.</summary>
 		public ListViewSorterSpecial(ListView listView)
 		{
-			m_listView = listView;
 		}
 
 		public bool BubbleCheckedItems { get; set; }
