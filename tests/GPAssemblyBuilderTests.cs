@@ -84,9 +84,10 @@ namespace Tests
             Assert.NotEmpty(name.GetPublicKeyToken());
             Assert.NotNull(Assembly.LoadFrom(Path.Combine(outDir, "Custom.Tools.dll")).GetType("Company.Geo.Slope"));
 
-            // Silent: the same build again prints nothing.
-            Assert.Equal("", Toolboxes.Run(dir, Toolboxes.Install, tbx, "/s", "/a:Quiet", "/o:" + outDir));
+            // Silent, into the output folder named relative to the current one: prints nothing.
+            Assert.Equal("", Toolboxes.Run(dir, Toolboxes.Install, tbx, "/s", "/a:Quiet", "/o:out"));
             Assert.True(File.Exists(Path.Combine(outDir, "Quiet.dll")));
+            Assert.True(File.Exists(Path.Combine(outDir, "Quiet.dll.config")));
         }
 
         [Fact]

@@ -179,7 +179,7 @@ namespace GPAssemblyBuilderLib
 
             // If the output directory has been specified, then prepend that to the assembly output filename.
             if (!string.IsNullOrEmpty(m_outputDirectory))
-                cplrParams.OutputAssembly = m_outputDirectory + @"\" + m_assemblyName + ".dll";
+                cplrParams.OutputAssembly = Path.Combine(m_outputDirectory, m_assemblyName + ".dll");
             else
                 cplrParams.OutputAssembly = m_assemblyName + ".dll";
 
