@@ -27,7 +27,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		private CheckBox chkRegisterCOM;
 		private Button btnOK;
 		private Button btnCancel;
-		private DTE _ide;
 		private Project m_project;
 		private CheckState m_comState;
 		private CodeClassCategory m_shown;
@@ -74,9 +73,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			this.Text = "Component Category Registration";
 		}
 
+		/// <summary>The registration reads and writes the classes through their code model; it keeps no DTE.</summary>
 		internal DTE IDE
 		{
-			set { _ide = value; }
+			set { }
 		}
 
 		/// <summary>
@@ -85,7 +85,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// </summary>
 		public void DoRegistration(DTE ide, ArrayList eligibleClasses, bool showDialog)
 		{
-			_ide = ide;
 			m_classes.Clear();
 			m_shown = null;
 			lstClasses.Items.Clear();

@@ -12,7 +12,6 @@ namespace ESRI.ArcGIS.Geoprocessing
         private static readonly Dictionary<string, Type> s_classes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
         {
             { "esriGeoprocessing.ToolboxWorkspaceFactory.1", typeof(ToolboxWorkspaceFactory) },
-            { "esriGeoprocessing.ToolboxWorkspaceFactory", typeof(ToolboxWorkspaceFactory) },
             { "esriGeoprocessing.GeoProcessor", typeof(GeoProcessor) },
         };
 

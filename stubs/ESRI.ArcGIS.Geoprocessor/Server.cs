@@ -28,18 +28,14 @@ namespace ESRI.ArcGIS.Server
 
     internal class LocalServerContext : IServerContext
     {
-        private bool m_released;
-
         public object CreateObject(string progID)
         {
-            if (m_released)
-                throw new InvalidOperationException("The server context has been released.");
             return ESRI.ArcGIS.Geoprocessing.ProgIDRegistry.Create(progID);
         }
 
+        /// <summary>The local objects hold no server resources: there is nothing to release.</summary>
         public void ReleaseContext()
         {
-            m_released = true;
         }
     }
 }
@@ -59,12 +55,9 @@ namespace ESRI.ArcGIS.ADF.Connection.AGS
 
         public AGSServerConnection(string host, Identity identity, bool connect)
         {
-            if (connect)
-            {
-                if (!IsThisMachine(host))
-                    throw new System.Net.Sockets.SocketException(10061);
-                m_som = new LocalServerObjectManager();
-            }
+            if (!IsThisMachine(host))
+                throw new System.Net.Sockets.SocketException(10061);
+            m_som = new LocalServerObjectManager();
         }
 
         private static bool IsThisMachine(string host)
@@ -76,12 +69,7 @@ namespace ESRI.ArcGIS.ADF.Connection.AGS
 
         public IServerObjectManager ServerObjectManager
         {
-            get
-            {
-                if (m_som == null)
-                    throw new InvalidOperationException("Not connected.");
-                return m_som;
-            }
+            get { return m_som; }
         }
     }
 }

@@ -9,8 +9,7 @@ namespace Microsoft.VisualStudio.TemplateWizard
     public enum WizardRunKind
     {
         AsNewItem = 1,
-        AsNewProject = 2,
-        AsMultiProject = 3
+        AsNewProject = 2
     }
 
     public interface IWizard

@@ -5,10 +5,8 @@ namespace ESRI.ArcGIS.esriSystem
     public enum esriLicenseProductCode
     {
         esriLicenseProductCodeEngine = 10,
-        esriLicenseProductCodeEngineGeoDB = 20,
         esriLicenseProductCodeArcServer = 30,
         esriLicenseProductCodeArcView = 40,
-        esriLicenseProductCodeArcEditor = 50,
         esriLicenseProductCodeArcInfo = 60
     }
 
@@ -22,13 +20,9 @@ namespace ESRI.ArcGIS.esriSystem
     public enum esriLicenseStatus
     {
         esriLicenseAvailable = 10,
-        esriLicenseNotLicensed = 20,
         esriLicenseUnavailable = 30,
-        esriLicenseFailure = 40,
-        esriLicenseAlreadyInitialized = 50,
         esriLicenseNotInitialized = 60,
-        esriLicenseCheckedOut = 70,
-        esriLicenseCheckedIn = 80
+        esriLicenseCheckedOut = 70
     }
 
     public interface IAoInitialize

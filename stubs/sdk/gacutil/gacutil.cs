@@ -1,8 +1,8 @@
 // Stand-in for the SDK's gacutil.exe (see README: stubs/). Mono's own gacutil refuses
 // delay-signed assemblies; this one does the one thing GPAssemblyBuilder /e asks of it:
-//   gacutil /i <assembly> [/f]   copies a strongly named assembly into the cache folder
+//   gacutil /i <assembly> /f   copies a strongly named assembly into the cache folder
 //   %ASSEMBLY_CACHE_DIR%/<name>/<version>__<publickeytoken>/. A delay-signed assembly is taken
-//   only when sn -Vr recorded it for skip verification; /f overwrites an installed copy.
+//   only when sn -Vr recorded it for skip verification; an installed copy is overwritten.
 using System;
 using System.IO;
 using System.Reflection;
@@ -13,7 +13,7 @@ class GacTool
     {
         if (args.Length < 2 || args[0] != "/i")
         {
-            Console.Error.WriteLine("Usage: gacutil /i <assembly> [/f]");
+            Console.Error.WriteLine("Usage: gacutil /i <assembly> /f");
             return 1;
         }
         string cache = AssemblyCache.Folder();
@@ -34,11 +34,6 @@ class GacTool
             return 1;
         }
         string target = Path.Combine(cache, name.Name, name.Version + "__" + entry.Substring(entry.IndexOf(',') + 1), Path.GetFileName(args[1]));
-        if (File.Exists(target) && Array.IndexOf(args, "/f") < 0)
-        {
-            Console.WriteLine("Assembly is already in the cache: {0}", name.Name);
-            return 0;
-        }
         Directory.CreateDirectory(Path.GetDirectoryName(target));
         File.Copy(args[1], target, true);
         Console.WriteLine("Assembly successfully added to the cache");
