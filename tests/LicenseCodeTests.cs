@@ -230,9 +230,11 @@ namespace Tests
             model.SetupGet(m => m.CodeElements).Returns(Dte.Elements(ns.Object));
             Mock<ProjectItem> added = new Mock<ProjectItem>();
             added.SetupGet(i => i.FileCodeModel).Returns(model.Object);
-            items.Setup(i => i.AddFromTemplate(template, "LicenseInitializer.cs")).Returns(added.Object);
+            // As in the IDE, a C# project's add call returns null; the item is found by its name.
+            items.Setup(i => i.Item("LicenseInitializer.cs")).Returns(added.Object);
 
             Assert.Same(added.Object, new LicenseSymbolLookup().AddLicenseInitializeClass(project.Object, null));
+            items.Verify(i => i.AddFromTemplate(template, "LicenseInitializer.cs"));
 
             Assert.Contains("namespace Roads.Licensing\n{", file.ToString());
             references.Verify(r => r.Add(Path.Combine(InstallConfiguration.ArcGISInstallDotNet(ArcGISProduct.Unknown), "ESRI.ArcGIS.System.dll")));

@@ -37,22 +37,29 @@ namespace Tests
         }
 
         [Fact]
-        public void AnOldIdentityIsReplacedAndOtherSettingsKept()
+        public void AnOldIdentityIsReplacedInTheConfigsNamespaceAndOtherSettingsKept()
         {
+            // Visual Studio 2005 writes web.config in this default namespace.
+            const string Vs2005 = "http://schemas.microsoft.com/.NetConfiguration/v2.0";
             string site = Toolboxes.NewDir();
             File.WriteAllText(Path.Combine(site, "web.config"),
-                "<?xml version=\"1.0\"?><configuration><appSettings><add key=\"map\" value=\"world\"/></appSettings>" +
+                "<?xml version=\"1.0\"?><configuration xmlns=\"" + Vs2005 + "\"><appSettings><add key=\"map\" value=\"world\"/></appSettings>" +
                 "<system.web><compilation debug=\"true\"/><identity impersonate=\"false\" userName=\"old\" password=\"old\"/></system.web></configuration>");
 
             Assert.True(ForSite(site).UpdateIdentity("gisuser", "secret", "CORP", false));
 
             XmlDocument doc = new XmlDocument();
             doc.Load(Path.Combine(site, "web.config"));
-            Assert.Equal(1, doc.SelectNodes("//identity").Count);
-            Assert.Equal(@"CORP\gisuser", Identity(site).GetAttribute("userName"));
-            Assert.Equal("true", Identity(site).GetAttribute("impersonate"));
-            Assert.Equal("world", doc.SelectSingleNode("configuration/appSettings/add[@key='map']/@value").Value);
-            Assert.Equal("true", doc.SelectSingleNode("configuration/system.web/compilation/@debug").Value);
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("c", Vs2005);
+            XmlNodeList identities = doc.SelectNodes("//*[local-name()='identity']");
+            Assert.Equal(1, identities.Count);
+            XmlElement identity = (XmlElement)doc.SelectSingleNode("c:configuration/c:system.web/c:identity", ns);
+            Assert.Same(identities[0], identity);
+            Assert.Equal(@"CORP\gisuser", identity.GetAttribute("userName"));
+            Assert.Equal("true", identity.GetAttribute("impersonate"));
+            Assert.Equal("world", doc.SelectSingleNode("c:configuration/c:appSettings/c:add[@key='map']/@value", ns).Value);
+            Assert.Equal("true", doc.SelectSingleNode("c:configuration/c:system.web/c:compilation/@debug", ns).Value);
         }
 
         [Fact]

@@ -75,8 +75,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 this.m_Solnevents = this.m_evnts.SolutionEvents;
                 this.m_Solnevents.ProjectAdded += new _dispSolutionEvents_ProjectAddedEventHandler(SolutionEvents_ProjectAdded);
                 this.m_Solnevents.AfterClosing += new _dispSolutionEvents_AfterClosingEventHandler(m_Solnevents_AfterClosing);
-                this.m_prjItemEvents = this.m_evnts.ProjectItemsEvents;
-                this.m_prjItemEvents.ItemAdded += new _dispProjectItemsEvents_ItemAddedEventHandler(ProjectItemsEvents_ItemAdded);
+                this.m_Solnevents.Opened += new _dispSolutionEvents_OpenedEventHandler(HookProjectItemEvents);
+                HookProjectItemEvents();
             }
         }
 
@@ -284,6 +284,16 @@ namespace ESRI.ArcGIS.Integration.VS2005
         private void m_Solnevents_AfterClosing()
         {
             this.m_prjItemEvents = null;
+        }
+        /// <summary>
+        /// Fetches the project item events afresh and hooks ItemAdded: at start, and when a
+        /// solution opens after the one they belonged to closed.
+        /// </summary>
+        private void HookProjectItemEvents()
+        {
+            if (this.m_prjItemEvents != null) return;
+            this.m_prjItemEvents = this.m_evnts.ProjectItemsEvents;
+            this.m_prjItemEvents.ItemAdded += new _dispProjectItemsEvents_ItemAddedEventHandler(ProjectItemsEvents_ItemAdded);
         }
         private void Buildevnts_OnBuildBegin(vsBuildScope Scope, vsBuildAction Action)
         {

@@ -486,6 +486,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     itmName = string.Format("{0}{1}{2}", LicenseFileName, vsInt, ext);
                 }
                 licInitItem = prj.ProjectItems.AddFromTemplate(fileName, itmName);
+                // C# and VB projects return null from the add call: the item is looked up by its file name.
+                if (licInitItem == null)
+                    licInitItem = prj.ProjectItems.Item(itmName);
                 if (itmName != LicenseFileName + ext)
                 {
                     string outMsg = ArcGISIntegration.GetResourceString("LicenseInitializerRename");

@@ -34,13 +34,15 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				else
 					doc.LoadXml(PlainWebConfig);
 
-				XmlElement systemWeb = doc.DocumentElement["system.web"];
+				// Visual Studio 2005 writes web.config in a default namespace: the elements keep it.
+				string ns = doc.DocumentElement.NamespaceURI;
+				XmlElement systemWeb = doc.DocumentElement["system.web", ns];
 				if (systemWeb == null)
-					systemWeb = (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement("system.web"));
-				foreach (XmlNode old in systemWeb.SelectNodes("identity"))
+					systemWeb = (XmlElement)doc.DocumentElement.AppendChild(doc.CreateElement("system.web", ns));
+				foreach (XmlNode old in systemWeb.SelectNodes("*[local-name()='identity']"))
 					systemWeb.RemoveChild(old);
 
-				XmlElement identity = doc.CreateElement("identity");
+				XmlElement identity = doc.CreateElement("identity", ns);
 				identity.SetAttribute("impersonate", "true");
 				identity.SetAttribute("userName", string.IsNullOrEmpty(domain) ? user : domain + "\\" + user);
 				identity.SetAttribute("password", password);
@@ -48,7 +50,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				{
 					ProtectedConfigurationProvider provider = ProtectedConfiguration.Providers[ProtectedConfiguration.DefaultProvider];
 					XmlNode encrypted = provider.Encrypt(identity);
-					identity = doc.CreateElement("identity");
+					identity = doc.CreateElement("identity", ns);
 					identity.SetAttribute("configProtectionProvider", provider.Name);
 					identity.AppendChild(doc.ImportNode(encrypted, true));
 				}
