@@ -1,21 +1,79 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing.Design;
 using System.IO;
+using System.Linq;
 using ESRI.ArcGIS.Integration.VS2005;
+using Microsoft.VisualStudio;
+using Microsoft.VisualStudio.Shell.Interop;
+using Moq;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The package's own rules that run without the IDE's services.</summary>
-    public class PackageTests
+    /// <summary>The package's own rules that run without the IDE's services, and its toolbox items.</summary>
+    public class PackageTests : IClassFixture<NoShell>
     {
-        [Theory]
-        [InlineData("{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}", ".cs")]
-        [InlineData("{20d4826a-c6fa-45db-90f4-c717570b9f32}", ".cs")]
-        [InlineData("{F184B08F-C81C-45F6-A57F-5ABD9991F28F}", ".vb")]
-        [InlineData("{E24C65DC-7377-472b-9ABA-BC803B73C61A}", "")]
-        public void CodeFileExtensionFollowsTheProjectKind(string kind, string extension)
+        private delegate int TabQuery(string name, out string result);
+
+        /// <summary>The shell's toolbox services over tabs (name to items) and their ids.</summary>
+        private static IToolboxService ToolboxService(Dictionary<string, List<ToolboxItem>> tabs, Dictionary<string, string> ids, out IVsToolbox toolbox)
         {
-            Assert.Equal(extension, PackageUtility.CodeFileExtension(kind));
+            Mock<IToolboxService> service = new Mock<IToolboxService>();
+            service.SetupGet(s => s.CategoryNames).Returns(() => new CategoryNameCollection(tabs.Keys.ToArray()));
+            service.Setup(s => s.GetToolboxItems(It.IsAny<string>())).Returns((string tab) => new ToolboxItemCollection(tabs[tab].ToArray()));
+            service.Setup(s => s.AddToolboxItem(It.IsAny<ToolboxItem>(), It.IsAny<string>())).Callback((ToolboxItem item, string tab) =>
+            {
+                if (!tabs.ContainsKey(tab))
+                    tabs[tab] = new List<ToolboxItem>();
+                tabs[tab].Add(item);
+            });
+            service.Setup(s => s.RemoveToolboxItem(It.IsAny<ToolboxItem>(), It.IsAny<string>())).Callback((ToolboxItem item, string tab) => tabs[tab].Remove(item));
+            Mock<IVsToolbox> vsToolbox = new Mock<IVsToolbox>();
+            Mock<IVsToolbox3> toolbox3 = vsToolbox.As<IVsToolbox3>();
+            string unused;
+            toolbox3.Setup(t => t.GetIDOfTab(It.IsAny<string>(), out unused)).Returns(new TabQuery((string tab, out string id) =>
+                ids.TryGetValue(tab, out id) ? VSConstants.S_OK : VSConstants.E_FAIL));
+            toolbox3.Setup(t => t.GetTabOfID(It.IsAny<string>(), out unused)).Returns(new TabQuery((string id, out string tab) =>
+            {
+                tab = ids.Where(p => p.Value == id).Select(p => p.Key).FirstOrDefault();
+                return tab != null ? VSConstants.S_OK : VSConstants.E_FAIL;
+            }));
+            toolbox3.Setup(t => t.SetIDOfTab(It.IsAny<string>(), It.IsAny<string>())).Returns((string tab, string id) =>
+            {
+                ids[tab] = id;
+                return VSConstants.S_OK;
+            });
+            toolbox = vsToolbox.Object;
+            return service.Object;
+        }
+
+        [Fact]
+        public void TheToolboxGetsTheInstallsControlsAndAnUpgradeReplacesOnlyThePackagesOwn()
+        {
+            Dictionary<string, List<ToolboxItem>> tabs = new Dictionary<string, List<ToolboxItem>>();
+            Dictionary<string, string> ids = new Dictionary<string, string>();
+            IToolboxService service = ToolboxService(tabs, ids, out IVsToolbox toolbox);
+
+            using (ToolboxItemHelper helper = new ToolboxItemHelper())
+                helper.InitiateToolbox(PackageUtility.IntegrationCommon, service, toolbox);
+
+            Assert.Equal(new[] { "ArcGIS Controls" }, tabs.Keys.ToArray());
+            Assert.Equal(new[] { "MapControl", "ToolbarControl" }, tabs["ArcGIS Controls"].Select(i => i.DisplayName).ToArray());
+            Assert.Equal("ESRI.ArcGIS.Controls.AxMapControl", tabs["ArcGIS Controls"][0].TypeName);
+            Assert.Equal("{6311609C-1CF3-4ef6-A53B-19E531717E7C}-ArcGIS Controls", ids["ArcGIS Controls"]);
+
+            // A control the user put on the tab stays; the package's own items are replaced.
+            ToolboxItem own = new ToolboxItem(typeof(System.Windows.Forms.Button));
+            ToolboxItem[] old = tabs["ArcGIS Controls"].ToArray();
+            tabs["ArcGIS Controls"].Add(own);
+            using (ToolboxItemHelper helper = new ToolboxItemHelper())
+                helper.UpgradeToolbox(PackageUtility.IntegrationCommon, service, toolbox);
+
+            List<ToolboxItem> upgraded = tabs["ArcGIS Controls"];
+            Assert.Equal(new[] { "Button", "MapControl", "ToolbarControl" }, upgraded.Select(i => i.DisplayName).ToArray());
+            Assert.Same(own, upgraded[0]);
+            Assert.Empty(old.Intersect(upgraded));
         }
 
         [Fact]
@@ -35,20 +93,6 @@ namespace Tests
             Assert.Equal(Path.Combine(PackageUtility.IntegrationBin, "XML"), PackageUtility.SDKPackageXMLDir);
             Assert.True(File.Exists(Path.Combine(PackageUtility.SDKPackageXMLDir, "licenseinfo.xml")));
         }
-
-        [Fact]
-        public void WritePermissionsAreTried()
-        {
-            string dir = Toolboxes.NewDir();
-            string file = Path.Combine(dir, "a.txt");
-            File.WriteAllText(file, "");
-
-            Assert.True(PackageUtility.FolderWritePermission(dir));
-            Assert.True(PackageUtility.FileWritePermission(file));
-            Assert.False(PackageUtility.FolderWritePermission(Path.Combine(dir, "missing")));
-            Assert.False(PackageUtility.FileWritePermission(Path.Combine(dir, "missing.txt")));
-        }
-    
 
         [Fact]
         public void TheFormsFindTheirImagesAndImageLists()

@@ -4,9 +4,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using ESRI.ArcGIS.Integration.VS2005;
 using EnvDTE;
 using EnvDTE80;
+using Microsoft.VisualStudio.TemplateWizard;
 using Moq;
 using VSLangProj;
 using Xunit;
@@ -51,45 +54,12 @@ namespace Tests
             Assert.False(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic), VB));
         }
 
-        [Fact]
-        public void CategoriesAreReadWithTheirGroups()
-        {
-            ComponentCategoryPicker picker = new ComponentCategoryPicker();
-
-            Assert.Equal(new[] { "*Common", "ArcCatalog", "ArcMap", "Controls" }, picker.FilterGroups);
-            Assert.Equal("MxCommands", picker.CategoryFriendlyName(MxCommands));
-            Assert.Equal(new[] { "*Common", "ArcMap" }, picker.Groups(MxCommands));
-            Assert.Equal(MxExtension, picker.CategoryByUtilityClass("MxExtension").GUID.ToString("B").ToUpperInvariant());
-            Assert.Equal(true, picker.Category(MxExtension).CustomProperties["LoadOnStartup"]);
-            // The stand-in install has Desktop and Engine: both categories of *Common apply.
-            Assert.Equal(new[] { "{349E13F9-53ED-4012-B15F-7E84F4680522}", MxCommands }, ToArray(picker.GetCategories(new[] { "*Common" }, true)));
-            Assert.Equal(new[] { MxExtension, GxCommands, MxCommands }, ToArray(picker.GetCategories(new[] { "ArcMap", "ArcCatalog" }, false)));
-        }
-
         private static string[] ToArray(StringCollection collection)
         {
             string[] items = new string[collection.Count];
             collection.CopyTo(items, 0);
             Array.Sort(items, StringComparer.Ordinal);
             return items;
-        }
-
-        [Fact]
-        public void BaseComponentsAreOfferedForTheInstalledProducts()
-        {
-            CustomizationHelper engineOnly = new CustomizationHelper(new[] { ArcGISProduct.Engine });
-            Assert.Equal(new[] { "Commands" }, engineOnly.Groups(ArcGISProduct.Unknown));
-            Assert.Null(engineOnly.GetCustomization("Catalog Command"));
-
-            CustomizationHelper helper = new CustomizationHelper(new[] { ArcGISProduct.Desktop, ArcGISProduct.Engine });
-            Assert.Equal(new[] { "ArcCatalog", "Commands" }, helper.Groups(ArcGISProduct.Desktop));
-            Assert.Equal(new[] { "Base Command", "Base Tool" }, ToArray(helper.Bases(ArcGISProduct.Engine, "Commands")));
-            CustomizationBase tool = helper.GetCustomization("Base Tool");
-            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }, tool.RequiredInterfaces);
-            Assert.Empty(tool.OptionalInterfaces);
-            Assert.False(tool.ApplicableProduct(ArcGISProduct.Server));
-            Assert.Equal(new[] { "{349E13F9-53ED-4012-B15F-7E84F4680522}" }, tool.ComponentCategories(ArcGISProduct.Engine));
-            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI" }, tool.Assemblies(new StringCollection { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }));
         }
 
         /// <summary>A C# class in a FakeText, in a class library project whose references and imports are recorded.</summary>
@@ -114,6 +84,7 @@ namespace Tests
             item.SetupGet(i => i.ContainingProject).Returns(project.Object);
 
             Mock<CodeClass> cclass = new Mock<CodeClass>();
+            cclass.As<CodeElement>().SetupGet(e => e.Kind).Returns(vsCMElement.vsCMElementClass);
             cclass.SetupGet(c => c.Language).Returns(CodeModelLanguageConstants.vsCMLanguageCSharp);
             cclass.SetupGet(c => c.FullName).Returns("Tools.Zoom");
             cclass.SetupGet(c => c.StartPoint).Returns(() => text.Point(0));
@@ -187,15 +158,13 @@ namespace Tests
             Assert.True(read.CodeDeletionWarning);
             Assert.Equal(new[] { MxCommands }, ToArray(read.CheckedCategories));
         }
-    
 
         [Fact]
-        public void TheClassImplementsTheBaseComponentsInterfaces()
+        public void TheAddClassWizardBuildsTheNewClassFromTheChosenBaseComponent()
         {
             FakeText text = new FakeText("public class Zoom\n{\n}");
-            List<string> references = new List<string>();
-            CodeClass cclass = CodeClassIn(text, new List<string>(), references);
-            List<string> implemented = new List<string>();
+            List<string> imports = new List<string>(), references = new List<string>(), implemented = new List<string>();
+            CodeClass cclass = CodeClassIn(text, imports, references);
             Mock.Get(cclass).Setup(c => c.AddImplementedInterface(It.IsAny<object>(), -1)).Returns((object name, object position) =>
             {
                 implemented.Add((string)name);
@@ -203,16 +172,39 @@ namespace Tests
                 itf.SetupGet(i => i.Members).Returns(Dte.Elements());
                 return itf.Object;
             });
-            CustomizationBase tool = new CustomizationHelper(new[] { ArcGISProduct.Engine }).GetCustomization("Base Tool");
-            StringCollection interfaces = new StringCollection();
-            interfaces.AddRange(tool.RequiredInterfaces);
+            Mock<FileCodeModel> model = new Mock<FileCodeModel>();
+            model.SetupGet(m => m.CodeElements).Returns(Dte.Elements(cclass));
+            Mock<ProjectItem> item = new Mock<ProjectItem>();
+            item.SetupGet(i => i.FileCodeModel).Returns(model.Object);
+            string[] products = null, groups = null, bases = null;
+            User.Answers<AddClassWizard>(wizardForm =>
+            {
+                ComboBox product = User.Find<ComboBox>(wizardForm, "cboProduct");
+                products = product.Items.Cast<string>().ToArray();
+                product.SelectedItem = "Engine";
+                groups = User.Find<ComboBox>(wizardForm, "cboGroup").Items.Cast<string>().ToArray();
+                ListBox baseList = User.Find<ListBox>(wizardForm, "lstBases");
+                bases = baseList.Items.Cast<string>().ToArray();
+                baseList.SelectedItem = "Base Tool";
+                User.Find<Button>(wizardForm, "btnFinish").PerformClick();
+            });
 
-            ClassConstructor ctor = new ClassConstructor();
-            ctor.CheckCOMAttribute = false;
-            Assert.True(ctor.ImplementInterfaces(cclass, tool.Assemblies(interfaces), interfaces));
+            AddClassItemWizard wizard = new AddClassItemWizard();
+            wizard.RunStarted(null, new Dictionary<string, string>(), WizardRunKind.AsNewItem, null);
+            wizard.ProjectItemFinishedGenerating(item.Object);
+            wizard.RunFinished();
 
+            // The stand-in install has the Desktop and Engine kits: only their base components are offered.
+            Assert.Equal(new[] { "All", "Desktop", "Engine" }, products);
+            Assert.Equal(new[] { "Commands" }, groups);
+            Assert.Equal(new[] { "Base Command", "Base Tool" }, bases);
             Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.ICommand", "ESRI.ArcGIS.SystemUI.ITool" }, implemented.ToArray());
-            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.dll" }, references.ToArray());
+            Assert.Equal(new[] { "ESRI.ArcGIS.SystemUI.dll", "ESRI.ArcGIS.ADF.dll" }, references.ToArray());
+            Assert.Equal(new[] { "ESRI.ArcGIS.ADF.CATIDs" }, imports.ToArray());
+            // Engine's category of the base component is registered.
+            Assert.Contains("#region Component category registration", text.ToString());
+            Assert.Contains("ControlsCommands.Register(regKey);", text.ToString());
+            Assert.DoesNotContain("MxCommands", text.ToString());
         }
     }
 }

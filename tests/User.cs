@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+
+namespace Tests
+{
+    /// <summary>A user at the screen: answers a dialog the code shows, on the dialog's own thread.</summary>
+    internal static class User
+    {
+        /// <summary>Waits (a minute at most) for a shown form of type T, then acts on it once.</summary>
+        public static void Answers<T>(Action<T> act) where T : Form
+        {
+            Thread user = new Thread(() =>
+            {
+                for (DateTime end = DateTime.Now.AddMinutes(1); DateTime.Now < end; Thread.Sleep(1))
+                {
+                    T form;
+                    try
+                    {
+                        form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        continue; // the open forms changed while they were read
+                    }
+                    if (form != null)
+                    {
+                        form.Invoke(new Action(() => act(form)));
+                        return;
+                    }
+                }
+            });
+            user.IsBackground = true;
+            user.Start();
+        }
+
+        /// <summary>The control of that name on the form.</summary>
+        public static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true).Single();
+        }
+    }
+}
