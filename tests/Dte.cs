@@ -43,5 +43,22 @@ namespace Tests
             project.SetupGet(p => p.Object).Returns(projectObject);
             return project;
         }
+
+        /// <summary>A C# code file whose document is the text.</summary>
+        public static Mock<ProjectItem> CodeFile(FakeText text, object codeModel)
+        {
+            Mock<TextDocument> doc = new Mock<TextDocument>();
+            doc.SetupGet(d => d.Language).Returns("CSharp");
+            TextSelection selection = text.Selection();
+            doc.SetupGet(d => d.Selection).Returns(selection);
+            doc.SetupGet(d => d.StartPoint).Returns(() => text.Point(0));
+            Mock<Document> document = new Mock<Document>();
+            document.Setup(d => d.Object("TextDocument")).Returns(doc.Object);
+            Mock<ProjectItem> item = new Mock<ProjectItem>();
+            item.Setup(i => i.Open(EnvDTE.Constants.vsViewKindCode)).Returns(new Mock<Window>().Object);
+            item.SetupGet(i => i.Document).Returns(document.Object);
+            item.SetupGet(i => i.FileCodeModel).Returns((FileCodeModel)codeModel);
+            return item;
+        }
     }
 }

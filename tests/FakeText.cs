@@ -9,11 +9,16 @@ namespace Tests
 {
     /// <summary>
     /// A code document for the IDE's text objects: edit points and a selection over one buffer
-    /// ("\n" line ends, 0-based offsets; the IDE's offsets are 1-based).
+    /// ("\n" line ends, 0-based offsets; the IDE's offsets are 1-based). As in the editor, the
+    /// points move with the text that is inserted or deleted before them.
     /// </summary>
     internal class FakeText
     {
         public readonly StringBuilder Text;
+        private readonly System.Collections.Generic.List<FakePoint> points = new System.Collections.Generic.List<FakePoint>();
+
+        /// <summary>The code element every point lies in, as the code model tells it (get_CodeElement).</summary>
+        public CodeElement Element;
 
         public FakeText(string text)
         {
@@ -132,6 +137,28 @@ namespace Tests
             return new FakePoint(this, offset);
         }
 
+        internal void Track(FakePoint point)
+        {
+            points.Add(point);
+        }
+
+        /// <summary>Inserts at the offset; the other points behind it move along.</summary>
+        internal void Insert(int at, string s, FakePoint by)
+        {
+            Text.Insert(at, s);
+            foreach (FakePoint point in points)
+                if (point != by && point.Pos > at)
+                    point.Pos += s.Length;
+        }
+
+        /// <summary>Deletes the range; points in it go to its start, those behind it move back.</summary>
+        internal void Delete(int start, int end)
+        {
+            Text.Remove(start, end - start);
+            foreach (FakePoint point in points)
+                point.Pos = point.Pos > end ? point.Pos - (end - start) : Math.Min(point.Pos, start);
+        }
+
         public EditPoint2 End
         {
             get { return Point(Text.Length); }
@@ -206,13 +233,20 @@ namespace Tests
         {
             this.text = text;
             this.pos = pos;
+            text.Track(this);
+        }
+
+        internal int Pos
+        {
+            get { return pos; }
+            set { pos = value; }
         }
 
         public bool EqualTo(TextPoint Point) { return pos == FakeText.Offset(Point); }
         public bool LessThan(TextPoint Point) { return pos < FakeText.Offset(Point); }
         public bool GreaterThan(TextPoint Point) { return pos > FakeText.Offset(Point); }
         public bool TryToShow(vsPaneShowHow How, object PointOrCount) { throw new NotImplementedException(); }
-        public CodeElement get_CodeElement(vsCMElement Scope) { throw new NotImplementedException(); }
+        public CodeElement get_CodeElement(vsCMElement Scope) { return text.Element; }
         public EditPoint CreateEditPoint() { return new FakePoint(text, pos); }
         public void CharLeft(int Count) { pos = Math.Max(0, pos - Count); }
         public void CharRight(int Count) { pos = Math.Min(text.Text.Length, pos + Count); }
@@ -232,13 +266,13 @@ namespace Tests
         public bool NextBookmark() { throw new NotImplementedException(); }
         public bool PreviousBookmark() { throw new NotImplementedException(); }
         public void PadToColumn(int Column) { throw new NotImplementedException(); }
-        public void Insert(string Text) { text.Text.Insert(pos, Text); pos += Text.Length; }
+        public void Insert(string Text) { text.Insert(pos, Text, this); pos += Text.Length; }
         public void InsertFromFile(string File) { throw new NotImplementedException(); }
         public string GetText(object PointOrCount) { return PointOrCount is int ? text.Between(pos, Math.Min(text.Text.Length, pos + (int)PointOrCount)) : text.Between(pos, FakeText.Offset(PointOrCount)); }
         public string GetLines(int Start, int ExclusiveEnd) { throw new NotImplementedException(); }
         public void Copy(object PointOrCount, bool Append) { throw new NotImplementedException(); }
         public void Cut(object PointOrCount, bool Append) { throw new NotImplementedException(); }
-        public void Delete(object PointOrCount) { int end = PointOrCount is int ? pos + (int)PointOrCount : FakeText.Offset(PointOrCount); text.Text.Remove(Math.Min(pos, end), Math.Abs(end - pos)); pos = Math.Min(pos, end); }
+        public void Delete(object PointOrCount) { int end = PointOrCount is int ? pos + (int)PointOrCount : FakeText.Offset(PointOrCount); text.Delete(Math.Min(pos, end), Math.Max(pos, end)); }
         public void Paste() { throw new NotImplementedException(); }
         public bool ReadOnly(object PointOrCount) { throw new NotImplementedException(); }
         public bool FindPattern(string Pattern, int vsFindOptionsValue, ref EditPoint EndPoint, ref TextRanges Tags) { System.Text.RegularExpressions.Match m = new Regex(FakeText.ToRegex(Pattern)).Match(text.ToString(), pos); if (!m.Success) return false; pos = m.Index; EndPoint = new FakePoint(text, m.Index + m.Length); return true; }

@@ -12,7 +12,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>The license initialization code the "Add license initialization" command writes and finds.</summary>
-    public class LicenseCodeTests
+    public class LicenseCodeTests : IClassFixture<NoShell>
     {
         private const string VB = CodeModelLanguageConstants.vsCMLanguageVB, CSharp = CodeModelLanguageConstants.vsCMLanguageCSharp;
         private static readonly string NL = Environment.NewLine;
@@ -207,17 +207,36 @@ namespace Tests
         }
 
         [Fact]
-        public void TheLicenseInitializerIsAddedFromTheTemplateInTheProjectsNamespace()
+        public void TheLicenseCommandAddsTheInitializerAndTheChosenLicenseToMain()
         {
-            string projectDir = Toolboxes.NewDir();
+            // The dialog opens on the codes the project asks for (as the code lookup reads them); the user keeps them.
+            string[] products, extensions;
+            using (AddLicense dialog = new AddLicense())
+            {
+                dialog.PrepareLicenseOptions(ArcGISProduct.Unknown, new[] { "esriLicenseProductCode.esriLicenseProductCodeEngine" },
+                    new[] { "esriLicenseExtensionCode.esriLicenseExtensionCodeNetwork" }, true);
+                products = dialog.SelectedProducts;
+                extensions = dialog.SelectedExtensions;
+                Assert.True(dialog.ShutDownApplication);
+            }
+            Assert.Equal(new[] { "esriLicenseProductCodeEngine" }, products);
+            Assert.Equal(new[] { "esriLicenseExtensionCodeNetwork" }, extensions);
+
             Mock<References> references = new Mock<References>();
             Mock<VSProject> vsProject = new Mock<VSProject>();
             vsProject.SetupGet(p => p.References).Returns(references.Object);
-            Mock<Project> project = Dte.Project(Dte.CSharpKind, new Dictionary<string, object> { { "DefaultNamespace", "Roads.Licensing" } }, vsProject.Object);
-            project.SetupGet(p => p.FullName).Returns(Path.Combine(projectDir, "Roads.csproj"));
+            Mock<Project> project = Dte.Project(Dte.CSharpKind, new Dictionary<string, object>
+            {
+                { "DefaultNamespace", "Roads.Licensing" }, { "OutputType", (int)prjOutputType.prjOutputTypeExe },
+            }, vsProject.Object);
+            project.SetupGet(p => p.FullName).Returns(Path.Combine(Toolboxes.NewDir(), "Roads.csproj"));
+            Mock<UndoContext> undo = new Mock<UndoContext>();
+            project.SetupGet(p => p.DTE).Returns(Mock.Of<DTE>(d => d.UndoContext == undo.Object));
             Mock<ProjectItems> items = new Mock<ProjectItems>();
             items.Setup(i => i.GetEnumerator()).Returns(() => new ArrayList().GetEnumerator());
             project.SetupGet(p => p.ProjectItems).Returns(items.Object);
+
+            // The initializer file the template adds: as in the IDE, a C# project's add call returns null.
             string template = Path.Combine(PackageUtility.SDKPackageXMLDir, "LicenseInitializer.cs");
             FakeText file = new FakeText(File.ReadAllText(template).Replace("\r\n", "\n"));
             int header = file.ToString().IndexOf("namespace ") + "namespace ".Length;
@@ -230,14 +249,51 @@ namespace Tests
             model.SetupGet(m => m.CodeElements).Returns(Dte.Elements(ns.Object));
             Mock<ProjectItem> added = new Mock<ProjectItem>();
             added.SetupGet(i => i.FileCodeModel).Returns(model.Object);
-            // As in the IDE, a C# project's add call returns null; the item is found by its name.
             items.Setup(i => i.Item("LicenseInitializer.cs")).Returns(added.Object);
 
-            Assert.Same(added.Object, new LicenseSymbolLookup().AddLicenseInitializeClass(project.Object, null));
-            items.Verify(i => i.AddFromTemplate(template, "LicenseInitializer.cs"));
+            // Program.cs of the console project, with its static Main.
+            FakeText text = new FakeText("class Program\n{\nstatic void Main()\n{\nRun();\n}\n}\n");
+            Mock<ProjectItem> programFile = Dte.CodeFile(text, null);
+            programFile.SetupGet(i => i.ContainingProject).Returns(project.Object);
+            Mock<CodeClass2> program = Class(CSharp, null);
+            program.As<CodeElement>().SetupGet(e => e.ProjectItem).Returns(programFile.Object);
+            Mock<CodeFunction> main = Function(text, CSharp, "Main", program.Object, prjOutputType.prjOutputTypeExe);
+            main.SetupGet(f => f.ProjectItem).Returns(programFile.Object);
+            main.SetupGet(f => f.IsShared).Returns(true);
+            main.Setup(f => f.GetStartPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(text.ToString().IndexOf("Run();")));
+            main.Setup(f => f.GetEndPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(text.ToString().IndexOf("}\n}")));
+            text.Element = main.As<CodeElement>().Object;
+            program.SetupGet(c => c.Parts).Returns(Dte.Elements(program.Object));
+            program.As<CodeClass>().SetupGet(c => c.Members).Returns(Dte.Elements(main.Object));
+            Mock<CodeVariable> variable = new Mock<CodeVariable>();
+            variable.SetupAllProperties();
+            variable.SetupGet(v => v.Name).Returns("m_AOLicenseInitializer");
+            variable.SetupGet(v => v.Type.AsFullName).Returns("LicenseInitializer");
+            program.Setup(c => c.AddVariable("m_AOLicenseInitializer", "LicenseInitializer", null, vsCMAccess.vsCMAccessPrivate, null)).Returns(variable.Object);
 
+            LicenseCodeParts parts = new LicenseCodeParts { EntryPointClass = program.As<CodeElement>().Object, StartUp = new StartupCodePart() };
+            parts.StartUp.ProductCodes = products;
+            parts.StartUp.ExtensionCodes = extensions;
+            parts.StartUp.ShutdownWhenFail = true;
+
+            Assert.Empty(new AOInitializeSymbol().AddAOInitializeCode(project.Object, parts));
+
+            items.Verify(i => i.AddFromTemplate(template, "LicenseInitializer.cs"));
             Assert.Contains("namespace Roads.Licensing\n{", file.ToString());
             references.Verify(r => r.Add(Path.Combine(InstallConfiguration.ArcGISInstallDotNet(ArcGISProduct.Unknown), "ESRI.ArcGIS.System.dll")));
+            Assert.Equal("new LicenseInitializer()", variable.Object.InitExpression);
+            Assert.True(variable.Object.IsShared);
+            undo.Verify(u => u.SetAborted(), Times.Never());
+            Assert.Equal("using ESRI.ArcGIS.esriSystem;\nclass Program\n{\nstatic void Main()\n{\n" +
+                "//ESRI License Initializer generated code.\n" +
+                "if (!m_AOLicenseInitializer.InitializeApplication(new esriLicenseProductCode[]{esriLicenseProductCode.esriLicenseProductCodeEngine},\n" +
+                "new esriLicenseExtensionCode[] {esriLicenseExtensionCode.esriLicenseExtensionCodeNetwork})) {\n" +
+                "System.Console.WriteLine(m_AOLicenseInitializer.LicenseMessage());\n" +
+                "System.Console.WriteLine(\"This application could not initialize with the correct ArcGIS license and will shutdown.\");\n" +
+                "m_AOLicenseInitializer.ShutdownApplication();\nreturn;\n}\n" +
+                "Run();\n" +
+                "//ESRI License Initializer generated code.\n//Do not make any call to ArcObjects after ShutDownApplication()\n" +
+                "m_AOLicenseInitializer.ShutdownApplication();\n}\n}\n", text.ToString().Replace(NL, "\n"));
         }
     }
 }

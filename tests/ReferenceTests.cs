@@ -117,27 +117,11 @@ namespace Tests
             Assert.Equal(new[] { "ESRI.ArcGIS.esriSystem" }, AddReferences.GetESRICacheNamespaces(project.Object).ToArray());
         }
 
-        private static ProjectItem CodeFile(FakeText text, object codeModel)
-        {
-            Mock<TextDocument> doc = new Mock<TextDocument>();
-            doc.SetupGet(d => d.Language).Returns("CSharp");
-            TextSelection selection = text.Selection();
-            doc.SetupGet(d => d.Selection).Returns(selection);
-            doc.SetupGet(d => d.StartPoint).Returns(() => text.Point(0));
-            Mock<Document> document = new Mock<Document>();
-            document.Setup(d => d.Object("TextDocument")).Returns(doc.Object);
-            Mock<ProjectItem> item = new Mock<ProjectItem>();
-            item.Setup(i => i.Open(EnvDTE.Constants.vsViewKindCode)).Returns(new Mock<Window>().Object);
-            item.SetupGet(i => i.Document).Returns(document.Object);
-            item.SetupGet(i => i.FileCodeModel).Returns((FileCodeModel)codeModel);
-            return item.Object;
-        }
-
         [Fact]
         public void UsingDirectivesGoOnTopOnceEachCommentedOnesDoNotCount()
         {
             FakeText text = new FakeText("// Copyright header\nusing ESRI.ArcGIS.esriSystem;\n// using ESRI.ArcGIS.Carto;\nclass A {}\n");
-            ProjectItem file = CodeFile(text, null);
+            ProjectItem file = Dte.CodeFile(text, null).Object;
 
             Task add = Task.Run(() => CodePump.AddUsingStatements(new[] { "ESRI.ArcGIS.esriSystem", "ESRI.ArcGIS.Carto", "ESRI.ArcGIS.Carto" }, file, true));
 
@@ -150,7 +134,7 @@ namespace Tests
         {
             FakeText text = new FakeText("using ESRI.ArcGIS.esriSystem;\n");
 
-            CodePump.AddUsingStatements(new[] { "ESRI.ArcGIS.esriSystem" }, CodeFile(text, null), false);
+            CodePump.AddUsingStatements(new[] { "ESRI.ArcGIS.esriSystem" }, Dte.CodeFile(text, null).Object, false);
 
             Assert.Equal("using ESRI.ArcGIS.esriSystem;" + Environment.NewLine + "using ESRI.ArcGIS.esriSystem;\n", text.ToString());
         }
@@ -166,7 +150,7 @@ namespace Tests
             elements.Setup(e => e.Item("ESRI.ArcGIS.ADF.CATIDs")).Throws(new ArgumentException());
             model.SetupGet(m => m.CodeElements).Returns(elements.Object);
 
-            CodePump.AddUsingStatements(new[] { "ESRI.ArcGIS.esriSystem", "ESRI.ArcGIS.ADF.CATIDs" }, CodeFile(new FakeText(""), model.Object), true);
+            CodePump.AddUsingStatements(new[] { "ESRI.ArcGIS.esriSystem", "ESRI.ArcGIS.ADF.CATIDs" }, Dte.CodeFile(new FakeText(""), model.Object).Object, true);
 
             model.Verify(m => m.AddImport("ESRI.ArcGIS.ADF.CATIDs", It.IsAny<object>(), ""), Times.Once());
             model.Verify(m => m.AddImport("ESRI.ArcGIS.esriSystem", It.IsAny<object>(), It.IsAny<string>()), Times.Never());
