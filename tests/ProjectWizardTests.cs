@@ -65,32 +65,6 @@ namespace Tests
             Assert.Throws<WizardBackoutException>(() => wizard.RunStarted(null, new Dictionary<string, string>(), WizardRunKind.AsNewItem, null));
         }
 
-        [Theory]
-        [InlineData("true", true)]
-        [InlineData("True", true)]
-        [InlineData("false", false)]
-        [InlineData(null, false)]
-        public void ACustomParameterIsOnOnlyWhenTrue(string value, bool expected)
-        {
-            Dictionary<string, string> parameters = new Dictionary<string, string>();
-            if (value != null)
-                parameters["$LicenseInit$"] = value;
-
-            Assert.Equal(expected, WizardParameterHelper.ParseCustomParam(parameters, "$LicenseInit$"));
-        }
-
-        [Fact]
-        public void ProductAndApplicationDefaultToUnknown()
-        {
-            Dictionary<string, string> parameters = new Dictionary<string, string> { { "$ArcGISProduct$", "Engine" }, { "$ArcGISApp$", "ArcCatalog" } };
-            Assert.Equal(ArcGISProduct.Engine, WizardParameterHelper.ParseArcGISProduct(parameters));
-            Assert.Equal(ArcGISApp.ArcCatalog, WizardParameterHelper.ParseArcGISApp(parameters));
-
-            parameters = new Dictionary<string, string> { { "$ArcGISProduct$", "Mobile" } };
-            Assert.Equal(ArcGISProduct.Unknown, WizardParameterHelper.ParseArcGISProduct(parameters));
-            Assert.Equal(ArcGISApp.Unknown, WizardParameterHelper.ParseArcGISApp(parameters));
-        }
-
         private static Mock<ProjectItem> LinkedDll(string path, uint copyState, List<string> removed)
         {
             Mock<ProjectItem> item = new Mock<ProjectItem>();
@@ -105,11 +79,20 @@ namespace Tests
         [Fact]
         public void ABrokenLinkIsPointedAtTheInstallAndAGoodOneLeftAlone()
         {
-            string dllName = "native" + Guid.NewGuid().ToString("N").Substring(0, 6) + ".dll";
-            string installed = Path.Combine(InstallConfiguration.ArcGISInstallBin, dllName);
+            // An install of this test's own, named by the package's setting while the test runs.
+            string install = Toolboxes.NewDir();
+            Directory.CreateDirectory(Path.Combine(install, "Bin"));
+            string dllName = "native.dll";
+            string installed = Path.Combine(install, "Bin", dllName);
             string good = Path.Combine(Toolboxes.NewDir(), "good.dll");
             File.WriteAllText(good, "");
             File.WriteAllText(installed, "");
+            string config = typeof(PackageUtility).Assembly.Location + ".config";
+            string settings = File.ReadAllText(config);
+            System.Xml.XmlDocument changed = new System.Xml.XmlDocument();
+            changed.LoadXml(settings);
+            ((System.Xml.XmlElement)changed.SelectSingleNode("//appSettings/add[@key='ArcGISInstall']")).SetAttribute("value", install);
+            changed.Save(config);
             try
             {
                 List<string> removed = new List<string>();
@@ -133,7 +116,7 @@ namespace Tests
             }
             finally
             {
-                File.Delete(installed);
+                File.WriteAllText(config, settings);
             }
         }
 

@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
+using System.Windows.Forms;
 using ESRI.ArcGIS.Integration.VS2005;
 using EnvDTE;
 using EnvDTE80;
@@ -16,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>ArcGIS references of a project or web site, their cached namespaces and the using directives.</summary>
-    public class ReferenceTests
+    public class ReferenceTests : IClassFixture<NoShell>
     {
         private const string EsriToken = "8fc3cc631e44ad86";
 
@@ -67,6 +69,107 @@ namespace Tests
             references.Verify(r => r.Add(It.IsAny<string>()), Times.Once());
             Assert.False(existing.Object.SpecificVersion);
             Assert.False(added.Object.SpecificVersion);
+        }
+
+        [Fact]
+        public async Task TheReferenceDialogOffersTheInstalledProductsAssembliesAndAddsThemWithTheirNamespaces()
+        {
+            Mock<Project> project = ProjectWith();
+            Mock<References> references = Mock.Get(((VSProject)project.Object.Object).References);
+            List<string> added = new List<string>();
+            references.Setup(r => r.Add(It.IsAny<string>())).Callback((string path) => added.Add(path)).Returns((Reference)null);
+            Dictionary<string, object> globals = new Dictionary<string, object>();
+            Mock<Globals> projectGlobals = new Mock<Globals>();
+            projectGlobals.Setup(g => g.get_VariableExists(It.IsAny<string>())).Returns((string name) => globals.ContainsKey(name));
+            projectGlobals.SetupSet(g => g[It.IsAny<string>()] = It.IsAny<object>()).Callback((string name, object value) => globals[name] = value);
+            project.SetupGet(p => p.Globals).Returns(projectGlobals.Object);
+            string[][] groups = null;
+            string[] namespaces = null;
+            Task user = User.Answers<AddReferences>(dialog =>
+            {
+                // The picker opens on its default view: the assemblies by product feature.
+                ReferencePicker picker = User.Find<ReferencePicker>(dialog, "referencePicker1");
+                MultiSelectTreeView tree = User.Find<MultiSelectTreeView>(picker, "tvwAssems");
+                groups = tree.Nodes.Cast<TreeNode>().Select(g => new[] { g.Text }.Concat(g.Nodes.Cast<TreeNode>().Select(n => n.Text)).ToArray()).ToArray();
+                TreeNode engine = tree.Nodes["Engine (Core)"];
+                engine.Expand();
+                foreach (TreeNode assembly in new[] { engine.Nodes[0], engine.Nodes[3] })
+                {
+                    tree.SelectedNode = assembly;
+                    User.Find<Button>(picker, "btnAdd").PerformClick();
+                }
+                User.Find<TabControl>(dialog, "tabControl1").SelectedIndex = 1;
+                ListView namespaceList = User.Find<ListView>(dialog, "lvwNamespace");
+                namespaces = namespaceList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
+                foreach (ListViewItem item in namespaceList.Items)
+                    item.Checked = true;
+                User.Find<Button>(dialog, "btnFinish").PerformClick();
+            });
+
+            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
+            {
+                dialog.FillNamespaceInfo(project.Object, false);
+                DialogResult result = dialog.ShowDialog();
+                await user;
+                Assert.Equal(DialogResult.OK, result);
+                dialog.UpdateImportNamespaces(project.Object);
+            }
+
+            // The stand-in install has the Desktop and Engine kits: the default features of these two only.
+            Assert.Equal(new[]
+            {
+                new[] { "Desktop ArcCatalog", "ESRI.ArcGIS.ADF", "ESRI.ArcGIS.System", "ESRI.ArcGIS.SystemUI" },
+                new[] { "Desktop ArcMap", "ESRI.ArcGIS.ADF", "ESRI.ArcGIS.System", "ESRI.ArcGIS.SystemUI" },
+                new[] { "Engine (Core)", "ESRI.ArcGIS.ADF", "ESRI.ArcGIS.AxControls", "ESRI.ArcGIS.Geoprocessor", "ESRI.ArcGIS.System", "ESRI.ArcGIS.SystemUI" },
+            }, groups);
+            Assert.Equal(new[] { DotNet("ESRI.ArcGIS.ADF"), DotNet("ESRI.ArcGIS.System") }, added.OrderBy(p => p).ToArray());
+            // Only the assemblies' own namespaces are offered, none made by the compiler.
+            Assert.Equal(new[] { "ESRI.ArcGIS.ADF.CATIDs", "ESRI.ArcGIS.esriSystem" }, namespaces);
+            Assert.Equal("ESRI.ArcGIS.ADF.CATIDs|ESRI.ArcGIS.esriSystem", globals[AddReferences.EsriImportCache]);
+            projectGlobals.Verify(g => g.set_VariablePersists(AddReferences.EsriImportCache, true));
+        }
+
+        [Fact]
+        public async Task TheToolboxCommandReferencesTheToolboxAssemblyAndListsTheToolsLeftOut()
+        {
+            Environment.SetEnvironmentVariable("ARCGIS_INSTALL_DIR", Toolboxes.Install);
+            string projectDir = Toolboxes.NewDir();
+            string toolbox = Toolboxes.Write(Toolboxes.NewDir(), "Road Tools.tbx", "roads", Toolboxes.TwoTools[1], "<tool name='Broken'><parameter name='x'/></tool>");
+            Mock<References> references = new Mock<References>();
+            List<string> added = new List<string>();
+            references.Setup(r => r.Add(It.IsAny<string>())).Callback((string path) => added.Add(path)).Returns((Reference)null);
+            Mock<Project> project = Dte.Project(Dte.CSharpKind, new Dictionary<string, object> { { "FullPath", projectDir + Path.DirectorySeparatorChar } },
+                Mock.Of<VSProject>(p => p.References == references.Object));
+            Mock<DTE> ide = new Mock<DTE>();
+            ide.Setup(d => d.SelectedItems.Count).Returns(1);
+            ide.Setup(d => d.SelectedItems.Item(1).Project).Returns(project.Object);
+            string[] leftOut = null;
+            Task errors = User.Answers<AddToolboxErrors>(list =>
+            {
+                leftOut = list.Controls.OfType<ListBox>().Single().Items.Cast<string>().ToArray();
+                list.AcceptButton.PerformClick();
+            });
+            Task user = User.Answers<AddGPToolboxRef>(dialog =>
+            {
+                User.Find<TextBox>(dialog, "tbToolbox").Text = toolbox;
+                User.Find<CheckBox>(dialog, "cbSignAssembly").Checked = false;
+                User.Find<Button>(dialog, "btnNext").PerformClick();
+            });
+
+            using (AddGPToolboxRef dialog = new AddGPToolboxRef(ide.Object))
+            {
+                DialogResult result = dialog.ShowDialog();
+                await user;
+                await errors;
+                Assert.Equal(DialogResult.OK, result);
+                IDEWorker.AddReferences(IDEWorker.GetSelectedProject(ide.Object, true), dialog.AssembliesToAdd, false);
+            }
+
+            Assert.Equal(new[] { "Broken" }, leftOut);
+            string built = Path.Combine(projectDir, "RoadTools.dll");
+            Assert.NotNull(System.Reflection.Assembly.LoadFrom(built).GetType("RoadTools.Buffer"));
+            Assert.Equal(built, Path.GetFullPath(added[0].Replace('\\', Path.DirectorySeparatorChar)));
+            Assert.Equal(new[] { "System.dll", "System.Xml.dll", "ESRI.ArcGIS.Geoprocessor.dll" }, added.Skip(1).Select(Path.GetFileName).ToArray());
         }
 
         [Fact]

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ESRI.ArcGIS.Integration.VS2005;
 using EnvDTE;
@@ -160,7 +161,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TheAddClassWizardBuildsTheNewClassFromTheChosenBaseComponent()
+        public async Task TheAddClassWizardBuildsTheNewClassFromTheChosenBaseComponent()
         {
             FakeText text = new FakeText("public class Zoom\n{\n}");
             List<string> imports = new List<string>(), references = new List<string>(), implemented = new List<string>();
@@ -177,7 +178,7 @@ namespace Tests
             Mock<ProjectItem> item = new Mock<ProjectItem>();
             item.SetupGet(i => i.FileCodeModel).Returns(model.Object);
             string[] products = null, groups = null, bases = null;
-            User.Answers<AddClassWizard>(wizardForm =>
+            Task user = User.Answers<AddClassWizard>(wizardForm =>
             {
                 ComboBox product = User.Find<ComboBox>(wizardForm, "cboProduct");
                 products = product.Items.Cast<string>().ToArray();
@@ -190,7 +191,9 @@ namespace Tests
             });
 
             AddClassItemWizard wizard = new AddClassItemWizard();
-            wizard.RunStarted(null, new Dictionary<string, string>(), WizardRunKind.AsNewItem, null);
+            Exception started = Record.Exception(() => wizard.RunStarted(null, new Dictionary<string, string>(), WizardRunKind.AsNewItem, null));
+            await user;
+            Assert.Null(started);
             wizard.ProjectItemFinishedGenerating(item.Object);
             wizard.RunFinished();
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 
 namespace Tests
@@ -8,9 +9,13 @@ namespace Tests
     /// <summary>A user at the screen: answers a dialog the code shows, on the dialog's own thread.</summary>
     internal static class User
     {
-        /// <summary>Waits (a minute at most) for a shown form of type T, then acts on it once.</summary>
-        public static void Answers<T>(Action<T> act) where T : Form
+        /// <summary>
+        /// Waits (a minute at most) for a shown form of type T, then acts on it once. The task ends
+        /// with what the act threw (the form is then closed) or with no form shown.
+        /// </summary>
+        public static Task Answers<T>(Action<T> act) where T : Form
         {
+            TaskCompletionSource<bool> answered = new TaskCompletionSource<bool>();
             Thread user = new Thread(() =>
             {
                 for (DateTime end = DateTime.Now.AddMinutes(1); DateTime.Now < end; Thread.Sleep(1))
@@ -26,13 +31,27 @@ namespace Tests
                     }
                     if (form != null)
                     {
-                        form.Invoke(new Action(() => act(form)));
+                        form.Invoke(new Action(() =>
+                        {
+                            try
+                            {
+                                act(form);
+                                answered.SetResult(true);
+                            }
+                            catch (Exception ex)
+                            {
+                                answered.SetException(ex);
+                                form.Close();
+                            }
+                        }));
                         return;
                     }
                 }
+                answered.SetException(new TimeoutException("No " + typeof(T).Name + " was shown."));
             });
             user.IsBackground = true;
             user.Start();
+            return answered.Task;
         }
 
         /// <summary>The control of that name on the form.</summary>
