@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task TheReferenceDialogOffersTheInstalledProductsAssembliesAndAddsThemWithTheirNamespaces()
+        public void TheReferenceDialogOffersTheInstalledProductsAssembliesAndAddsThemWithTheirNamespaces()
         {
             Mock<Project> project = ProjectWith();
             Mock<References> references = Mock.Get(((VSProject)project.Object.Object).References);
@@ -110,7 +110,7 @@ namespace Tests
             {
                 dialog.FillNamespaceInfo(project.Object, false);
                 DialogResult result = dialog.ShowDialog();
-                await user;
+                User.Answered(user);
                 Assert.Equal(DialogResult.OK, result);
                 dialog.UpdateImportNamespaces(project.Object);
             }
@@ -130,7 +130,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task TheToolboxCommandReferencesTheToolboxAssemblyAndListsTheToolsLeftOut()
+        public void TheToolboxCommandReferencesTheToolboxAssemblyAndListsTheToolsLeftOut()
         {
             Environment.SetEnvironmentVariable("ARCGIS_INSTALL_DIR", Toolboxes.Install);
             string projectDir = Toolboxes.NewDir();
@@ -159,8 +159,8 @@ namespace Tests
             using (AddGPToolboxRef dialog = new AddGPToolboxRef(ide.Object))
             {
                 DialogResult result = dialog.ShowDialog();
-                await user;
-                await errors;
+                User.Answered(user);
+                User.Answered(errors);
                 Assert.Equal(DialogResult.OK, result);
                 IDEWorker.AddReferences(IDEWorker.GetSelectedProject(ide.Object, true), dialog.AssembliesToAdd, false);
             }

@@ -161,7 +161,7 @@ namespace Tests
         }
 
         [Fact]
-        public async Task TheAddClassWizardBuildsTheNewClassFromTheChosenBaseComponent()
+        public void TheAddClassWizardBuildsTheNewClassFromTheChosenBaseComponent()
         {
             FakeText text = new FakeText("public class Zoom\n{\n}");
             List<string> imports = new List<string>(), references = new List<string>(), implemented = new List<string>();
@@ -192,7 +192,7 @@ namespace Tests
 
             AddClassItemWizard wizard = new AddClassItemWizard();
             Exception started = Record.Exception(() => wizard.RunStarted(null, new Dictionary<string, string>(), WizardRunKind.AsNewItem, null));
-            await user;
+            User.Answered(user);
             Assert.Null(started);
             wizard.ProjectItemFinishedGenerating(item.Object);
             wizard.RunFinished();

@@ -54,6 +54,16 @@ namespace Tests
             return answered.Task;
         }
 
+        /// <summary>
+        /// After the dialog closed: the answer was given, and what it threw is thrown here (on
+        /// this thread, which owns the dialog).
+        /// </summary>
+        public static void Answered(Task answer)
+        {
+            Xunit.Assert.True(answer.IsCompleted, "The dialog was not shown.");
+            answer.GetAwaiter().GetResult();
+        }
+
         /// <summary>The control of that name on the form.</summary>
         public static T Find<T>(Control form, string name) where T : Control
         {
