@@ -89,8 +89,22 @@ namespace Tests
             for (int i = 0; i < tools.Length; i++)
                 tools[i] = Toolboxes.Tool("Tool" + i, null, Toolboxes.Param("in_rows", "GPString"));
             GPAssemblyIDEUtilArgs args = Args(Toolboxes.NewDir(), tools);
-            // Presses Cancel as soon as the progress dialog is up.
-            User.Answers<GenAssemProgress>(progress => progress.DialogResult = System.Windows.Forms.DialogResult.Cancel);
+            System.Threading.Thread canceller = new System.Threading.Thread(() =>
+            {
+                // Presses Cancel as soon as the progress dialog is up.
+                while (true)
+                {
+                    foreach (System.Windows.Forms.Form form in System.Windows.Forms.Application.OpenForms)
+                        if (form is GenAssemProgress && form.IsHandleCreated && form.Visible)
+                        {
+                            form.Invoke(new Action(() => form.DialogResult = System.Windows.Forms.DialogResult.Cancel));
+                            return;
+                        }
+                    System.Threading.Thread.Sleep(1);
+                }
+            });
+            canceller.IsBackground = true;
+            canceller.Start();
 
             Assert.False(Create(args, out ArrayList unadded, out ArrayList references));
 

@@ -18,36 +18,41 @@ namespace Tests
             TaskCompletionSource<bool> answered = new TaskCompletionSource<bool>();
             Thread user = new Thread(() =>
             {
-                for (DateTime end = DateTime.Now.AddMinutes(1); DateTime.Now < end; Thread.Sleep(1))
+                T form = null;
+                for (DateTime end = DateTime.Now.AddMinutes(1); form == null && DateTime.Now < end; Thread.Sleep(1))
                 {
-                    T form;
                     try
                     {
                         form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.IsHandleCreated && f.Visible);
                     }
                     catch (InvalidOperationException)
                     {
-                        continue; // the open forms changed while they were read
-                    }
-                    if (form != null)
-                    {
-                        form.Invoke(new Action(() =>
-                        {
-                            try
-                            {
-                                act(form);
-                                answered.SetResult(true);
-                            }
-                            catch (Exception ex)
-                            {
-                                answered.SetException(ex);
-                                form.Close();
-                            }
-                        }));
-                        return;
+                        // the open forms changed while they were read
                     }
                 }
-                answered.SetException(new TimeoutException("No " + typeof(T).Name + " was shown."));
+                if (form == null)
+                {
+                    answered.SetException(new TimeoutException("No " + typeof(T).Name + " was shown."));
+                    return;
+                }
+                // Mono loads and shows a visible form when its window is mapped: the user waits
+                // for that (Shown), as the form's Load would undo what was done before it.
+                ManualResetEvent shown = new ManualResetEvent(false);
+                form.Invoke(new Action(() => form.Shown += (sender, e) => shown.Set()));
+                shown.WaitOne(TimeSpan.FromSeconds(5));
+                form.Invoke(new Action(() =>
+                {
+                    try
+                    {
+                        act(form);
+                        answered.SetResult(true);
+                    }
+                    catch (Exception ex)
+                    {
+                        answered.SetException(ex);
+                        form.Close();
+                    }
+                }));
             });
             user.IsBackground = true;
             user.Start();
