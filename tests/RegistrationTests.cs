@@ -18,7 +18,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Component category registration: eligible classes, the category and base component data, and the code.</summary>
-    public class RegistrationTests
+    public class RegistrationTests : IClassFixture<NoShell>
     {
         private const string MxCommands = "{BB6548F1-DD6A-44AE-8F01-847E60D3F436}";
         private const string MxExtension = "{17814360-69F4-43E8-AAA3-C9D4E1F44866}";
