@@ -44,7 +44,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		public static string ArcGISInstallDotNet(ArcGISProduct product)
 		{
 			string install = ArcGISInstall;
-			if (install.Length == 0 || (product != ArcGISProduct.Unknown && !ArcGISSDKInstalled(product)))
+			if (install.Length == 0 || (product != ArcGISProduct.Unknown && !KitInstalled(install, product)))
 				return "";
 			return Path.Combine(install, "DotNet");
 		}
@@ -56,11 +56,17 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			if (install.Length == 0)
 				return false;
 			if (product != ArcGISProduct.Unknown)
-				return Directory.Exists(Path.Combine(Path.Combine(install, "DeveloperKit"), product.ToString()));
+				return KitInstalled(install, product);
 			foreach (ArcGISProduct item in Enum.GetValues(typeof(ArcGISProduct)))
-				if (item != ArcGISProduct.Unknown && ArcGISSDKInstalled(item))
+				if (item != ArcGISProduct.Unknown && KitInstalled(install, item))
 					return true;
 			return false;
+		}
+
+		/// <summary>True when the install root holds the product's kit; the setting is read once by the caller.</summary>
+		private static bool KitInstalled(string install, ArcGISProduct product)
+		{
+			return Directory.Exists(Path.Combine(Path.Combine(install, "DeveloperKit"), product.ToString()));
 		}
 
 		/// <summary>The version of the installed ESRI.ArcGIS assemblies (of ESRI.ArcGIS.System), or null.</summary>

@@ -82,10 +82,10 @@ namespace ESRI.ArcGIS.Integration.VS2005.DeployLinkedFile
 
 		private static string FindInInstall(string fileName)
 		{
+			if (InstallConfiguration.ArcGISInstall.Length == 0)
+				return null;
 			foreach (string dir in new string[] { InstallConfiguration.ArcGISInstallBin, InstallConfiguration.ArcGISInstallDotNet(ArcGISProduct.Unknown) })
 			{
-				if (InstallConfiguration.ArcGISInstall.Length == 0 || dir.Length == 0)
-					continue;
 				string path = Path.Combine(dir, fileName);
 				if (File.Exists(path))
 					return path;
