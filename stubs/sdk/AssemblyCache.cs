@@ -20,6 +20,13 @@ static class AssemblyCache
         return Path.Combine(cache, "skipverification.txt");
     }
 
+    /// <summary>True when sn -Vr recorded the entry for skip verification.</summary>
+    public static bool SkipsVerification(string cache, string entry)
+    {
+        string list = SkipVerificationList(cache);
+        return File.Exists(list) && Array.IndexOf(File.ReadAllLines(list), entry) >= 0;
+    }
+
     /// <summary>"name,publickeytoken" of a strongly named assembly, or null.</summary>
     public static string Entry(AssemblyName name)
     {

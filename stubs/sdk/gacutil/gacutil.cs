@@ -26,9 +26,7 @@ class GacTool
             Console.Error.WriteLine("Failure adding assembly to the cache: Attempt to install an assembly without a strong name");
             return 1;
         }
-        string list = AssemblyCache.SkipVerificationList(cache);
-        bool skipVerification = File.Exists(list) && Array.IndexOf(File.ReadAllLines(list), entry) >= 0;
-        if (!skipVerification && !new Mono.Security.StrongName(name.GetPublicKey()).Verify(args[1]))
+        if (!AssemblyCache.SkipsVerification(cache, entry) && !new Mono.Security.StrongName(name.GetPublicKey()).Verify(args[1]))
         {
             Console.Error.WriteLine("Failure adding assembly to the cache: Strong name signature could not be verified.");
             return 1;

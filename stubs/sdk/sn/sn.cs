@@ -25,9 +25,8 @@ class StrongNameTool
             return 1;
         }
         Directory.CreateDirectory(cache);
-        string list = AssemblyCache.SkipVerificationList(cache);
-        if (!File.Exists(list) || Array.IndexOf(File.ReadAllLines(list), entry) < 0)
-            File.AppendAllText(list, entry + Environment.NewLine);
+        if (!AssemblyCache.SkipsVerification(cache, entry))
+            File.AppendAllText(AssemblyCache.SkipVerificationList(cache), entry + Environment.NewLine);
         Console.WriteLine("Verification entry added for assembly '{0}'", entry);
         return 0;
     }
