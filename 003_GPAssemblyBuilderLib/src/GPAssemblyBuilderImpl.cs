@@ -261,7 +261,7 @@ namespace GPAssemblyBuilderLib
             XmlDocument config = new XmlDocument();
             // The directory is the folder holding the .tbx file, e.g. "C:\tb\Tools.tbx" gives
             // "C:\tb". System toolbox builds write a placeholder token instead.
-            config.LoadXml(string.Format("<configuration><toolbox directory=\"{0}\"/></configuration>", toolLoc));
+            config.LoadXml(string.Format("<configuration><toolbox directory=\"{0}\"/></configuration>", System.Security.SecurityElement.Escape(toolLoc)));
             XmlDeclaration xmldecl = config.CreateXmlDeclaration("1.0", null, null);            
             // The declaration goes before the root element, so it is the first node saved.
             config.InsertBefore(xmldecl, config.DocumentElement);
@@ -448,44 +448,51 @@ namespace GPAssemblyBuilderLib
                 toolboxAlias = GPUtils.GetToolboxAlias(m_toolboxFullName);
                 toolNames = GPUtils.GetToolList(m_toolboxFullName);
             }
-            if (toolboxAlias == null)         
-                toolboxAlias = "";
-            // An empty toolbox is an error here, while the command-line path just skips the build.
-            if (toolNames.Count == 0)
+            // The server context is released however the tool loop ends.
+            try
             {
-                SetIdeError(args, "No tools found in toolbox.");
-                return false;
-            }
-            if (m_progUI != null)
-                m_progUI.SetToolCount(toolNames.Count);
-
-            foreach (string toolName in toolNames)
-            {
-                // Add the tool to the class
-                if (m_progUI != null)
+                if (toolboxAlias == null)         
+                    toolboxAlias = "";
+                // An empty toolbox is an error here, while the command-line path just skips the build.
+                if (toolNames.Count == 0)
                 {
-                    // Cancel is checked before each tool, so a cancelled dialog stops the work at
-                    // the next tool.
-                    if (m_progUI.DialogResult == DialogResult.Cancel)
-                        return false;
-                    // Next updates the dialog, so it is marshalled to the UI thread with Invoke.
-                    m_progUI.Invoke(new MethodInvoker(m_progUI.Next));
-                }   
-
-                // Class names drop spaces, e.g. "Buffer Analysis" becomes "BufferAnalysis". The
-                // false flag marks a user toolbox, not a system one.
-                bToolAdded = classBuilder.AddClassToCodeCompileUnit(m_codeCompileUnit, m_namespaceName, args.toolbox, toolName, toolName.Replace(" ", ""), toolboxAlias, false);
-                if (!bToolAdded)
-                {
-                    unaddedTools.Add(toolName);
+                    SetIdeError(args, "No tools found in toolbox.");
+                    return false;
                 }
-                else
-                    bClassesAdded = true;
+                if (m_progUI != null)
+                    m_progUI.SetToolCount(toolNames.Count);
+
+                foreach (string toolName in toolNames)
+                {
+                    // Add the tool to the class
+                    if (m_progUI != null)
+                    {
+                        // Cancel is checked before each tool, so a cancelled dialog stops the work at
+                        // the next tool.
+                        if (m_progUI.DialogResult == DialogResult.Cancel)
+                            return false;
+                        // Next updates the dialog, so it is marshalled to the UI thread with Invoke.
+                        m_progUI.Invoke(new MethodInvoker(m_progUI.Next));
+                    }   
+
+                    // Class names drop spaces, e.g. "Buffer Analysis" becomes "BufferAnalysis". The
+                    // false flag marks a user toolbox, not a system one.
+                    bToolAdded = classBuilder.AddClassToCodeCompileUnit(m_codeCompileUnit, m_namespaceName, args.toolbox, toolName, toolName.Replace(" ", ""), toolboxAlias, false);
+                    if (!bToolAdded)
+                    {
+                        unaddedTools.Add(toolName);
+                    }
+                    else
+                        bClassesAdded = true;
+                }
             }
-            if (classBuilder.ServerContext != null)
+            finally
             {
-                classBuilder.ServerContext.ReleaseContext();
-                classBuilder.ServerContext = null;
+                if (classBuilder.ServerContext != null)
+                {
+                    classBuilder.ServerContext.ReleaseContext();
+                    classBuilder.ServerContext = null;
+                }
             }
             if (!bClassesAdded)
             {   

@@ -135,7 +135,7 @@ namespace GPAssemblyBuilderLib
 		private string ParameterDescriptionFromSummary(string summary, string paramName)
 		{
 			// expression for matching summary text
-            System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("<summary>(.*)</summary>");
+            System.Text.RegularExpressions.Regex re = new System.Text.RegularExpressions.Regex("<summary>(.*)</summary>", System.Text.RegularExpressions.RegexOptions.Singleline);
 			// apply regular expression to summary text
             System.Text.RegularExpressions.Match m = re.Match(summary);
 			// Without a summary tag the whole text is used as the parameter description.
