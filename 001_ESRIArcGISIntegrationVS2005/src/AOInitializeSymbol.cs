@@ -329,7 +329,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
                     // If any part is missing, a generic error is reported. The undo context is
                     // aborted only when this method opened it.
-                    if ((parts.LicenseInitializeClass == null) || (parts.LicenseVariable == null) || (parts.StartUp.Bracket == null) || (parts.Shutdown == null))
+                    if ((parts.LicenseInitializeClass == null) || (parts.LicenseVariable == null) || (parts.StartUp.Bracket == null) || parts.StartUp.Bracket.IsEmpty || (parts.Shutdown == null) || parts.Shutdown.IsEmpty)
                     {
                         tasks.Add(CreateGenericLicenseFailure());
                         if (openUndoContextHere && proj.DTE.UndoContext.IsOpen)

@@ -716,7 +716,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			this.picLogo.Size = new System.Drawing.Size(97, 59);
 			this.picLogo.TabIndex = 0;
 			this.picLogo.TabStop = false;
-			this.picLogo.DoubleClick += new System.EventHandler(this.picIcon_DoubleClick);
 			// 
 			// splitMain
 			// 

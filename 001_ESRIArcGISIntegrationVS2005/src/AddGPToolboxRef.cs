@@ -452,10 +452,6 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			this.LoadGPUtilTypes();
 
 			FileInfo toolboxFi = new FileInfo(@toolbox);
-			string curDir = Directory.GetCurrentDirectory();
-			// The builder runs with its own folder as the current directory. The previous
-			// directory is put back once the call returns.
-			Directory.SetCurrentDirectory(this.GetAssemblyBuilderUtilityDirectory());
 
 			string projFile = m_selectedProj.Properties.Item("FullPath").Value.ToString();
 			FileInfo projInfo = new FileInfo(projFile);
@@ -476,11 +472,18 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			// Slots 1 and 2 are filled by the call, so errors and extra assemblies are read back
 			// from this array afterwards rather than from the return value.
 			object[] args = new object[3] {m_gparg, null, null};
-			bool result = (bool)m_gpauType.InvokeMember("CreateAssemblyFromToolbox", BindingFlags.InvokeMethod, null, m_gpau, args);
+			string curDir = Directory.GetCurrentDirectory();
+			// The builder runs with its own folder as the current directory. The previous
+			// directory is put back once the call returns or throws.
+			Directory.SetCurrentDirectory(this.GetAssemblyBuilderUtilityDirectory());
+			bool result;
+			try {
+				result = (bool)m_gpauType.InvokeMember("CreateAssemblyFromToolbox", BindingFlags.InvokeMethod, null, m_gpau, args);
+			} finally {
+				Directory.SetCurrentDirectory(curDir);
+			}
 			ArrayList errors = args[1] as ArrayList;
 			ArrayList assemblies = args[2] as ArrayList;
-
-			Directory.SetCurrentDirectory(curDir);
 
 			// check for errors
 			bool hasError = (bool)m_gpargType.GetField("hasError").GetValue(m_gparg);
@@ -515,8 +518,8 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			// Errors collected during generation are only shown to the user. The assembly still
 			// counts as created and the dialog still closes.
 			if (errors.Count > 0) {
-				AddToolboxErrors err = new AddToolboxErrors(errors);
-				err.ShowDialog();
+				using (AddToolboxErrors err = new AddToolboxErrors(errors))
+					err.ShowDialog();
 				return true;
 			}
 			

@@ -253,6 +253,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
                         ns.Add(item.Name);
                     }
                 }
+                // Namespaces imported at load whose items left with a removed reference count too.
+                foreach (string cached in (List<string>)lvwNamespace.Tag)
+                {
+                    if (!lvwNamespace.Items.ContainsKey(cached))
+                        ns.Add(cached);
+                }
                 return ns;
             }
         }
@@ -524,12 +530,18 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 }
                 // Lets GetTypes resolve dependencies, which the reflection-only context does not
                 // do on its own.
+                // It is subscribed once, not again on every call.
+                System.AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= new ResolveEventHandler(OnAssemblyResolve);
                 System.AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
 
-                foreach (System.Type t in asm.GetTypes())
+                // Types that cannot be loaded, for want of a dependency, are null and skipped.
+                System.Type[] types;
+                try { types = asm.GetTypes(); }
+                catch (ReflectionTypeLoadException ex) { types = ex.Types; }
+                foreach (System.Type t in types)
                 {
                     //some of our types do not have the Namespace
-                    string ns = t.Namespace;
+                    string ns = t == null ? null : t.Namespace;
                     // Types in the global namespace have a null Namespace and are skipped.
                     if (ns != null && ns != string.Empty && !namespaces.Contains(ns))
                     {
@@ -714,6 +726,14 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     {
                         lvwNamespace.Items.Add(ns, ns, -1);
                     }
+                }
+                // Namespaces of candidates that are no longer selected leave the list.
+                ListViewItem[] shown = new ListViewItem[lvwNamespace.Items.Count];
+                lvwNamespace.Items.CopyTo(shown, 0);
+                foreach (ListViewItem item in shown)
+                {
+                    if (!m_selESRINamespaces.Contains(item.Name) && !m_prjESRINamespaces.Contains(item.Name))
+                        item.Remove();
                 }
 
                 if (lvwNamespace.Items.Count > 0)

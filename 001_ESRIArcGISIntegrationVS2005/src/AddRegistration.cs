@@ -130,10 +130,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				EditPoint regionStart = classStart.CreateEditPoint();
 				regionStart.LineDown(CountLines(classText, index));
 				regionStart.StartOfLine();
-				// SelectEntireRegion counts region starts from the line after the one given.
-				EditPoint beforeRegion = regionStart.CreateEditPoint();
-				beforeRegion.LineUp(1);
-				TextPoint regionEnd = IDEWorker.SelectEntireRegion(beforeRegion, isVB ? "#Region" : "#region",
+				TextPoint regionEnd = IDEWorker.SelectEntireRegion(regionStart, isVB ? "#Region" : "#region",
 					isVB ? "#End Region" : "#endregion", isVB ? "'" : "//", cclass.EndPoint);
 				if (regionEnd != null)
 				{

@@ -649,7 +649,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 licenseDlg.IDE = (DTE)this.IDE;
                 licenseDlg.StartupObjectName = codeParts.EntryPointClass.FullName;
                 licenseDlg.PrepareLicenseOptions(ArcGISProduct.Unknown,
-                        codeParts.StartUp.ProductCodes, codeParts.StartUp.ExtensionCodes, codeParts.StartUp.ShutdownWhenFail);
+                        codeParts.StartUp?.ProductCodes, codeParts.StartUp?.ExtensionCodes, codeParts.StartUp != null && codeParts.StartUp.ShutdownWhenFail);
                 if (licenseDlg.ShowDialog() == DialogResult.OK)
                 {
                     // StartUp is replaced when null so the selected options have an object to go

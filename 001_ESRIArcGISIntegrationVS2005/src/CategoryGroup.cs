@@ -273,7 +273,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			lstCategories.Items.Clear();
 
 			// select common component category
-			lstGroup.SetItemChecked(lstGroup.Items.IndexOf("*Common"), true);
+			int common = lstGroup.Items.IndexOf("*Common");
+			if( common > -1 )
+				lstGroup.SetItemChecked(common, true);
 			// Keeps the picker's remembered groups in step with the single "*Common" group just
 			// checked.
 			m_picker.SelectedGroups.Clear();

@@ -53,10 +53,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
             obj.IsEngine = this.IsEngine;
             obj.IsServer = this.IsServer;
             // Groups is copied into a new array so the clone and the source can edit their groups
-            // separately. A null Groups throws here.
-            string[] tmpGroups = new string[this.Groups.Length];
-            this.Groups.CopyTo(tmpGroups, 0);
-            obj.Groups = tmpGroups;
+            // separately. A null Groups stays null.
+            if (this.Groups != null)
+            {
+                string[] tmpGroups = new string[this.Groups.Length];
+                this.Groups.CopyTo(tmpGroups, 0);
+                obj.Groups = tmpGroups;
+            }
             // Hashtable.Clone is shallow: the keys and values themselves are shared with the
             // source.
             obj.CustomProperties = (Hashtable)this.CustomProperties.Clone();

@@ -245,13 +245,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
                             }
                             else
                             {
-                                // registerme becomes true once any configuration registers, and
-                                // stays true.
-                                registerme = registerme ? true : regme;
                                 // indeterm latches true once any later value differs from the
                                 // running result; e.g. false then true gives Indeterminate, true
                                 // then true gives Checked.
                                 indeterm = (!indeterm) ? registerme != regme : indeterm;
+                                // registerme becomes true once any configuration registers, and
+                                // stays true.
+                                registerme = registerme ? true : regme;
                             }
                         }
                     }

@@ -514,7 +514,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
             sdClass = sdFunc.Parent as CodeClass;
           if (sdClass == null)
             sdClass = GetVBApplicationEvent(inClass.ProjectItem.ContainingProject);
-          // When the fallback class could not be created, sdClass is null at this point.
+          // When the fallback class could not be created, sdClass is null and no handler is made.
+          if (sdClass == null)
+            return null;
           string eventHandlerName = FindUnusedName(sdClass, sdClass.Name + "_Startup");
           function = sdClass.AddFunction(eventHandlerName, vsCMFunction.vsCMFunctionSub,
             vsCMTypeRef.vsCMTypeRefVoid, -1, vsCMAccess.vsCMAccessPrivate);
@@ -546,6 +548,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
             stClass = stFunc.Parent as CodeClass;
           if (stClass == null)
             stClass = GetVBApplicationEvent(inClass.ProjectItem.ContainingProject);
+          if (stClass == null)
+            return null;
           string eventHandlerName = FindUnusedName(stClass, stClass.Name + "_Shutdown");
           function = stClass.AddFunction(eventHandlerName, vsCMFunction.vsCMFunctionSub,
             vsCMTypeRef.vsCMTypeRefVoid, -1, vsCMAccess.vsCMAccessPrivate);
@@ -648,9 +652,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
         // then create the MyApplication class
         CodeClass myAppEventClass = myNs.AddClass("MyApplication", Access: vsCMAccess.vsCMAccessProject);
         CodeClass2 codeClass = (CodeClass2)myAppEventClass;
-        // The class is marked as a partial module with project access, which matches the filter
+        // The class is marked as a partial class with project access, which matches the filter
         // used above to find it again on a later call.
-        codeClass.DataTypeKind = vsCMDataTypeKind.vsCMDataTypeKindModule;
+        codeClass.DataTypeKind = vsCMDataTypeKind.vsCMDataTypeKindPartial;
         codeClass.ClassKind = vsCMClassKind.vsCMClassKindPartialClass;
         try
         {

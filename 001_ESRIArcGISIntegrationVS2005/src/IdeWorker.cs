@@ -675,13 +675,15 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		public static string ReadTemplate(string filePath)
 		{
-			FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read);
-			StreamReader sr = new StreamReader(fs);
-			// Leading and trailing whitespace is trimmed from the template text.
-			string code = sr.ReadToEnd().Trim();
-			sr.Close();
-			fs.Close();
-			return code;
+			using (FileStream fs = new FileStream(filePath, FileMode.Open, FileAccess.Read))
+			using (StreamReader sr = new StreamReader(fs))
+			{
+				// Leading and trailing whitespace is trimmed from the template text.
+				string code = sr.ReadToEnd().Trim();
+				sr.Close();
+				fs.Close();
+				return code;
+			}
 		}
 
 		// return true if anything changed
@@ -875,7 +877,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 					else
 					{
 						//or the Project is a web site without code; apply to Project
-						classes.AddRange(EligibleCOMClasses(pi.ContainingProject));
+						classes.AddRange(EligibleCOMClasses(pi.SubProject));
 					}
 					continue;
 				}
@@ -1050,13 +1052,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// <summary>
 		/// Scans line by line from the line after txtSel while before limitEndPt, counting nested
 		/// region starts (keyword plus a space) and ends. Returns the end of the line that closes
-		/// the outermost region, or null if none closes before the limit. The opening line itself
-		/// is not counted, so an end reached with the count at 0 makes it -1 and it never returns
-		/// there.
+		/// the outermost region, or null if none closes before the limit. The opening line is
+		/// txtSel's own, so the count starts at 1 for it.
 		/// </summary>
 		public static EnvDTE.TextPoint SelectEntireRegion(EnvDTE.EditPoint txtSel, string startRegionKeyword, string endRegionKeyword, string commentstr, EnvDTE.TextPoint limitEndPt)
 		{
-			int region = 0;
+			int region = 1;
 
 			EnvDTE.EditPoint dest = txtSel.CreateEditPoint();
 			while (dest.LessThan(limitEndPt))

@@ -437,11 +437,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
         private ProjectItem AddLicenseClass(Project prj, ProjectItem licInitItem, CodeVariable licenseVariable)
         {
             string namespaceString = string.Empty;
-            if ((licenseVariable != null) && (licenseVariable.InfoLocation == vsCMInfoLocation.vsCMInfoLocationProject))
+            if (licenseVariable != null)
             {
                 try
                 {
-                    namespaceString = licenseVariable.Type.CodeType.Namespace.FullName;
+                    if (licenseVariable.Type.CodeType.InfoLocation == vsCMInfoLocation.vsCMInfoLocationProject)
+                        namespaceString = licenseVariable.Type.CodeType.Namespace.FullName;
                 }
                 catch
                 {
@@ -560,6 +561,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     }
                 }
             }
+            // A partial tail that runs up to the body start is no generated block either.
+            if (RemoveInsignificantWhitespace(cPoint.GetText(codePoint).Trim()) != commentsToFind)
+                cPoint = (EditPoint2)codePoint.CreateEditPoint();
             return cPoint;
         }
 

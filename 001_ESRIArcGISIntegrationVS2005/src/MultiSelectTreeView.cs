@@ -222,12 +222,15 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		{
 			if (e.Button == MouseButtons.Left && e.Node.IsSelected)
 			{
-				// Ctrl+click on the natively selected node clears it here, and NodeMouseClick is
-				// then not raised.
+				// Ctrl+click on the natively selected node takes it out of the selection and clears
+				// it here, and NodeMouseClick is then not raised.
 				bool ctrl = (Control.ModifierKeys == Keys.Control);
 				//If CTRL was pressed and the node is already in collection then deselect it
 				if (ctrl && m_selectedNodes.Contains(e.Node) && e.Node.Level != m_skipSelLevel)
 				{
+					DeselectNodes();
+					m_selectedNodes.Remove(e.Node);
+					SelectNodes();
 					SelectedNode = null;
 					return;
 				}

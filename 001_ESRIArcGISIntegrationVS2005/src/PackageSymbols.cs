@@ -258,7 +258,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
               nextWord.WordRight();
               // "End" is only counted when "If" follows, so "End Sub" and similar words do not
               // change the depth.
-              if (wordPt.GetText(nextWord) == "If")
+              if (wordPt.GetText(nextWord).Trim() == "If")
               {
                 --bracketCount;
                 wordPt.WordRight();

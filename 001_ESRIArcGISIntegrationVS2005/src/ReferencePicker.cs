@@ -995,10 +995,11 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
             else {
                 StringCollection eligibleAssems = new StringCollection();
                 // In the flat view, nodes are kept only if they belong to features that are still
-                // checked and enabled, as looked up through enabled drop-downs.
+                // checked and enabled, as looked up through enabled drop-downs. The feature being
+                // removed is still checked while its click is handled, so it is passed over.
                 foreach (string featName in SelectedFeatures(false)) {
                     ToolStripItem item = GetFeatureItem(featName);
-                    if (item != null && item.Tag != null) {
+                    if (item != null && item.Tag != null && featName != feature) {
                         StringCollection assems = item.Tag as StringCollection;
                         foreach (string assm in assems) eligibleAssems.Add(assm);
                     }
@@ -1370,7 +1371,9 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                         activeProds.Add(prod);
                 }
                 StringCollection eligibleAssems = new StringCollection();
+                // The retired blocks may still be checked while their click is handled.
                 foreach (string block in SelectedBlocks(false)) {
+                    if (groups.Contains(block)) continue;
                     foreach (ArcGISProduct prod in activeProds) {
                         if (prodBlockList.ContainsKey(prod) && prodBlockList[prod].ContainsKey(block)) {
                             int asmCount = prodBlockList[prod][block].Count;
@@ -2115,10 +2118,20 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 
         private void removeNotListedToolStripMenuItem_Click(object sender, EventArgs e) {
             List<ListViewItem> removeItems = new List<ListViewItem>();
+            List<TreeNode> listed = new List<TreeNode>();
+            foreach (TreeNode node in tvwAssems.Nodes) {
+                listed.Add(node);
+                foreach (TreeNode child in node.Nodes) listed.Add(child);
+            }
             foreach (ListViewItem item in lvwSelected.Items) {
-                // This matches the item Name against node Names anywhere in the tree, including
-                // inside groups.
-                if (tvwAssems.Nodes.Find(item.Name, true).Length == 0)
+                // The item Name is the resolved file path, so it is matched against the node Names
+                // anywhere in the tree, including inside groups, the way btnAdd_Click finds items.
+                bool found = false;
+                foreach (TreeNode node in listed) {
+                    m_searchName = node.Name;
+                    found = found || MatchItemsWithName(item);
+                }
+                if (!found)
                     removeItems.Add(item);
             }
             foreach (ListViewItem item in removeItems) {
@@ -2203,9 +2216,15 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                         // reflection-only context, dependencies of the inspected assembly are not
                         // loaded automatically, so enumerating its types needs this handler to
                         // supply them.
+                        // It is subscribed once, not again on every call.
+                        AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve -= new ResolveEventHandler(OnAssemblyResolve);
                         AppDomain.CurrentDomain.ReflectionOnlyAssemblyResolve += new ResolveEventHandler(OnAssemblyResolve);
-                        foreach (Type type in asm.GetTypes()) {
-                            string envNameSpace = type.Namespace;
+                        // Types that cannot be loaded, for want of a dependency, are null and skipped.
+                        Type[] types;
+                        try { types = asm.GetTypes(); }
+                        catch (ReflectionTypeLoadException ex) { types = ex.Types; }
+                        foreach (Type type in types) {
+                            string envNameSpace = type == null ? null : type.Namespace;
                             if (envNameSpace != null && envNameSpace != string.Empty && !result.Contains(envNameSpace))
                                 result.Add(envNameSpace);
                         }

@@ -427,22 +427,22 @@ namespace ESRI.ArcGIS.Integration.VS2005
     /// <param name="category">Toolbox tab/category name</param>
     /// <param name="toolboxService">Provides the existing toolbox categories</param>
     /// <param name="toolbox">Allows querying tab properties ID</param>
-    private string FindUniqueTabID(string category, IToolboxService toolboxService, IVsToolbox3 toolbox)
+    /// <param name="tabName">The category, or the first ' (n)' name that no other tab holds</param>
+    private string FindUniqueTabID(string category, IToolboxService toolboxService, IVsToolbox3 toolbox, out string tabName)
     {
-      string tabName = category;
+      tabName = category;
       string tabid = ConstructTabID(category);
       string testID;
 
       int uniqueUpgrade = 0;
       while (toolboxService.CategoryNames.Contains(tabName))
       {
-        if (toolbox.GetIDOfTab(tabName, out testID) != VSConstants.S_OK || tabid.StartsWith(TabIdentifier))
+        if (toolbox.GetIDOfTab(tabName, out testID) != VSConstants.S_OK || testID.StartsWith(TabIdentifier))
         {
           //internal error (status not 0 on GetIDOfTab)
           //or the tab id is already in our identifier space - stop searching
           break;
         }
-        tabid = testID;
         //bit of a hack, but the .NET IDE does not like multiple categories of the same name
         //this appends a ' (1)', ' (2)', etc to the end of the tab name until it finds an unoccupied category
         uniqueUpgrade++;
@@ -459,14 +459,15 @@ namespace ESRI.ArcGIS.Integration.VS2005
     /// <param name="toolbox">Allows setting tab properties ID</param>
     private void InitiateToolboxTab(string category, List<ToolboxItem> toolboxItemList, IToolboxService toolboxService, IVsToolbox3 toolbox)
     {
-      string tabid = FindUniqueTabID(category, toolboxService, toolbox);
+      string uniqueName;
+      string tabid = FindUniqueTabID(category, toolboxService, toolbox, out uniqueName);
 
       string tabName = category;
 
       //use old tab name if found
       if (toolbox.GetTabOfID(tabid, out tabName) != VSConstants.S_OK)
       {
-        tabName = category;
+        tabName = uniqueName;
       }
 
       //add a toolboxitem to the toolbox UI
