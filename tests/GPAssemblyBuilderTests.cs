@@ -20,7 +20,9 @@ namespace Tests
         [Fact]
         public void BuildsOneClassPerToolIntoTheCurrentDirectory()
         {
-            string dir = Toolboxes.NewDir();
+            // The folder's name needs escaping in the config file.
+            string dir = Path.Combine(Toolboxes.NewDir(), "R&D");
+            Directory.CreateDirectory(dir);
             Toolboxes.Write(dir, "My Tools.tbx", "mytools", Toolboxes.TwoTools);
 
             // A relative toolbox name and no /o: everything lands in the current directory.

@@ -207,6 +207,47 @@ namespace Tests
         }
 
         [Fact]
+        public void ExistingVisualBasicLicenseCodeIsFoundWithItsWholeIfBlock()
+        {
+            FakeText text = new FakeText("Public Sub Main()\n");
+            Mock<CodeClass2> module = Class(VB, null, vsCMElement.vsCMElementModule);
+            Mock<CodeFunction> main = Function(text, VB, "Main", module.Object, prjOutputType.prjOutputTypeWinExe);
+            main.As<CodeElement>().SetupGet(e => e.Kind).Returns(vsCMElement.vsCMElementFunction);
+            string startup = Startup(main.Object, true).Replace(NL, "\n");
+            // The editor leaves blanks after the block's End If.
+            text.Text.Append(startup + "  \nRun()\nEnd Sub\n");
+            main.Setup(f => f.GetStartPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(text.ToString().IndexOf('\n') + 1));
+            main.Setup(f => f.GetEndPoint(vsCMPart.vsCMPartBody)).Returns(text.Point(text.ToString().LastIndexOf("End Sub")));
+            main.SetupGet(f => f.EndPoint).Returns(text.End);
+            module.SetupGet(c => c.Parts).Returns(Dte.Elements(module.Object));
+            module.As<CodeClass>().SetupGet(c => c.Members).Returns(Dte.Elements(main.Object));
+
+            StartupCodePart found = new PackageSymbols().ParseRequestCodes(null, Variable(module.Object));
+
+            Assert.True(found.ShutdownWhenFail);
+            Assert.Equal(startup, ((EditPoint)found.Bracket.StartPoint).GetText(found.Bracket.EndPoint).TrimEnd());
+        }
+
+        [Fact]
+        public void LicenseCodeWithNoPlaceForItsShutdownIsReportedAsAFailure()
+        {
+            // Existing license code in a function that is neither Main, a VB startup event nor in a form.
+            FakeText text = new FakeText("void Start()\n{\nRun();\n}\n");
+            Mock<CodeClass2> starter = Class(CSharp, null);
+            text.Element = Function(text, CSharp, "Start", starter.Object, prjOutputType.prjOutputTypeExe).As<CodeElement>().Object;
+            Mock<Project> project = Dte.Project(Dte.CSharpKind, new Dictionary<string, object>(), null);
+            project.SetupGet(p => p.DTE).Returns(Mock.Of<DTE>(d => d.UndoContext == new Mock<UndoContext>().Object));
+            LicenseCodeParts parts = new LicenseCodeParts
+            {
+                EntryPointClass = starter.As<CodeElement>().Object, LicenseVariable = Variable(starter.Object), LicenseInitializeClass = new Mock<ProjectItem>().Object,
+                StartUp = new StartupCodePart { ProductCodes = Products, Bracket = new CodeBracket { StartPoint = text.Point(15), EndPoint = text.Point(21) } },
+            };
+
+            Assert.Single(new AOInitializeSymbol().AddAOInitializeCode(project.Object, parts));
+            Assert.Equal("void Start()\n{\nRun();\n}\n", text.ToString());
+        }
+
+        [Fact]
         public void TheLicenseCommandAddsTheInitializerAndTheChosenLicenseToMain()
         {
             // The dialog opens on the codes the project asks for (as the code lookup reads them); the user keeps them.

@@ -77,6 +77,40 @@ namespace Tests
         }
 
         [Fact]
+        public void TheUsersTabsKeepTheirItemsAndTheTabsNoManifestNamesGo()
+        {
+            Dictionary<string, List<ToolboxItem>> tabs = new Dictionary<string, List<ToolboxItem>>();
+            Dictionary<string, string> ids = new Dictionary<string, string>();
+            IToolboxService service = ToolboxService(tabs, ids, out IVsToolbox toolbox);
+            Mock.Get(toolbox).Setup(t => t.RemoveTab(It.IsAny<string>())).Callback((string tab) => tabs.Remove(tab));
+            // The user's own tab has the name of the package's.
+            ToolboxItem button = new ToolboxItem(typeof(System.Windows.Forms.Button));
+            tabs["ArcGIS Controls"] = new List<ToolboxItem> { button };
+            ids["ArcGIS Controls"] = "user";
+
+            using (ToolboxItemHelper helper = new ToolboxItemHelper())
+                helper.InitiateToolbox(PackageUtility.IntegrationCommon, service, toolbox);
+
+            Assert.Equal(new[] { button }, tabs["ArcGIS Controls"]);
+            Assert.Equal("user", ids["ArcGIS Controls"]);
+            Assert.Equal(new[] { "MapControl", "ToolbarControl" }, tabs["ArcGIS Controls (1)"].Select(i => i.DisplayName).ToArray());
+            Assert.Equal("{6311609C-1CF3-4ef6-A53B-19E531717E7C}-ArcGIS Controls", ids["ArcGIS Controls (1)"]);
+
+            // Tabs of the package that no manifest names: one of its items alone goes, one with a user's item keeps that item.
+            ToolboxItem own = tabs["ArcGIS Controls (1)"][0];
+            tabs["Old"] = new List<ToolboxItem> { own };
+            ids["Old"] = "{6311609C-1CF3-4ef6-A53B-19E531717E7C}-Old";
+            tabs["Mixed"] = new List<ToolboxItem> { own, button };
+            ids["Mixed"] = "{6311609C-1CF3-4ef6-A53B-19E531717E7C}-Mixed";
+            using (ToolboxItemHelper helper = new ToolboxItemHelper())
+                helper.UpgradeToolbox(PackageUtility.IntegrationCommon, service, toolbox);
+
+            Assert.False(tabs.ContainsKey("Old"));
+            Assert.Equal(new[] { button }, tabs["Mixed"]);
+            Assert.Equal(new[] { button }, tabs["ArcGIS Controls"]);
+        }
+
+        [Fact]
         public void InstallFoldersComeFromTheConfiguredRoot()
         {
             string install = Path.Combine(Toolboxes.RepoRoot, "stubs", "install");

@@ -98,6 +98,8 @@ namespace Tests
                     tree.SelectedNode = assembly;
                     User.Find<Button>(picker, "btnAdd").PerformClick();
                 }
+                // Both chosen assemblies are listed in the tree: removing the unlisted ones keeps them.
+                User.Find<ListView>(picker, "lvwSelected").ContextMenuStrip.Items["removeNotListedToolStripMenuItem"].PerformClick();
                 User.Find<TabControl>(dialog, "tabControl1").SelectedIndex = 1;
                 ListView namespaceList = User.Find<ListView>(dialog, "lvwNamespace");
                 namespaces = namespaceList.Items.Cast<ListViewItem>().Select(i => i.Text).ToArray();
@@ -130,6 +132,89 @@ namespace Tests
         }
 
         [Fact]
+        public void ARemovedReferenceTakesItsImportsAlong()
+        {
+            Mock<Reference3> system = ProjectReference("ESRI.ArcGIS.System", EsriToken, true);
+            Mock<Project> project = ProjectWith(system);
+            List<string> imports = new List<string> { "System", "ESRI.ArcGIS.esriSystem" };
+            Mock<Imports> projectImports = new Mock<Imports>();
+            projectImports.SetupGet(i => i.Count).Returns(() => imports.Count);
+            projectImports.Setup(i => i.GetEnumerator()).Returns(() => imports.ToList().GetEnumerator());
+            projectImports.Setup(i => i.Remove(It.IsAny<object>())).Callback((object ns) => imports.Remove((string)ns));
+            Mock.Get((VSProject)project.Object.Object).SetupGet(p => p.Imports).Returns(projectImports.Object);
+            Task user = User.Answers<AddReferences>(dialog =>
+            {
+                User.Find<TabControl>(dialog, "tabControl1").SelectedIndex = 1;
+                TreeView references = User.Find<TreeView>(dialog, "tvwReferences");
+                references.SelectedNode = references.Nodes["ProjectReferences"].Nodes[0];
+                User.Find<Button>(User.Find<SplitContainer>(dialog, "splitContainer1").Panel1, "btnRemove").PerformClick();
+                User.Find<Button>(dialog, "btnFinish").PerformClick();
+            });
+
+            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
+            {
+                dialog.FillNamespaceInfo(project.Object, false);
+                DialogResult result = dialog.ShowDialog();
+                User.Answered(user);
+                Assert.Equal(DialogResult.OK, result);
+                dialog.UpdateImportNamespaces(project.Object);
+            }
+
+            system.As<Reference>().Verify(r => r.Remove());
+            Assert.Equal(new[] { "System" }, imports);
+        }
+
+        /// <summary>Clicks an item of a drop-down: Mono's PerformClick does not raise the owner's DropDownItemClicked, and the check mark changes after it.</summary>
+        private static void Click(ToolStrip strip, string dropDown, string item)
+        {
+            ToolStripDropDownItem owner = (ToolStripDropDownItem)strip.Items[dropDown];
+            ToolStripMenuItem clicked = (ToolStripMenuItem)owner.DropDownItems[item];
+            typeof(ToolStripDropDownItem).GetMethod("OnDropDownItemClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(owner, new object[] { new ToolStripItemClickedEventArgs(clicked) });
+            if (clicked.CheckOnClick)
+                clicked.Checked = !clicked.Checked;
+        }
+
+        [Fact]
+        public void TheAlphabeticalListDropsTheAssembliesOfAnUncheckedFeatureOrBlock()
+        {
+            List<string[]> shown = new List<string[]>();
+            Task user = User.Answers<AddReferences>(dialog =>
+            {
+                ReferencePicker picker = User.Find<ReferencePicker>(dialog, "referencePicker1");
+                MultiSelectTreeView tree = User.Find<MultiSelectTreeView>(picker, "tvwAssems");
+                ToolStrip strip = User.Find<ToolStrip>(picker, "toolStripAssem");
+                Action look = () => shown.Add(tree.Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray());
+                ((ToolStripButton)strip.Items["alphaButton"]).PerformClick();
+                look();
+                Click(strip, "engineToolStripDropDownButton", "Engine (Core)");
+                look();
+                // The building block filter, its groups rebuilt, then listed alphabetically.
+                Click(User.Find<ToolStrip>(picker, "statusStripFilter"), "stripBtnFilter", "blockToolStripMenuItem");
+                ((ToolStripButton)strip.Items["groupButton"]).PerformClick();
+                ((ToolStripButton)strip.Items["alphaButton"]).PerformClick();
+                look();
+                Click(strip, "blockDropDown", "Mapping");
+                look();
+                dialog.Close();
+            });
+
+            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
+            {
+                Mock<Project> project = ProjectWith();
+                project.SetupGet(p => p.Globals).Returns(Mock.Of<Globals>());
+                dialog.FillNamespaceInfo(project.Object, false);
+                dialog.ShowDialog();
+                User.Answered(user);
+            }
+
+            string[] all = { "ESRI.ArcGIS.ADF", "ESRI.ArcGIS.AxControls", "ESRI.ArcGIS.Geoprocessor", "ESRI.ArcGIS.System", "ESRI.ArcGIS.SystemUI" };
+            // Desktop's features hold neither the Engine controls nor the geoprocessor; the Mapping block holds the controls alone.
+            Assert.Equal(new[] { all, all.Except(new[] { "ESRI.ArcGIS.AxControls", "ESRI.ArcGIS.Geoprocessor" }).ToArray(), all,
+                all.Except(new[] { "ESRI.ArcGIS.AxControls" }).ToArray() }, shown);
+        }
+
+        [Fact]
         public void TheToolboxCommandReferencesTheToolboxAssemblyAndListsTheToolsLeftOut()
         {
             Environment.SetEnvironmentVariable("ARCGIS_INSTALL_DIR", Toolboxes.Install);
@@ -153,6 +238,12 @@ namespace Tests
             {
                 User.Find<TextBox>(dialog, "tbToolbox").Text = toolbox;
                 User.Find<CheckBox>(dialog, "cbSignAssembly").Checked = false;
+                // Without a version the assembly cannot be built.
+                TextBox version = User.Find<TextBox>(dialog, "tbAssemblyVersion");
+                string typed = version.Text;
+                version.Text = "";
+                Assert.False(User.Find<Button>(dialog, "btnNext").Enabled);
+                version.Text = typed;
                 User.Find<Button>(dialog, "btnNext").PerformClick();
             });
 

@@ -55,6 +55,44 @@ namespace Tests
             Assert.False(IDEWorker.IsEligibleCOMClass(Class(false, vsCMAccess.vsCMAccessPublic), VB));
         }
 
+        [Fact]
+        public void ProjectClassesAreFoundPastItsFilesWithoutCode()
+        {
+            Mock<CodeClass> zoom = new Mock<CodeClass>();
+            zoom.As<CodeElement>().SetupGet(e => e.Kind).Returns(vsCMElement.vsCMElementClass);
+            zoom.SetupGet(c => c.Access).Returns(vsCMAccess.vsCMAccessPublic);
+            zoom.SetupGet(c => c.Attributes).Returns(Dte.Elements());
+            Mock<FileCodeModel> model = new Mock<FileCodeModel>();
+            model.SetupGet(m => m.Language).Returns(CodeModelLanguageConstants.vsCMLanguageCSharp);
+            model.SetupGet(m => m.CodeElements).Returns(Dte.Elements(zoom.Object));
+            Mock<ProjectItem> plainFile = new Mock<ProjectItem>(), codeFile = new Mock<ProjectItem>();
+            codeFile.SetupGet(i => i.FileCodeModel).Returns(model.Object);
+            Mock<ProjectItems> items = new Mock<ProjectItems>();
+            items.Setup(i => i.GetEnumerator()).Returns(() => new[] { plainFile.Object, codeFile.Object }.GetEnumerator());
+            Mock<Project> project = new Mock<Project>();
+            project.SetupGet(p => p.ProjectItems).Returns(items.Object);
+            plainFile.SetupGet(i => i.ContainingProject).Returns(project.Object);
+
+            Assert.Equal(new object[] { zoom.Object }, IDEWorker.EligibleCOMClasses(project.Object).ToArray());
+        }
+
+        [Fact]
+        public void ConfigurationsThatDisagreeOnCOMRegistrationGiveAnIndeterminateState()
+        {
+            Project project = CodeClassIn(new FakeText(""), new List<string>(), new List<string>()).ProjectItem.ContainingProject;
+            List<Configuration> configs = new List<Configuration>();
+            Mock.Get(project.ConfigurationManager).Setup(c => c.GetEnumerator()).Returns(() => configs.GetEnumerator());
+            foreach (bool register in new[] { false, true })
+            {
+                Mock<Configuration> config = new Mock<Configuration>();
+                config.SetupGet(c => c.IsBuildable).Returns(true);
+                config.SetupGet(c => c.Properties).Returns(Dte.Properties(new Dictionary<string, object> { { "RegisterForComInterop", register } }));
+                configs.Add(config.Object);
+            }
+
+            Assert.Equal(CheckState.Indeterminate, DTEProperties.GetRegisterForCOMInterop(project));
+        }
+
         private static string[] ToArray(StringCollection collection)
         {
             string[] items = new string[collection.Count];

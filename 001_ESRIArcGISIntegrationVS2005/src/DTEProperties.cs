@@ -109,9 +109,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
         public static void SetupDebugApplication(Project proj, string appPath)
         {
             List<Configuration> cfgList = new List<Configuration>();
-            Configuration pConfigDebug = proj.ConfigurationManager.Item("Debug", "Any CPU");
-            // A configuration missing from the project is skipped by the null check below.
-            Configuration pConfigRelease = proj.ConfigurationManager.Item("Release", "Any CPU");
+            // A configuration missing from the project makes the lookup throw; it stays null and is
+            // skipped by the null check below.
+            Configuration pConfigDebug = null, pConfigRelease = null;
+            try { pConfigDebug = proj.ConfigurationManager.Item("Debug", "Any CPU"); } catch { }
+            try { pConfigRelease = proj.ConfigurationManager.Item("Release", "Any CPU"); } catch { }
             cfgList.Add(pConfigDebug);
             cfgList.Add(pConfigRelease);
 
