@@ -55,6 +55,20 @@ namespace Tests
             return Dte.Project(Dte.CSharpKind, new Dictionary<string, object>(), vsProject.Object);
         }
 
+        /// <summary>The references command: the dialog filled from the project and answered by the user; OK updates the project.</summary>
+        private static DialogResult References(Project project, Task user)
+        {
+            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
+            {
+                dialog.FillNamespaceInfo(project, false);
+                DialogResult result = dialog.ShowDialog();
+                User.Answered(user);
+                if (result == DialogResult.OK)
+                    dialog.UpdateImportNamespaces(project);
+                return result;
+            }
+        }
+
         [Fact]
         public void ProjectReferencesAreResolvedInTheInstallWithoutSpecificVersion()
         {
@@ -108,14 +122,7 @@ namespace Tests
                 User.Find<Button>(dialog, "btnFinish").PerformClick();
             });
 
-            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
-            {
-                dialog.FillNamespaceInfo(project.Object, false);
-                DialogResult result = dialog.ShowDialog();
-                User.Answered(user);
-                Assert.Equal(DialogResult.OK, result);
-                dialog.UpdateImportNamespaces(project.Object);
-            }
+            Assert.Equal(DialogResult.OK, References(project.Object, user));
 
             // The stand-in install has the Desktop and Engine kits: the default features of these two only.
             Assert.Equal(new[]
@@ -151,14 +158,7 @@ namespace Tests
                 User.Find<Button>(dialog, "btnFinish").PerformClick();
             });
 
-            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
-            {
-                dialog.FillNamespaceInfo(project.Object, false);
-                DialogResult result = dialog.ShowDialog();
-                User.Answered(user);
-                Assert.Equal(DialogResult.OK, result);
-                dialog.UpdateImportNamespaces(project.Object);
-            }
+            Assert.Equal(DialogResult.OK, References(project.Object, user));
 
             system.As<Reference>().Verify(r => r.Remove());
             Assert.Equal(new[] { "System" }, imports);
@@ -199,14 +199,9 @@ namespace Tests
                 dialog.Close();
             });
 
-            using (AddReferences dialog = new AddReferences(ArcGISProduct.Unknown, ArcGISApp.None, null))
-            {
-                Mock<Project> project = ProjectWith();
-                project.SetupGet(p => p.Globals).Returns(Mock.Of<Globals>());
-                dialog.FillNamespaceInfo(project.Object, false);
-                dialog.ShowDialog();
-                User.Answered(user);
-            }
+            Mock<Project> project = ProjectWith();
+            project.SetupGet(p => p.Globals).Returns(Mock.Of<Globals>());
+            References(project.Object, user);
 
             string[] all = { "ESRI.ArcGIS.ADF", "ESRI.ArcGIS.AxControls", "ESRI.ArcGIS.Geoprocessor", "ESRI.ArcGIS.System", "ESRI.ArcGIS.SystemUI" };
             // Desktop's features hold neither the Engine controls nor the geoprocessor; the Mapping block holds the controls alone.
