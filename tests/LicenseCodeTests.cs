@@ -229,6 +229,46 @@ namespace Tests
         }
 
         [Fact]
+        public void AVisualBasicApplicationWithoutEventsGetsThemInAPartialMyApplicationClass()
+        {
+            Mock<CodeClass2> app = Class(VB, "app");
+            app.Setup(c => c.get_IsDerivedFrom("Microsoft.VisualBasic.ApplicationServices.WindowsFormsApplicationBase")).Returns(true);
+            app.SetupGet(c => c.Parts).Returns(Dte.Elements(app.Object));
+            app.As<CodeClass>().SetupGet(c => c.Members).Returns(Dte.Elements());
+            Mock<Project> project = Dte.Project(VSLangProj.PrjKind.prjKindVBProject, new Dictionary<string, object> { { "DefaultNamespace", "Roads" } }, null);
+            project.SetupGet(p => p.FullName).Returns(Path.Combine(Toolboxes.NewDir(), "Roads.vbproj"));
+            project.SetupGet(p => p.DTE).Returns(new Mock<DTE>().Object);
+            Mock<ProjectItem> appFile = new Mock<ProjectItem>();
+            appFile.SetupGet(i => i.ContainingProject).Returns(project.Object);
+            app.As<CodeClass>().SetupGet(c => c.ProjectItem).Returns(appFile.Object);
+
+            // ApplicationEvents.vb as the IDE adds it, and the class added to it.
+            FakeText text = new FakeText("Private Sub MyApplication_Startup()\nEnd Sub");
+            Mock<CodeFunction> startup = new Mock<CodeFunction>();
+            startup.Setup(f => f.GetEndPoint(vsCMPart.vsCMPartHeader)).Returns(text.Point(text.ToString().IndexOf('\n')));
+            Mock<CodeClass2> events = new Mock<CodeClass2>();
+            Mock<CodeClass> eventsClass = events.As<CodeClass>();
+            eventsClass.SetupGet(c => c.Name).Returns("MyApplication");
+            eventsClass.SetupGet(c => c.Members).Returns(Dte.Elements());
+            events.SetupGet(c => c.Parts).Returns(Dte.Elements(events.Object));
+            eventsClass.Setup(c => c.AddFunction("MyApplication_Startup", vsCMFunction.vsCMFunctionSub, It.IsAny<object>(), It.IsAny<object>(), vsCMAccess.vsCMAccessPrivate, It.IsAny<object>()))
+                .Returns(startup.Object);
+            Mock<CodeNamespace> my = new Mock<CodeNamespace>();
+            my.Setup(n => n.AddClass("MyApplication", It.IsAny<object>(), It.IsAny<object>(), It.IsAny<object>(), vsCMAccess.vsCMAccessProject)).Returns(eventsClass.Object);
+            Mock<ProjectItem> eventsFile = new Mock<ProjectItem>();
+            eventsFile.Setup(i => i.FileCodeModel.AddNamespace("My", It.IsAny<object>())).Returns(my.Object);
+            eventsClass.SetupGet(c => c.ProjectItem).Returns(eventsFile.Object);
+            Mock<ProjectItems> items = new Mock<ProjectItems>();
+            items.Setup(i => i.AddFromFile(It.IsAny<string>())).Returns(eventsFile.Object);
+            project.SetupGet(p => p.ProjectItems).Returns(items.Object);
+
+            Assert.Same(startup.Object, EntryExitCodePointHelper.GetVBAppStartup(app.As<CodeClass>().Object, true));
+            events.VerifySet(c => c.ClassKind = vsCMClassKind.vsCMClassKindPartialClass);
+            events.VerifySet(c => c.DataTypeKind = vsCMDataTypeKind.vsCMDataTypeKindPartial);
+            Assert.Equal("Private Sub MyApplication_Startup() Handles Me.Startup\nEnd Sub", text.ToString());
+        }
+
+        [Fact]
         public void LicenseCodeWithNoPlaceForItsShutdownIsReportedAsAFailure()
         {
             // Existing license code in a function that is neither Main, a VB startup event nor in a form.
