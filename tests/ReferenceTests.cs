@@ -209,6 +209,53 @@ namespace Tests
                 all.Except(new[] { "ESRI.ArcGIS.AxControls" }).ToArray() }, shown);
         }
 
+        /// <summary>Ctrl held down: the tests have no keyboard, so Control.ModifierKeys answers Ctrl while this is set.</summary>
+        private static bool ctrlHeld;
+
+        private static bool HeldKeys(ref Keys __result)
+        {
+            if (ctrlHeld)
+                __result = Keys.Control;
+            return !ctrlHeld;
+        }
+
+        [Fact]
+        public void ACtrlClickOnTheSelectedAssemblyTakesItOutOfTheSelection()
+        {
+            new HarmonyLib.Harmony("tests.ctrl").Patch(HarmonyLib.AccessTools.PropertyGetter(typeof(Control), nameof(Control.ModifierKeys)),
+                new HarmonyLib.HarmonyMethod(typeof(ReferenceTests), nameof(HeldKeys)));
+            List<TreeNode> selected = null;
+            bool highlighted = true;
+            Task user = User.Answers<AddReferences>(dialog =>
+            {
+                MultiSelectTreeView tree = User.Find<MultiSelectTreeView>(User.Find<ReferencePicker>(dialog, "referencePicker1"), "tvwAssems");
+                tree.Nodes["Engine (Core)"].Expand();
+                TreeNode assembly = tree.Nodes["Engine (Core)"].Nodes[0];
+                tree.SelectedNode = assembly;
+                ctrlHeld = true;
+                try
+                {
+                    // The click the tree view raises for the mouse.
+                    typeof(TreeView).GetMethod("OnNodeMouseClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                        .Invoke(tree, new object[] { new TreeNodeMouseClickEventArgs(assembly, MouseButtons.Left, 1, 0, 0) });
+                }
+                finally
+                {
+                    ctrlHeld = false;
+                }
+                selected = tree.SelectedNodes.ToList();
+                highlighted = assembly.BackColor == System.Drawing.SystemColors.Highlight;
+                dialog.Close();
+            });
+
+            Mock<Project> project = ProjectWith();
+            project.SetupGet(p => p.Globals).Returns(Mock.Of<Globals>());
+            References(project.Object, user);
+
+            Assert.Empty(selected);
+            Assert.False(highlighted);
+        }
+
         [Fact]
         public void TheToolboxCommandReferencesTheToolboxAssemblyAndListsTheToolsLeftOut()
         {
