@@ -679,10 +679,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			using (StreamReader sr = new StreamReader(fs))
 			{
 				// Leading and trailing whitespace is trimmed from the template text.
-				string code = sr.ReadToEnd().Trim();
-				sr.Close();
-				fs.Close();
-				return code;
+				return sr.ReadToEnd().Trim();
 			}
 		}
 

@@ -2129,7 +2129,10 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                 bool found = false;
                 foreach (TreeNode node in listed) {
                     m_searchName = node.Name;
-                    found = found || MatchItemsWithName(item);
+                    if (MatchItemsWithName(item)) {
+                        found = true;
+                        break;
+                    }
                 }
                 if (!found)
                     removeItems.Add(item);
