@@ -143,7 +143,7 @@ namespace Tests
         public void TheCommandTableNamesThePackagesCommands()
         {
             System.Xml.XmlDocument vsct = new System.Xml.XmlDocument();
-            vsct.Load(Path.Combine(Toolboxes.RepoRoot, "001_ESRIArcGISIntegrationVS2005", "ArcGISIntegration.vsct"));
+            vsct.Load(Path.Combine(Toolboxes.RepoRoot, "ESRI.ArcGIS.Integration.VS2005", "ArcGISIntegration.vsct"));
             System.Xml.XmlNamespaceManager ns = new System.Xml.XmlNamespaceManager(vsct.NameTable);
             ns.AddNamespace("v", "http://schemas.microsoft.com/VisualStudio/2005-10-18/CommandTable");
             Func<string, string> symbol = xpath => vsct.SelectSingleNode(xpath, ns).Value;
