@@ -160,29 +160,29 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
                         if (EntryExitCodePointHelper.MatchMainSignature(activeFunction)) // put shutdown after startup if the method is just Main()
                         {
-                            EditPoint such = (activeFunction.GetEndPoint(vsCMPart.vsCMPartBody).CreateEditPoint() as EditPoint);
+                            EditPoint shutdownPoint = activeFunction.GetEndPoint(vsCMPart.vsCMPartBody).CreateEditPoint();
                             // When the closing line of Main holds text, for example "}", a blank
                             // line is opened above it so the shutdown code goes inside the body.
-                            if (such.LineLength > 0) 
+                            if (shutdownPoint.LineLength > 0) 
                             {
                                 // insert a new line above the end of the method body
-                                such.StartOfLine();
-                                ((EditPoint2)such).InsertNewLine(1);
-                                such.LineUp(1);
-                                such.StartOfLine();
+                                shutdownPoint.StartOfLine();
+                                ((EditPoint2)shutdownPoint).InsertNewLine(1);
+                                shutdownPoint.LineUp(1);
+                                shutdownPoint.StartOfLine();
                             }
 
                             // if startup == end point of method (i.e. Main(...) { }) add a newline, or the shutdown point will go past the closing bracket
-                            if (!such.GreaterThan(parts.StartUp.Bracket.EndPoint))
+                            if (!shutdownPoint.GreaterThan(parts.StartUp.Bracket.EndPoint))
                             {
                                 // For a body such as "Main() { }", the end of the body does not
                                 // lie past the startup point. A new line is added so the shutdown
                                 // point follows the startup code.
-                                such.EndOfLine();
-                                ((EditPoint2)such).InsertNewLine(1);
+                                shutdownPoint.EndOfLine();
+                                ((EditPoint2)shutdownPoint).InsertNewLine(1);
                             }
 
-                            sd.StartPoint = such.CreateEditPoint();
+                            sd.StartPoint = shutdownPoint.CreateEditPoint();
                             sd.EndPoint = sd.StartPoint;
                         }
                         else
@@ -234,12 +234,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
                             IDEWorker.AddReferences(proj, refs, false);
 
                             //build variable handling required code
-                            CodeFunction startupClass = GetFunctionAtPoint(parts.StartUp.Bracket.StartPoint);
-                            CodeFunction shutdownClass = GetFunctionAtPoint(parts.Shutdown.StartPoint);
+                            CodeFunction startupFunction = GetFunctionAtPoint(parts.StartUp.Bracket.StartPoint);
+                            CodeFunction shutdownFunction = GetFunctionAtPoint(parts.Shutdown.StartPoint);
 
                             // If either point does not lie inside a function, both brackets are
                             // cleared so the failure check reports it.
-                            if (startupClass == null || shutdownClass == null)
+                            if (startupFunction == null || shutdownFunction == null)
                             {
                                 parts.StartUp.Bracket = null;
                                 parts.Shutdown = null;
@@ -251,12 +251,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                 {
                                     // The warning is added to the task list, but insertion still
                                     // goes ahead.
-                                    if (EntryExitCodePointHelper.IsFormOnLoad(startupClass))
+                                    if (EntryExitCodePointHelper.IsFormOnLoad(startupFunction))
                                     {
                                         ErrorTask t = new ErrorTask();
                                         t.ErrorCategory = TaskErrorCategory.Warning;
                                         t.Text = ArcGISIntegration.GetResourceString("LicenseInitFormOnLoadWarning");
-                                        t.Document = startupClass.ProjectItem.get_FileNames(0);
+                                        t.Document = startupFunction.ProjectItem.get_FileNames(0);
                                         t.Line = parts.StartUp.Bracket.StartPoint.Line;
                                         t.Column = parts.StartUp.Bracket.StartPoint.LineCharOffset;
                                         tasks.Add(t);
@@ -267,29 +267,29 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                 // Otherwise the existing one is updated against the startup class.
                                 if (parts.LicenseVariable == null)
                                 {
-                                    parts.LicenseVariable = lic.CreateInitializeVariable(startupClass, "");
+                                    parts.LicenseVariable = lic.CreateInitializeVariable(startupFunction, "");
                                 }
                                 else
                                 {
-                                    lic.UpdateLicenseVariable(parts.LicenseVariable, startupClass);
+                                    lic.UpdateLicenseVariable(parts.LicenseVariable, startupFunction);
                                 }
         
                                 if (parts.LicenseVariable != null)
                                 {
 
                                     // get the namespace into the file with a using statement
-                                    CodePump.AddUsingStatements(new string[] { "ESRI.ArcGIS.esriSystem" }, startupClass.ProjectItem, true);
+                                    CodePump.AddUsingStatements(new string[] { "ESRI.ArcGIS.esriSystem" }, startupFunction.ProjectItem, true);
 
                                     // KeepMarkers preserves markers in the replaced range, and
                                     // Autoformat formats the inserted text.
                                     int replaceOptions = (int)(vsEPReplaceTextOptions.vsEPReplaceTextKeepMarkers | vsEPReplaceTextOptions.vsEPReplaceTextAutoformat);
          
                                     // build startup code
-                                    string startupCode = lic.ConstructStartupCode(startupClass, parts.LicenseVariable, parts.StartUp.ProductCodes, parts.StartUp.ExtensionCodes, parts.StartUp.ShutdownWhenFail);
+                                    string startupCode = lic.ConstructStartupCode(startupFunction, parts.LicenseVariable, parts.StartUp.ProductCodes, parts.StartUp.ExtensionCodes, parts.StartUp.ShutdownWhenFail);
                                                 
                                     // insert into startup location
-                                    EditPoint startupStart = parts.StartUp.Bracket.StartPoint.CreateEditPoint() as EditPoint;
-                                    EditPoint startupEnd = parts.StartUp.Bracket.EndPoint.CreateEditPoint() as EditPoint;
+                                    EditPoint startupStart = parts.StartUp.Bracket.StartPoint.CreateEditPoint();
+                                    EditPoint startupEnd = parts.StartUp.Bracket.EndPoint.CreateEditPoint();
                                     // When text follows the end point, the line is split so the
                                     // replacement does not run into that text.
                                     if (!startupEnd.AtEndOfLine)
@@ -300,15 +300,15 @@ namespace ESRI.ArcGIS.Integration.VS2005
                                     startupStart.ReplaceText(parts.StartUp.Bracket.EndPoint, startupCode, replaceOptions);
 
                                     // get the namespace into the file with a using statement
-                                    CodePump.AddUsingStatements(new string[] { "ESRI.ArcGIS.esriSystem" }, shutdownClass.ProjectItem, true);
+                                    CodePump.AddUsingStatements(new string[] { "ESRI.ArcGIS.esriSystem" }, shutdownFunction.ProjectItem, true);
 
                                     // alter shutdown process code
-                                    EditPoint shutdownStart = parts.Shutdown.StartPoint.CreateEditPoint() as EditPoint;
+                                    EditPoint shutdownStart = parts.Shutdown.StartPoint.CreateEditPoint();
 
-                                    string shutdownCode = lic.ConstructShutdownCode(shutdownClass, parts.LicenseVariable);
+                                    string shutdownCode = lic.ConstructShutdownCode(shutdownFunction, parts.LicenseVariable);
 
                                     //Insert a new line before inserting to not disturb indendt
-                                    EditPoint shutdownEnd = parts.Shutdown.EndPoint.CreateEditPoint() as EditPoint;
+                                    EditPoint shutdownEnd = parts.Shutdown.EndPoint.CreateEditPoint();
                                     // This split is done for the same reason as on the startup
                                     // side.
                                     if (!shutdownEnd.AtEndOfLine)
@@ -548,17 +548,17 @@ namespace ESRI.ArcGIS.Integration.VS2005
         private List<CodeVariable> MatchLicenseVariable(string typeName, CodeElement diagnosticElement)
         {
             List<CodeElement> diagnosticVariables = EntryExitCodePointHelper.ElementsOfType(diagnosticElement, vsCMElement.vsCMElementVariable);
-            List<CodeVariable> licictizerVariables = new List<CodeVariable>();
+            List<CodeVariable> licenseVariables = new List<CodeVariable>();
             foreach (CodeElement variableElement in diagnosticVariables)
             {
                 if (variableElement != null)
                 {
                     CodeVariable2 variable = variableElement as CodeVariable2;
                     if (variable.Type.AsFullName == typeName)
-                        licictizerVariables.Add(variableElement as CodeVariable);
+                        licenseVariables.Add(variableElement as CodeVariable);
                 }
             }
-            return licictizerVariables;
+            return licenseVariables;
         }
     }
 }

@@ -124,11 +124,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		public bool AddClass(CodeClass scratchClass)
 		{
-			CustomizationHelper helper = m_custHelper;
 			selectedProduct(cboProduct);
 			// Requires a selected base. Finish is enabled only while lstBases.SelectedIndex > -1.
 			string baseComponentLabel = lstBases.SelectedItem.ToString();
-			CustomizationBase baseComponent = helper.GetCustomization(baseComponentLabel);
+			CustomizationBase baseComponent = m_custHelper.GetCustomization(baseComponentLabel);
 			StringCollection itfColl = new StringCollection();
 
 			// Acquire base interfaces from base customization, then tack on the optional interfaces.
@@ -203,11 +202,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// <param name="e"></param>
 		private void cboProduct_SelectedIndexChanged(object sender, EventArgs e)
 		{
-			CustomizationHelper helper = m_custHelper;
 			ArcGISProduct product = selectedProduct(cboProduct);
 			// Groups may return null or an empty array. Either one disables the group and base
 			// lists.
-			string[] items = helper.Groups(product);
+			string[] items = m_custHelper.Groups(product);
 
 			cboGroup.SuspendLayout();
 			// Resetting the group first runs cboGroup_SelectedIndexChanged, which empties the base
@@ -237,9 +235,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				return;
 			}
 			string groupName = cboGroup.SelectedItem.ToString();
-			CustomizationHelper helper = m_custHelper;
 			ArcGISProduct product = selectedProduct(cboProduct);
-			StringCollection coll = helper.Bases(product, groupName);
+			StringCollection coll = m_custHelper.Bases(product, groupName);
 			lstBases.SuspendLayout();
 			if (coll.Count > 0)
 			{
@@ -273,11 +270,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				}
 				string groupName = cboGroup.SelectedItem.ToString();
 
-				CustomizationHelper helper = m_custHelper;
-				ArcGISProduct product = selectedProduct(cboProduct);
+					ArcGISProduct product = selectedProduct(cboProduct);
 				string baseComponentLabel = lstBases.SelectedItem.ToString();
 
-				CustomizationBase baseComponent = helper.GetCustomization(baseComponentLabel);
+				CustomizationBase baseComponent = m_custHelper.GetCustomization(baseComponentLabel);
 				if (baseComponent == null)
 				{
 					cleanup();
@@ -312,16 +308,16 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				}
 
 				// Handle the optional interfaces listbox
-				string[] optConstrFrameworks = baseComponent.OptionalInterfaces;
+				string[] optionalInterfaces = baseComponent.OptionalInterfaces;
 				// Both lists are cleared so optional interfaces picked for another base are
 				// dropped.
 				lstInterfaces.Items.Clear();
 				lstOptInterfaces.Items.Clear();
-				if(optConstrFrameworks != null && optConstrFrameworks.Length>0)
+				if(optionalInterfaces != null && optionalInterfaces.Length>0)
 				{
 					lstInterfaces.Enabled =  lstOptInterfaces.Enabled = true;
-					foreach(string aConstrFramework in optConstrFrameworks)
-						lstInterfaces.Items.Add(aConstrFramework);
+					foreach(string optionalInterface in optionalInterfaces)
+						lstInterfaces.Items.Add(optionalInterface);
 				}
 				else
 					lstInterfaces.Enabled = lstOptInterfaces.Enabled = btnAddInterface.Enabled

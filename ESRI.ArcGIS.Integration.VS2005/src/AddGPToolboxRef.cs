@@ -88,7 +88,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 		/// <summary>
 		/// Generates the default assembly name based on the toolbox name.
 		/// </summary>
-		private string DefaultAssemlbyName() {
+		private string DefaultAssemblyName() {
 			// Spaces are removed, a leading digit gets "_", and other characters outside letters,
 			// digits, '.' and '_' become '_'. For example, "3d Tools-v2.tbx" becomes
 			// "_3dTools_v2", and "a..b" becomes "a._b".
@@ -137,7 +137,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			// Both names are regenerated on every change to a valid, existing toolbox path, which
 			// overwrites any names the user typed earlier.
 			if (IsValidToolbox(tbToolbox.Text) && File.Exists(tbToolbox.Text)) {
-				tbAssemblyName.Text = DefaultAssemlbyName();
+				tbAssemblyName.Text = DefaultAssemblyName();
 				tbNamespace.Text = DefaultNamespace();
 			} 
 			btnNext.Enabled = IsOkToFinish();
@@ -451,8 +451,6 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 			// set by an earlier attempt carries over.
 			this.LoadGPUtilTypes();
 
-			FileInfo toolboxFi = new FileInfo(@toolbox);
-
 			string projFile = m_selectedProj.Properties.Item("FullPath").Value.ToString();
 			FileInfo projInfo = new FileInfo(projFile);
 
@@ -616,8 +614,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 				// A UNC path names its machine between the leading "\\" and the next backslash, so
 				// "\\srv\share\a.tbx" yields "srv", which is passed on as the remote machine.
 				string remote = tbToolbox.Text.Substring(2, tbToolbox.Text.IndexOf(@"\", 2) - 2);
-				string toolbox = tbToolbox.Text;
-				if (GenerateAssembly(toolbox, remote)) {
+				if (GenerateAssembly(tbToolbox.Text, remote)) {
 					// Setting DialogResult closes the modal form. After a failure the dialog stays
 					// open so the user can change the inputs.
 					base.DialogResult = DialogResult.OK;

@@ -81,24 +81,24 @@ namespace ESRI.ArcGIS.Integration.VS2005
             //first, let's get the list of ArcGIS Engine Assemblies.
             List<string> refs = IDEWorker.GetESRIReferences(p, true);
             refs.Sort();
-            foreach (string argisAssembly in refs)
+            foreach (string arcgisAssembly in refs)
             {
                 //name without path.
                 string name = string.Empty;
-                if (File.Exists(argisAssembly))
+                if (File.Exists(arcgisAssembly))
                 {
-                    name = Path.GetFileNameWithoutExtension(argisAssembly);
+                    name = Path.GetFileNameWithoutExtension(arcgisAssembly);
                 }
                 else
                 {
-                    name = (new AssemblyName(argisAssembly)).Name;
+                    name = (new AssemblyName(arcgisAssembly)).Name;
                 }
                 // The node key is lowercased. ExcludeReferences later passes this lowercased key
                 // to RemoveReferences, not the original string.
-                TreeNode n = refNode.Nodes.Add(argisAssembly.ToLower(),name, 0, 0);
+                TreeNode n = refNode.Nodes.Add(arcgisAssembly.ToLower(),name, 0, 0);
                 n.Checked = true;
 
-                List<string> nsList = GetNamespaces(argisAssembly);
+                List<string> nsList = GetNamespaces(arcgisAssembly);
                 // RemoveReference and UnremoveReference read this list back. GetNamespaces never
                 // returns null, only an empty list.
                 n.Tag = nsList;
@@ -463,35 +463,35 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// ".dll" is appended unless it is already there, for example "Foo.Bar" becomes
         /// "Foo.Bar.dll". Any failure gives an empty list.
         /// </summary>
-        private static List<string> GetNamespaces(string argisAssemblyName)
+        private static List<string> GetNamespaces(string arcgisAssemblyName)
         {
-            string argisAssemblyPath = string.Empty;
-            if (File.Exists(argisAssemblyName))
+            string arcgisAssemblyPath = string.Empty;
+            if (File.Exists(arcgisAssemblyName))
             {
-                argisAssemblyPath = argisAssemblyName;
+                arcgisAssemblyPath = arcgisAssemblyName;
             }
             else
             {
-                argisAssemblyPath = System.IO.Path.Combine(ArcGISDotNetPath, argisAssemblyName);
+                arcgisAssemblyPath = System.IO.Path.Combine(ArcGISDotNetPath, arcgisAssemblyName);
                 
 
-                if (!Path.HasExtension(argisAssemblyPath) || 
-                    Path.GetExtension(argisAssemblyPath).ToLower()!=".dll")
-                    argisAssemblyPath += ".dll";
+                if (!Path.HasExtension(arcgisAssemblyPath) || 
+                    Path.GetExtension(arcgisAssemblyPath).ToLower()!=".dll")
+                    arcgisAssemblyPath += ".dll";
             }
 
             // An assembly found on disk is loaded by path. Otherwise it is loaded by its display
             // name.
             bool directLoadable = false;
             AssemblyName asmName = null;
-            if (File.Exists(argisAssemblyPath))
+            if (File.Exists(arcgisAssemblyPath))
             {
                 directLoadable = true;
-                asmName = AssemblyName.GetAssemblyName(argisAssemblyPath);
+                asmName = AssemblyName.GetAssemblyName(arcgisAssemblyPath);
             }
             else
             {
-                asmName = new AssemblyName(argisAssemblyName);
+                asmName = new AssemblyName(arcgisAssemblyName);
             }
 
             List<string> namespaces = new List<string>();
@@ -522,7 +522,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     if (asm == null)
                     {
                         if (directLoadable)
-                            asm = System.Reflection.Assembly.ReflectionOnlyLoadFrom(argisAssemblyPath);
+                            asm = System.Reflection.Assembly.ReflectionOnlyLoadFrom(arcgisAssemblyPath);
                         else
                             asm = System.Reflection.Assembly.ReflectionOnlyLoad(asmName.FullName);
                     }
@@ -646,9 +646,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
         {
             List<string> validESRINamespaces = new List<string>();
             List<string> refs = IDEWorker.GetESRIReferences(p, true);
-            foreach (string argisAssembly in refs)
+            foreach (string arcgisAssembly in refs)
             {
-                List<string> nsList = GetNamespaces(argisAssembly);
+                List<string> nsList = GetNamespaces(arcgisAssembly);
                 foreach (string ns in nsList)
                 {
                     if (!validESRINamespaces.Contains(ns))

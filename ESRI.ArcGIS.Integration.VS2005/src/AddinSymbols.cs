@@ -3,7 +3,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
   using System;
   using System.Collections.Generic;
   using EnvDTE;
-  using ESRI.ArcGIS.Conversion;
 
   /// <summary>
   /// Locates licensing code written by the add-in-style generator, which creates a

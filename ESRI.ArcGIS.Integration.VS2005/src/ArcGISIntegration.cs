@@ -99,10 +99,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
             if (resourceManager != null)
             {
                 Guid packageGuid = typeof(ArcGISIntegration).GUID;
-                // hr == 0 is S_OK; any other result means the shell could not supply the string,
-                // so the local resources are tried instead.
+                // Any result other than S_OK means the shell could not supply the string, so the
+                // local resources are tried instead.
                 int hr = resourceManager.LoadResourceString(ref packageGuid, -1, resourceName, out resource);
-                if (hr == 0)
+                if (hr == VSConstants.S_OK)
                 {
                     return resource;
                 }
@@ -263,7 +263,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// </summary>
         private void ForceToolboxRefresh()
         {
-            IVsUIShell shell = (IVsUIShell)GetService(typeof(SVsUIShell));
             IVsPackage GACPackage = GetService(typeof(Package)) as IVsPackage;
             GACPackage.ResetDefaults((uint)__VSPKGRESETFLAGS.PKGRF_TOOLBOXITEMS);
         }
@@ -312,7 +311,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             // Buildevnts_OnBuildBegin.
             if (!this.m_bRepairLink) return;
 
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Project p = ide.Solution.Projects.Item(Project);
             if (p == null) return;
 
@@ -361,7 +360,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// </summary>
         private Project PreliminaryProjectCheck(MenuCommand cmd, bool excludeSmartDeviceProj, bool excludeWebsite)
         {
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Array activeProjects = null;
             try
             {
@@ -493,7 +492,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         private void insertUsingItem_BeforeQueryStatus(object sender, System.EventArgs e)
         {
             MenuCommand mc = (MenuCommand)sender;
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             mc.Visible = false;
             if(ide.ActiveDocument.Language == "Basic" || ide.ActiveDocument.Language == "CSharp")
             {
@@ -515,7 +514,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// </summary>
         private void ImpersonationCallback(object sender, System.EventArgs e)
         {
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Project p = IDEWorker.GetSelectedProject(ide,false);
             if (p.Object is VsWebSite.VSWebSite)
             {
@@ -541,7 +540,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 WarningUIHelper.NoArcGISInstalledMessage(string.Empty);
                 return;
             }
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             ProjectItems pis = IDEWorker.GetSelectedProjectItems(ide);
             if (pis == null)
             {
@@ -582,7 +581,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 WarningUIHelper.NoArcGISInstalledMessage(string.Empty);
                 return;
             }
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Project p = IDEWorker.GetSelectedProject(ide,true);
 
             // The reference dialog is kept between uses so its settings persist until Dispose.
@@ -604,7 +603,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 WarningUIHelper.NoArcGISInstalledMessage(string.Empty);
                 return;
             }
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             AddGPToolboxRef gpRefForm = new AddGPToolboxRef(ide);
             if (gpRefForm.ShowDialog() == DialogResult.OK)
             {
@@ -620,7 +619,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 WarningUIHelper.NoArcGISInstalledMessage(string.Empty);
                 return;
             }
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Project proj = IDEWorker.GetSelectedProject(ide,false);
 
             AOInitializeSymbol aoLookup = new AOInitializeSymbol();
@@ -646,7 +645,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             else
             {
                 AddLicense licenseDlg = new AddLicense();
-                licenseDlg.IDE = (DTE)this.IDE;
+                licenseDlg.IDE = this.IDE;
                 licenseDlg.StartupObjectName = codeParts.EntryPointClass.FullName;
                 licenseDlg.PrepareLicenseOptions(ArcGISProduct.Unknown,
                         codeParts.StartUp?.ProductCodes, codeParts.StartUp?.ExtensionCodes, codeParts.StartUp != null && codeParts.StartUp.ShutdownWhenFail);
@@ -683,7 +682,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         }
         private void errorTask_Help(object sender, EventArgs e)
         {
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             IDEWorker.ShowVSHelp(ide,
                    @"ms-help://ESRI.EDNv9.2/NET/5a8f79ef-88eb-4414-9907-3b13fe5c91f5.htm");            
         }
@@ -696,7 +695,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 return;
             }
 
-            DTE ide = (DTE)this.IDE;
+            DTE ide = this.IDE;
             Document curDoc = ide.ActiveDocument;
             List<string> namespaces = AddReferences.GetESRICacheNamespaces(curDoc.ProjectItem.ContainingProject);
             // With no cached namespaces the user is offered the reference dialog first; the cache

@@ -36,7 +36,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// Kept as a field so the same delegate can be removed and re-added around bulk refills of
 		/// lstGroup.
 		/// </summary>
-		private	ItemCheckEventHandler m_itemCheckE;
+		private	ItemCheckEventHandler m_itemCheckHandler;
 		private System.Windows.Forms.Label lblFilter;
 		private System.Windows.Forms.Button btnCancel;
 		private System.Windows.Forms.Button btnOK;
@@ -63,7 +63,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			m_picker = picker;
 			// Not wired in the designer; ResetList and FillList attach it only after lstGroup is
 			// filled, so filling never fires it.
-			m_itemCheckE = new ItemCheckEventHandler(this.lstGroup_ItemCheck);
+			m_itemCheckHandler = new ItemCheckEventHandler(this.lstGroup_ItemCheck);
 		}
 		#endregion Constructors
 		#region General Overrides
@@ -263,23 +263,23 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 			// fill in group list
 			// prevent fire event
-			lstGroup.ItemCheck -= m_itemCheckE;
+			lstGroup.ItemCheck -= m_itemCheckHandler;
 			lstGroup.Items.Clear();
 			lstGroup.Items.AddRange(m_picker.FilterGroups);
 			// reactive event
-			lstGroup.ItemCheck += m_itemCheckE;
+			lstGroup.ItemCheck += m_itemCheckHandler;
 
 			// fill in category list
 			lstCategories.Items.Clear();
 
 			// select common component category
-			int common = lstGroup.Items.IndexOf("*Common");
+			int common = lstGroup.Items.IndexOf(ComponentCategoryPicker.CommonGroup);
 			if( common > -1 )
 				lstGroup.SetItemChecked(common, true);
 			// Keeps the picker's remembered groups in step with the single "*Common" group just
 			// checked.
 			m_picker.SelectedGroups.Clear();
-			m_picker.SelectedGroups.Add("*Common");
+			m_picker.SelectedGroups.Add(ComponentCategoryPicker.CommonGroup);
 			FormatRegisteredCategories();
 			// At least one category must be checked before OK is allowed.
 			btnOK.Enabled = (lstCategories.CheckedIndices.Count > 0);
@@ -298,12 +298,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			ResetCollections(false);
 
 			// prevent fire event
-			lstGroup.ItemCheck -= m_itemCheckE;
+			lstGroup.ItemCheck -= m_itemCheckHandler;
 			lstCategories.Items.Clear();
 			lstGroup.Items.Clear();
 			lstGroup.Items.AddRange(m_picker.FilterGroups);
 			// reactive event
-			lstGroup.ItemCheck += m_itemCheckE;
+			lstGroup.ItemCheck += m_itemCheckHandler;
 
 			StringCollection selected = m_picker.SelectedGroups;
 			// Checking each remembered group fires lstGroup_ItemCheck, which fills lstCategories
@@ -729,30 +729,30 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				{
 					// The flag is true when any group is fully checked, which is when Clear All
 					// has something to do.
-					bool allUnchecked = false;
+					bool enable = false;
 					foreach(int idx in CheckParent.CheckedIndices)
 					{
 						if( CheckParent.GetItemCheckState(idx) == CheckState.Checked)
 						{
-							allUnchecked = true;
+							enable = true;
 							break;
 						}
 					}
-					mnuClear.Enabled = allUnchecked;
+					mnuClear.Enabled = enable;
 					// With every row checked or gray, Select All stays enabled only while some row
 					// is gray.
 					if(CheckParent.CheckedIndices.Count == CheckParent.Items.Count )
 					{
-						allUnchecked = false;
+						enable = false;
 						foreach(int idx in CheckParent.CheckedIndices)
 						{
 							if( CheckParent.GetItemCheckState(idx) == CheckState.Indeterminate)
 							{
-								allUnchecked = true;
+								enable = true;
 								break;
 							}
 						}
-						mnuSel.Enabled = allUnchecked;
+						mnuSel.Enabled = enable;
 					}
 					else
 					{
@@ -865,7 +865,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			// clear all
 			mnuClear_Click(lstGroup, new EventArgs());
 			// select *Common
-			int idx = lstGroup.Items.IndexOf("*Common");
+			int idx = lstGroup.Items.IndexOf(ComponentCategoryPicker.CommonGroup);
 			// Without a "*Common" group the list is only cleared.
 			if( idx > -1)
 			{

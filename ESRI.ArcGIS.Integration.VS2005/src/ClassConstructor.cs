@@ -207,12 +207,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				case vsCMElement.vsCMElementFunction:
 				{
 					// add the stub method
-					CodeFunction temp = (CodeFunction)template;
+					CodeFunction interfaceFunction = (CodeFunction)template;
 					CodeFunction newFunc = cclass.AddFunction( newFullName, 
-                        temp.FunctionKind, temp.Type, -1, temp.Access, -1 );
+                        interfaceFunction.FunctionKind, interfaceFunction.Type, -1, interfaceFunction.Access, -1 );
 
 					// add the parameters
-                    foreach (CodeParameter2 param in temp.Parameters)
+                    foreach (CodeParameter2 param in interfaceFunction.Parameters)
                     {
                         // The parameter is added and its kind is copied from the interface
                         // parameter, so that a ref or out parameter matches the interface.
@@ -234,37 +234,37 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				}
 				case vsCMElement.vsCMElementProperty:
 				{
-					CodeProperty temp = (CodeProperty)template;
+					CodeProperty interfaceProperty = (CodeProperty)template;
 					// An empty accessor name tells AddProperty to omit that accessor. A getter or
 					// setter that cannot be read is treated as absent.
-					string template_get = string.Empty, template_set = string.Empty;
+					string getterName = string.Empty, setterName = string.Empty;
 					try
 					{
-						if ( temp.Getter != null )
-                            template_get = newFullName;
+						if ( interfaceProperty.Getter != null )
+                            getterName = newFullName;
 					}
                     catch { }
                     try
                     {
-                        if (temp.Setter != null)
-                            template_set = newFullName;
+                        if (interfaceProperty.Setter != null)
+                            setterName = newFullName;
                     }
                     catch { }
 
-					CodeProperty property = cclass.AddProperty( template_get, template_set, 
-                        temp.Type, -1, temp.Access, -1 );
+					CodeProperty property = cclass.AddProperty( getterName, setterName, 
+                        interfaceProperty.Type, -1, interfaceProperty.Access, -1 );
 
 					// add comments
-					if ( template_get != string.Empty )
+					if ( getterName != string.Empty )
 					{
                         EditPoint editPoint = CodeInsertionPoint.StartCodeLineMethod(property.Getter as CodeElement);
-                        string comment = string.Format(ArcGISIntegration.GetResourceString("CommentsTODOPropertyGet"), m_comment, cclass.Name, template_get, Environment.NewLine);
+                        string comment = string.Format(ArcGISIntegration.GetResourceString("CommentsTODOPropertyGet"), m_comment, cclass.Name, getterName, Environment.NewLine);
 						editPoint.Insert( comment );
 					}
-					if ( template_set != string.Empty )
+					if ( setterName != string.Empty )
 					{
                         EditPoint editPoint = CodeInsertionPoint.StartCodeLineMethod(property.Setter as CodeElement);
-                        string comment = string.Format(ArcGISIntegration.GetResourceString("CommentsTODOPropertySet"), m_comment, cclass.Name, template_set, Environment.NewLine);
+                        string comment = string.Format(ArcGISIntegration.GetResourceString("CommentsTODOPropertySet"), m_comment, cclass.Name, setterName, Environment.NewLine);
 						editPoint.Insert( comment );
 					}
 					

@@ -43,8 +43,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             // The document is activated before the edit point is made, so callers can edit an open
             // buffer.
             IDEWorker.ActivateCodeDocument(vbClass.ProjectItem, false);
-            EditPoint point2strt = code_end.CreateEditPoint();
-            return point2strt;
+            return code_end.CreateEditPoint();
         }
 
 
@@ -140,48 +139,48 @@ namespace ESRI.ArcGIS.Integration.VS2005
         {
             //an empty class - let us just insert - there has to be a space for the class
             // we will add an empty line if we are in an empty class - less clutter
-            EditPoint point2strt = null;
+            EditPoint insertionPoint = null;
             // With no members there is no member edge to use, so the class end is used and a blank
             // line is opened for the new code.
             if (cclass.Members.Count == 0)
             {
-                point2strt = cclass.EndPoint.CreateEditPoint();
+                insertionPoint = cclass.EndPoint.CreateEditPoint();
                 switch (cclass.Language)
                 {
                     case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}":
                         // In VB the class end is after End Class; the newline goes at the start of
                         // that line, above it.
-                        point2strt.StartOfLine();
-                        point2strt.Insert(Environment.NewLine);
+                        insertionPoint.StartOfLine();
+                        insertionPoint.Insert(Environment.NewLine);
                         break;
                     case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}": //cs
                         // In C# the class end point is just past the closing brace; stepping back
                         // one character puts the newline before it.
-                        point2strt.CharLeft(1);//the end brace '}'
-                        point2strt.Insert(Environment.NewLine);
+                        insertionPoint.CharLeft(1);//the end brace '}'
+                        insertionPoint.Insert(Environment.NewLine);
                         break;
                     default:
                         return null;
                 }
 
-                return point2strt;
+                return insertionPoint;
             }
 
             if (lastline == true)
             {
                 // Members.Item is 1-based, so Count is the last member and 1 is the first.
-                point2strt = cclass.Members.Item(cclass.Members.Count).EndPoint.CreateEditPoint();
+                insertionPoint = cclass.Members.Item(cclass.Members.Count).EndPoint.CreateEditPoint();
                 // The newline is inserted at the point itself, so the returned point is where new
                 // code starts relative to that member.
-                point2strt.Insert(Environment.NewLine);
+                insertionPoint.Insert(Environment.NewLine);
             }
             else
             {
-                point2strt = cclass.Members.Item(1).StartPoint.CreateEditPoint();
-                point2strt.Insert(Environment.NewLine);
+                insertionPoint = cclass.Members.Item(1).StartPoint.CreateEditPoint();
+                insertionPoint.Insert(Environment.NewLine);
             }
 
-            return point2strt;
+            return insertionPoint;
         }
 
         ///<summary>Given a startpoint EditPoint for a code element, return the start line of the method.</summary>

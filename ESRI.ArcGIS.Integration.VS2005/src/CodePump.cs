@@ -76,9 +76,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 TextDocument txtDoc = IDEWorker.ActivateCodeDocument(prjItem, false);
 
                 // just use the normal route
-                TextPoint lastUsingPnt = null;
                 // A null limit makes the duplicate search run to the end of the file.
-                AddUsingStatements(nmsToAdd.ToArray(), txtDoc, lastUsingPnt, noDuplicates);
+                AddUsingStatements(nmsToAdd.ToArray(), txtDoc, null, noDuplicates);
             }
         }
 
@@ -94,24 +93,24 @@ namespace ESRI.ArcGIS.Integration.VS2005
         // <remarks>When checkBeforeAdd is set this method will not add a using statement that already exists in the code file</remarks>
         private static void AddUsingStatements(string[] namespaces, TextDocument doc, TextPoint limitPt, bool checkBeforeAdd)
         {
-            string wrd = string.Empty;
+            string keyword = string.Empty;
             string end = string.Empty;
-            string strg = string.Empty;
-            string strg_checker = string.Empty;
+            string commentMarker = string.Empty;
+            string keywordPattern = string.Empty;
 
             if (doc.Language.Equals("CSharp"))
             {
-                wrd = "using";
-                strg_checker = "<using";
+                keyword = "using";
+                keywordPattern = "<using";
                 end = ";";
-                strg = @"//";
+                commentMarker = @"//";
             }
             else if (doc.Language.Equals("Basic"))
             {
-                wrd = "Imports";
-                strg_checker = "<Imports";
+                keyword = "Imports";
+                keywordPattern = "<Imports";
                 end = "";
-                strg = "'";
+                commentMarker = "'";
             }
             else
             {
@@ -133,7 +132,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     sel.StartOfDocument(false);
                     // The '<' anchors the keyword at a word start, e.g. "<using:Whsystem[:Zs]*;"
                     // for the namespace System.
-                    string pat = strg_checker + @":Wh" + nmspace + @"[:Zs]*" + end;
+                    string pat = keywordPattern + @":Wh" + nmspace + @"[:Zs]*" + end;
                     while (sel.FindPattern(pat, (int)vsFindOptions.vsFindOptionsRegularExpression, ref tr_f))
                     {
                         if (limitPt != null && sel.ActivePoint.GreaterThan(limitPt))
@@ -145,7 +144,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                         sel.StartOfLine(vsStartOfLineOptions.vsStartOfLineOptionsFirstColumn, true);
                         // Any comment marker before the match means it is in a comment, so the
                         // search continues from the end of that line.
-                        if (sel.Text.IndexOf(strg) < 0)
+                        if (sel.Text.IndexOf(commentMarker) < 0)
                         {
                             alreadyinlist = true;
                             sel.MoveTo(keep.Line, keep.DisplayColumn, false);
@@ -163,7 +162,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     EditPoint firstpt = doc.StartPoint.CreateEditPoint();
                     // Each statement is inserted at the very top of the document, so later
                     // namespaces end up above earlier ones.
-                    firstpt.Insert(string.Format(@"{0} {1}{2}{3}", wrd, nmspace, end, Environment.NewLine));
+                    firstpt.Insert(string.Format(@"{0} {1}{2}{3}", keyword, nmspace, end, Environment.NewLine));
                 }
             }
         }

@@ -172,7 +172,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
             Property pp = proj.Properties.Item("OutputType");
             int a = Convert.ToInt32(prjOutputType.prjOutputTypeLibrary);
             int b = Convert.ToInt32(prjOutputType.prjOutputTypeWinExe);
-            int c = Convert.ToInt32(prjOutputType.prjOutputTypeExe);
             // Compared against boxed int values; anything that is neither Library nor WinExe is
             // reported as Exe.
             if (pp.Value.Equals(a))
@@ -190,7 +189,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
         {
             Property pp = proj.Properties.Item("ProjectType");
             int a = Convert.ToInt32(prjProjectType.prjProjectTypeLocal);
-            int b = Convert.ToInt32(prjProjectType.prjProjectTypeWeb);
             // Any value other than Local, including unknown ones, is reported as Web.
             if (pp.Value.Equals(a))
                 return prjProjectType.prjProjectTypeLocal;

@@ -98,8 +98,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         }
         // The caller gets a copy, so changes to the returned list never alter the cached
         // candidates.
-        List<CodeElement> elements = new List<CodeElement>(m_startElementCandidates);
-        return elements;
+        return new List<CodeElement>(m_startElementCandidates);
       }
     }
 
@@ -115,10 +114,9 @@ namespace ESRI.ArcGIS.Integration.VS2005
     {
       if (testFunc == null || testFunc.ProjectItem == null)
         return false;
-      bool matched = (MatchMainSignature(testFunc)
+      return (MatchMainSignature(testFunc)
         || IsFormOnLoad(testFunc)
         || IsVBAppOnStartup(testFunc));
-      return matched;
     }
 
     /// <summary>
@@ -149,11 +147,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
       if (formClass.Language == CodeModelLanguageConstants.vsCMLanguageVB)
       {
         // If same method bound in the header
-        string commentString = ParseVBEventHandles(testFunc);
+        string handleStr = ParseVBEventHandles(testFunc);
         // The header remainder must be exactly this text, so a Handles clause that lists several
         // events does not match here. In that case the check falls through to the designer
         // binding.
-        if (commentString == "Me.Load" || commentString == "MyBase.Load")
+        if (handleStr == "Me.Load" || handleStr == "MyBase.Load")
           return true;
       }
 
@@ -170,10 +168,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
       // The designer's event binding service holds the name of the method wired to Load. That name
       // is compared with this function's name, and the comparison is case-sensitive.
-      EventDescriptor debugOnLoadEvent = TypeDescriptor.GetEvents(rootComponent)["Load"];
+      EventDescriptor onLoadEvent = TypeDescriptor.GetEvents(rootComponent)["Load"];
       IEventBindingService eventBindSvc = (IEventBindingService)host.GetService(typeof(IEventBindingService));
-      PropertyDescriptor debugOnLoadProp = eventBindSvc.GetEventProperty(debugOnLoadEvent);
-      string method = debugOnLoadProp.GetValue(rootComponent) as string;
+      PropertyDescriptor onLoadProp = eventBindSvc.GetEventProperty(onLoadEvent);
+      string method = onLoadProp.GetValue(rootComponent) as string;
       return !string.IsNullOrEmpty(method) && method == testFunc.Name;
     }
 
@@ -349,10 +347,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
       IDesignerHost host = (IDesignerHost)designerWnd.Object;
       IComponent rootComponent = host.RootComponent;
 
-      EventDescriptor debugOnLoadEvent = TypeDescriptor.GetEvents(rootComponent)["Load"];
+      EventDescriptor onLoadEvent = TypeDescriptor.GetEvents(rootComponent)["Load"];
       IEventBindingService eventBindSvc = (IEventBindingService)host.GetService(typeof(IEventBindingService));
-      PropertyDescriptor debugOnLoadProp = eventBindSvc.GetEventProperty(debugOnLoadEvent);
-      string method = debugOnLoadProp.GetValue(rootComponent) as string;
+      PropertyDescriptor onLoadProp = eventBindSvc.GetEventProperty(onLoadEvent);
+      string method = onLoadProp.GetValue(rootComponent) as string;
       // Only when forceCreate is set and no handler is bound does this create a uniquely named
       // handler, bind it and save the file. Setting the binding through the designer is what
       // generates the method.
@@ -361,8 +359,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
         if (forceCreate)
         {
           // create an event hanlder
-          method = eventBindSvc.CreateUniqueMethodName(rootComponent, debugOnLoadEvent);
-          debugOnLoadProp.SetValue(rootComponent, method);
+          method = eventBindSvc.CreateUniqueMethodName(rootComponent, onLoadEvent);
+          onLoadProp.SetValue(rootComponent, method);
           item.Save(string.Empty);
         }
       }

@@ -321,7 +321,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 string varName = VariableName;
 
                 List<CodeElement> classVars = EntryExitCodePointHelper.ElementsOfType(startupFunction.Parent as CodeElement, vsCMElement.vsCMElementVariable);
-                int vsinced = 0;
+                int suffix = 0;
                 bool conflictChk;
                 // The comparison ignores case, so the name also cannot clash in VB. After each
                 // rename the scan starts over, so a clash is tried as m_AOLicenseInitializer1,
@@ -334,8 +334,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
                         CodeVariable iVar = (CodeVariable)iterVar;
                         if (varName.Equals(iVar.Name, StringComparison.CurrentCultureIgnoreCase))
                         {
-                            vsinced++;
-                            varName = VariableName + vsinced.ToString();
+                            suffix++;
+                            varName = VariableName + suffix.ToString();
                             conflictChk = false;
                             break;
                         }
@@ -538,16 +538,16 @@ namespace ESRI.ArcGIS.Integration.VS2005
             while (cPoint.GreaterThan(codeFunction.GetStartPoint(vsCMPart.vsCMPartBody)))
             {
                 cPoint.WordLeft(1);
-                string wrdt = cPoint.GetText(codePoint).Trim();
-                if (!string.IsNullOrEmpty(wrdt))
+                string gatheredText = cPoint.GetText(codePoint).Trim();
+                if (!string.IsNullOrEmpty(gatheredText))
                 {
-                    wrdt = RemoveInsignificantWhitespace(wrdt);
+                    gatheredText = RemoveInsignificantWhitespace(gatheredText);
                     // Text gathered so far that is a suffix of the expected comment means the
                     // match may still continue, so the walk keeps going left. An exact match means
                     // the whole block was found.
-                    if (commentsToFind.EndsWith(wrdt))
+                    if (commentsToFind.EndsWith(gatheredText))
                     {
-                        if (commentsToFind == wrdt)
+                        if (commentsToFind == gatheredText)
                         {
                             break;
                         }
@@ -573,13 +573,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// </summary>
         private string RemoveInsignificantWhitespace(string inString)
         {
-            string[] parityObjs = new string[] { "\n", "\t", "\r", "  " };
+            string[] whitespaces = new string[] { "\n", "\t", "\r", "  " };
             string retString = inString;
-            foreach (string witObj in parityObjs)
+            foreach (string whitespace in whitespaces)
             {
-                while (retString.Contains(witObj))
+                while (retString.Contains(whitespace))
                 {
-                    retString = retString.Replace(witObj, " ");
+                    retString = retString.Replace(whitespace, " ");
                 }
             }
             return retString;

@@ -5,7 +5,6 @@ namespace ESRI.ArcGIS.Integration.VS2005
   using System.Text.RegularExpressions;
 
   using EnvDTE;
-  using ESRI.ArcGIS.Conversion;
 
   /// <summary>
   /// Locates licensing code written by the package-style generator, where the product and extension

@@ -56,11 +56,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
             #region Check ArcGIS install
             if (!InstallConfiguration.ArcGISSDKInstalled(m_targetProduct))
             {
-                DialogResult did = WarningUIHelper.ShowUIShellWarning(string.Format(ArcGISIntegration.GetResourceString("TemplateWarningMissingArcGIS"), Environment.NewLine),
+                DialogResult answer = WarningUIHelper.ShowUIShellWarning(string.Format(ArcGISIntegration.GetResourceString("TemplateWarningMissingArcGIS"), Environment.NewLine),
                     ArcGISIntegration.GetResourceString("ProjectWizardTitle"), "", automationObject as DTE);
                 // A missing SDK is not fatal. Answering Yes continues anyway, and any other answer
                 // backs out.
-                if (did != DialogResult.Yes) throw new WizardBackoutException();
+                if (answer != DialogResult.Yes) throw new WizardBackoutException();
             }
             #endregion
 

@@ -35,11 +35,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		private void resetToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// Names must match item text exactly; every unlisted item is unchecked.
-			string base_ = "Analysis|Data Compilation|Framework|Geodatabase|Mapping|Geoprocessing|Language Utility";
-			List<string> betas = new List<string>(base_.Split('|'));
+			string defaultBlockNames = "Analysis|Data Compilation|Framework|Geodatabase|Mapping|Geoprocessing|Language Utility";
+			List<string> defaultBlocks = new List<string>(defaultBlockNames.Split('|'));
 
 			foreach (ListViewItem itm in lvwBlocks.Items)
-				itm.Checked = betas.Contains(itm.Text);
+				itm.Checked = defaultBlocks.Contains(itm.Text);
 		}
 
 		private void revertChangesToolStripMenuItem_Click(object sender, EventArgs e)

@@ -174,7 +174,6 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
 
             // Enumerates all ArcGIS assembly files from the installation folder.
             m_assemblyFiles = new List<string>();
-            DirectoryInfo dotnetDir = new DirectoryInfo(ArcGISDotnetPath);
             // The DLL names are collected in lower case without extension before the XML is read.
             // AssemblyRelativePath drops every XML entry whose name is not among them.
             string[] allDlls = Directory.GetFiles(ArcGISDotnetPath, "ESRI.ArcGIS.*.dll", SearchOption.AllDirectories);
@@ -1065,11 +1064,11 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                         uncheckedBlockButtons.Add(blk.Name);
                 }
             }
-            QuickPick guruPick = new QuickPick();
-            guruPick.CheckBlocks = checkedBlockButtons;
-            guruPick.UncheckBlocks = uncheckedBlockButtons;
-            if (guruPick.ShowDialog() == DialogResult.OK) {
-                List<string> buildingBlocks = guruPick.ChangedBlocks;
+            QuickPick quickPick = new QuickPick();
+            quickPick.CheckBlocks = checkedBlockButtons;
+            quickPick.UncheckBlocks = uncheckedBlockButtons;
+            if (quickPick.ShowDialog() == DialogResult.OK) {
+                List<string> buildingBlocks = quickPick.ChangedBlocks;
                 foreach (ToolStripItem blk in blockDropDown.DropDownItems) {
                     // Quick Select returns the blocks whose state changed. Enabled ones are
                     // clicked so the tree follows. Disabled ones only have their check mark
@@ -1486,17 +1485,17 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                 if (!existingAssems.Contains(assmName)) {
                     existingAssems.Add(assmName);
                     existingAssems.Sort();   // avoids matching the same file item [Text] in the TreeView
-                    TreeNode assomNode = new TreeNode(assmName);
-                    assomNode.Name = assm;
-                    assomNode.NodeFont = nodeFont;
+                    TreeNode assemblyNode = new TreeNode(assmName);
+                    assemblyNode.Name = assm;
+                    assemblyNode.NodeFont = nodeFont;
                     // Project references are matched by file name, the same way as in
                     // MarkExistingReferences.
-                    assomNode.ImageIndex = assomNode.SelectedImageIndex = assomNode.StateImageIndex = (m_projReferences.Contains(assmName) ? 1 : 0);
+                    assemblyNode.ImageIndex = assemblyNode.SelectedImageIndex = assemblyNode.StateImageIndex = (m_projReferences.Contains(assmName) ? 1 : 0);
                     // Inserting at the name's position in the freshly sorted list keeps children
                     // alphabetical. With existing [A, C], adding B gives [A, B, C] and an insert
                     // at index 1.
                     int index = existingAssems.IndexOf(assmName);
-                    activeGroup.Insert(index, assomNode);
+                    activeGroup.Insert(index, assemblyNode);
                 }
             }
         }

@@ -572,8 +572,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
           foreach (IDataObject data in dataobjs)
           {
             string guid;
-            IVsToolbox3 idsp3 = (IVsToolbox3)tb;
-            if (idsp3.GetItemID(data, out guid) == VSConstants.S_OK)
+            IVsToolbox3 toolbox3 = (IVsToolbox3)tb;
+            if (toolbox3.GetItemID(data, out guid) == VSConstants.S_OK)
             {
               Trace.WriteLine("GetItemID: " + guid);
             }
@@ -631,12 +631,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
         GetAllArcGISControls(toolboxFilesNames);
       }
 
-      IVsToolbox3 idsp3 = toolbox as IVsToolbox3;
+      IVsToolbox3 toolbox3 = toolbox as IVsToolbox3;
       List<string> updatedIDs = new List<string>();
       foreach (string category in toolboxService.CategoryNames)
       {
         string fullID;
-        if (idsp3.GetIDOfTab(category, out fullID) == VSConstants.S_OK && fullID.StartsWith(TabIdentifier))
+        if (toolbox3.GetIDOfTab(category, out fullID) == VSConstants.S_OK && fullID.StartsWith(TabIdentifier))
         {
           //category is in our tab identifier space
           string tabid = fullID.Substring(TabIdentifier.Length + 1);

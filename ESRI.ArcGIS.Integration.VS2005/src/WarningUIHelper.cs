@@ -34,8 +34,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             }//this item can be removed from the project
             else
             {
-                string stringTemplate = string.Empty;
-                stringTemplate = ArcGISIntegration.GetResourceString("ProjectItemDelete");
+                string stringTemplate = ArcGISIntegration.GetResourceString("ProjectItemDelete");
                 // Declining the delete still removes the item from the project, so every path
                 // through this branch takes the item out of the project.
                 if (MessageBox.Show(string.Format(stringTemplate, pi.Name, Environment.NewLine), "Remove Project Item", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)

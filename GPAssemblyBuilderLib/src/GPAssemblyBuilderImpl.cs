@@ -124,7 +124,7 @@ namespace GPAssemblyBuilderLib
         private bool Compile()
         {
             m_compileError = "";
-            Microsoft.CSharp.CSharpCodeProvider objCSharpCodePrivoder = new Microsoft.CSharp.CSharpCodeProvider();
+            Microsoft.CSharp.CSharpCodeProvider objCSharpCodeProvider = new Microsoft.CSharp.CSharpCodeProvider();
             System.CodeDom.Compiler.CompilerParameters cplrParams = new System.CodeDom.Compiler.CompilerParameters();
 
             // Set the common referenced assemblies
@@ -195,7 +195,7 @@ namespace GPAssemblyBuilderLib
             {
                 // Spaces are removed only from the source file name, e.g. "My Tools" gives
                 // "MyTools.cs", while the assembly stays "My Tools.dll".
-                string outputFileName = m_assemblyName.Replace(" ", "") + "." + objCSharpCodePrivoder.FileExtension;
+                string outputFileName = m_assemblyName.Replace(" ", "") + "." + objCSharpCodeProvider.FileExtension;
                 string sourceFile;
                 if (string.IsNullOrEmpty(m_outputDirectory))
                     sourceFile = outputFileName;
@@ -209,16 +209,16 @@ namespace GPAssemblyBuilderLib
                 opts.BracingStyle = "C";
 
                 // Create the source files from the DOM
-                objCSharpCodePrivoder.GenerateCodeFromCompileUnit(m_codeCompileUnit, writer, opts);
+                objCSharpCodeProvider.GenerateCodeFromCompileUnit(m_codeCompileUnit, writer, opts);
                 // The writer must be closed, which flushes it, before the file is compiled.
                 // Otherwise the compiler could read an incomplete source file.
                 writer.Close();
 
                 // Compile the source files into a cs/dll file
-                cr = objCSharpCodePrivoder.CompileAssemblyFromFile(cplrParams, sourceFile);
+                cr = objCSharpCodeProvider.CompileAssemblyFromFile(cplrParams, sourceFile);
             }
             else
-                cr = objCSharpCodePrivoder.CompileAssemblyFromDom(cplrParams, m_codeCompileUnit);
+                cr = objCSharpCodeProvider.CompileAssemblyFromDom(cplrParams, m_codeCompileUnit);
 
             if (!m_bSilent)
             {

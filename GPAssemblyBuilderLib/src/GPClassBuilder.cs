@@ -260,9 +260,7 @@ namespace GPAssemblyBuilderLib
                 return false;
             }
 
-            int count = paramArray.Count;
-
-            m_executeParams = new ExecuteParameterInfo[count];
+            m_executeParams = new ExecuteParameterInfo[paramArray.Count];
 
             // Array index i is the tool's parameter position; the generated property for entry i
             // reads and writes m_gpParameters[i], so this order must match the tool's
@@ -271,12 +269,8 @@ namespace GPAssemblyBuilderLib
             {
                 ESRI.ArcGIS.Geoprocessing.IGPParameter gpParam = paramArray.get_Element(i) as ESRI.ArcGIS.Geoprocessing.IGPParameter;
 
-                string name = gpParam.Name;
-
-                string paramName = name;
-                
                 // trim spaces
-                paramName = paramName.Replace(" ", "");
+                string paramName = gpParam.Name.Replace(" ", "");
 
                 // add the trimmed and adjusted parameter name to structure
                 m_executeParams[i].propertyName = paramName.Replace("-", "_");
@@ -489,8 +483,7 @@ namespace GPAssemblyBuilderLib
 			m_ParameterizedConstructor.Statements.Insert(0, new CodeSnippetStatement(string.Format("m_gpParameters = new object[{0}];", m_executeParams.Length)));
 
 			// for each parameter, add a property of the appropriate type
-            int i = 0;
-            for (i = 0; i < m_executeParams.Length; i++)
+            for (int i = 0; i < m_executeParams.Length; i++)
 			{
 				AddProperty(m_executeParams[i], i);
 			}

@@ -16,8 +16,7 @@ namespace GPAssemblyBuilderLib
 		public static string GetInstallDirectory()
 		{
 			#region ~Runtime Manager~
-			string path = ESRI.ArcGIS.RuntimeManager.ActiveRuntime.Path;
-			return path;
+			return ESRI.ArcGIS.RuntimeManager.ActiveRuntime.Path;
 			#endregion
 		}
 

@@ -1,4 +1,0 @@
-namespace ESRI.ArcGIS.Conversion
-{
-	// Imported by AddinSymbols and PackageSymbols; no type of it is used.
-}
