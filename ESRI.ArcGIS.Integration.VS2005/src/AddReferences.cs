@@ -142,7 +142,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             tvwReferences.ExpandAll();
 
             // For projects whose Kind equals this GUID the Options button is disabled.
-            this.btnCSOptions.Enabled = p.Kind != "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}";
+            this.btnCSOptions.Enabled = p.Kind != PrjKind.prjKindVBProject;
 
             if (activateNamespace)
                 tabControl1.SelectedTab = tabPage2;

@@ -327,13 +327,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
             if (ProjectItem.FileCodeModel != null)
             {
                 string gCodeModelLanguage = ProjectItem.FileCodeModel.Language;
-                // Because && binds tighter than ||, a file whose language is
-                // "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}" qualifies in any project, while
-                // "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}" qualifies only inside a website
-                // project.
+                // Because && binds tighter than ||, a C# file qualifies in any project, while a VB
+                // file qualifies only inside a website project.
                 if (ProjectItem.ContainingProject.Object is VsWebSite.VSWebSite &&
-                    (gCodeModelLanguage == "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}" || gCodeModelLanguage == "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}") ||
-                     gCodeModelLanguage == "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}")
+                    (gCodeModelLanguage == CodeModelLanguageConstants.vsCMLanguageCSharp || gCodeModelLanguage == CodeModelLanguageConstants.vsCMLanguageVB) ||
+                     gCodeModelLanguage == CodeModelLanguageConstants.vsCMLanguageCSharp)
                 {
                     if (AddUsingStatementsForNewItems(IDE))
                     {
@@ -407,7 +405,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 if (p.Object is VSLangProj.VSProject)
                 {//Regular projects
                     //Allow C# and vb.net projects, desktop or smart device, only
-                    if (p.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" || p.Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}" ||
+                    if (p.Kind == VSLangProj.PrjKind.prjKindCSharpProject || p.Kind == VSLangProj.PrjKind.prjKindVBProject ||
                         p.Kind == "{20D4826A-C6FA-45db-90F4-C717570B9F32}" || p.Kind == "{CB4CE8C6-1BDB-4dc7-A4D3-65A1999772F8}")
                     {
                         valid = true;
@@ -432,7 +430,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
             }
 
             cmd.Visible = true;
-            bool bDebugMode = (ide.Mode == vsIDEMode.vsIDEModeDebug) ? true : false;
+            bool bDebugMode = ide.Mode == vsIDEMode.vsIDEModeDebug;
 
             cmd.Enabled = !bDebugMode;
         }
@@ -503,7 +501,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     if (itemType == 1)
                     {
                         mc.Visible = true;
-                        mc.Enabled = (ide.Mode == vsIDEMode.vsIDEModeDebug) ? false : true;
+                        mc.Enabled = ide.Mode != vsIDEMode.vsIDEModeDebug;
                     }
                 }
             }
@@ -771,12 +769,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
             {//Regular projects
                 if (excludeSmartDeviceProj && LinkFileUtility.IsDeviceProject(p))
                 {//Do not allow any output DLLs to link under smart device projects
-                    valid = false;
                     return false;
                 }
                 //Allow C# and vb.net projects, desktop or smart device
-                if (p.Kind == "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}" ||
-                    p.Kind == "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}" ||
+                if (p.Kind == VSLangProj.PrjKind.prjKindCSharpProject ||
+                    p.Kind == VSLangProj.PrjKind.prjKindVBProject ||
                     p.Kind == "{20D4826A-C6FA-45db-90F4-C717570B9F32}" ||
                     p.Kind == "{CB4CE8C6-1BDB-4dc7-A4D3-65A1999772F8}")
                 {

@@ -65,7 +65,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
             switch (cclass.Language)
             {
-                case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}": //cs
+                case CodeModelLanguageConstants.vsCMLanguageCSharp: //cs
                     if (last == false)
                     {
                         // Searching forward from the class start finds the first line that begins
@@ -82,7 +82,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     if (objTxtSel.FindPattern(@"^:Wh*\}", (int)vsFindOptions.vsFindOptionsRegularExpression | (int)vsFindOptions.vsFindOptionsMatchInHiddenText | (int)vsFindOptions.vsFindOptionsBackwards, ref tr))
                         return tr.Item(1).StartPoint.CreateEditPoint();
                     break;
-                case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}": //vb
+                case CodeModelLanguageConstants.vsCMLanguageVB: //vb
                     if (last == false)
                         return CodeInsertionPoint.EndOfClassDeclarationVB(cclass, true);
 
@@ -115,13 +115,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
             string strgEnd = endpt.GetText(ce.EndPoint).Trim();
             switch (ce.Language)
             {
-                case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}"://cs
+                case CodeModelLanguageConstants.vsCMLanguageCSharp://cs
                     if (strgEnd.StartsWith("}"))
                     {
                         return endpt;
                     }
                     break;
-                case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}":
+                case CodeModelLanguageConstants.vsCMLanguageVB:
                     if (strgEnd.StartsWith("End "))
                     {
                         return endpt;
@@ -147,13 +147,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 insertionPoint = cclass.EndPoint.CreateEditPoint();
                 switch (cclass.Language)
                 {
-                    case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}":
+                    case CodeModelLanguageConstants.vsCMLanguageVB:
                         // In VB the class end is after End Class; the newline goes at the start of
                         // that line, above it.
                         insertionPoint.StartOfLine();
                         insertionPoint.Insert(Environment.NewLine);
                         break;
-                    case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}": //cs
+                    case CodeModelLanguageConstants.vsCMLanguageCSharp: //cs
                         // In C# the class end point is just past the closing brace; stepping back
                         // one character puts the newline before it.
                         insertionPoint.CharLeft(1);//the end brace '}'
@@ -191,7 +191,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
             switch (ce.Language)
             {
-                case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}"://vb
+                case CodeModelLanguageConstants.vsCMLanguageVB://vb
                     //just use the start
                     while (strtpt.LessThan(ce.EndPoint))
                     {
@@ -204,7 +204,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     }
                     break;
 
-                case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}":
+                case CodeModelLanguageConstants.vsCMLanguageCSharp:
 
                     TextDocument txtDoc = IDEWorker.ActivateCodeDocument(ce.ProjectItem, false);
                     TextSelection objTxtSel = txtDoc.Selection;

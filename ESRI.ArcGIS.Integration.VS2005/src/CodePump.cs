@@ -189,8 +189,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
             TextRanges tr = null;
             switch (language)
             {
-                case "{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}": //cs
-                case "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}":
+                case CodeModelLanguageConstants.vsCMLanguageCSharp: //cs
+                case PrjKind.prjKindCSharpProject:
                 case "{20D4826A-C6FA-45db-90F4-C717570B9F32}":
                     // Tries the braced form first, then the single-line forms, so a braced if is
                     // never read as a single statement.
@@ -248,8 +248,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     }
                     break;
 
-                case "{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}": //vb
-                case "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}":
+                case CodeModelLanguageConstants.vsCMLanguageVB: //vb
+                case PrjKind.prjKindVBProject:
                 case "{CB4CE8C6-1BDB-4dc7-A4D3-65A1999772F8}":
                     if (startPt1.FindPattern(REGEXP_IF_BLOCK_VB, (int)findOptions, ref endPt1, ref tr))
                     {

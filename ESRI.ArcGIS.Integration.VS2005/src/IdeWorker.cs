@@ -30,8 +30,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// </summary>
 		public static void SetDTEPersist(DTE ide, string varName, object inVal)
 		{			
-			((_DTE)ide).Globals[varName] = inVal;
-			((_DTE)ide).Globals.set_VariablePersists(varName, true);
+			ide.Globals[varName] = inVal;
+			ide.Globals.set_VariablePersists(varName, true);
 		}
 
 		/// <summary>
@@ -40,8 +40,8 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		/// </summary>
 		public static void ResetDTEPersist(DTE ide, string varName)
 		{
-			((_DTE)ide).Globals[varName] = null;
-			((_DTE)ide).Globals.set_VariablePersists(varName, false);
+			ide.Globals[varName] = null;
+			ide.Globals.set_VariablePersists(varName, false);
 		}
 
 		public static CodeClass GetSelectedClass (_DTE ide)
@@ -105,14 +105,14 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				else if (solutionExplorer && ide.ActiveWindow.Type == vsWindowType.vsWindowTypeSolutionExplorer) // 1st try to get the context window
 				{
 					EnvDTE.Window contextWindow;
-					contextWindow = ide.Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}"); //Solution Explorer
+					contextWindow = ide.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);
 					EnvDTE.UIHierarchy contextHierarchy = (UIHierarchy)contextWindow.Object;
 					Array uiItems = (Array)contextHierarchy.SelectedItems;
 					// The first selected node whose parent is a project wins; nodes deeper in the
 					// tree are skipped.
-					foreach (UIHierarchyItem item2 in uiItems)
+					foreach (UIHierarchyItem uiItem in uiItems)
 					{
-						UIHierarchyItem parent = item2.Collection.Parent as UIHierarchyItem;
+						UIHierarchyItem parent = uiItem.Collection.Parent as UIHierarchyItem;
 						if (parent != null && parent.Object is EnvDTE.Project)
 						{
 							project = (EnvDTE.Project)parent.Object;
@@ -133,9 +133,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 			if (ide.SelectedItems.Count < 1)
 				return null;
 
-			EnvDTE.SelectedItem item = ide.SelectedItems.Item(1);
-
-			return item;
+			return ide.SelectedItems.Item(1);
 		}
 
         /// <summary>
@@ -512,13 +510,13 @@ namespace ESRI.ArcGIS.Integration.VS2005
                     refArray.Add(Path.GetFullPath(fileName));
                 }
             }
-            return refArray; ;
+            return refArray;
         }
 
 		public static UIHierarchyItem GetHierarchyItem(EnvDTE.Project targetProj)
 		{
 			UIHierarchyItem targetItem = null;
-			EnvDTE.Window contextWindow = targetProj.DTE.Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}"); //Solution Explorer
+			EnvDTE.Window contextWindow = targetProj.DTE.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);
 			EnvDTE.UIHierarchy contextHierarchy = (EnvDTE.UIHierarchy)contextWindow.Object;
 			try
 			{
@@ -653,7 +651,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		public static void CollapseAddReference(DTE ide, EnvDTE.Project currentProj)
 		{
-			EnvDTE.Window contextWindow = ide.Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}"); //Solution Explorer
+			EnvDTE.Window contextWindow = ide.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);
 			EnvDTE.UIHierarchy contextHierarchy = (EnvDTE.UIHierarchy)contextWindow.Object;
 			UIHierarchyItem item = GetAddReferenceItem(contextHierarchy, currentProj);
 			if (item != null)
@@ -662,7 +660,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		public static bool IsAddReferenceExpanded(DTE ide, EnvDTE.Project currentProj)
 		{
-			EnvDTE.Window contextWindow = ide.Windows.Item("{3AE79031-E1BC-11D0-8F78-00A0C9110057}"); //Solution Explorer
+			EnvDTE.Window contextWindow = ide.Windows.Item(EnvDTE.Constants.vsWindowKindSolutionExplorer);
 			EnvDTE.UIHierarchy contextHierarchy = (EnvDTE.UIHierarchy)contextWindow.Object;
 			UIHierarchyItem item = GetAddReferenceItem(contextHierarchy, currentProj);
 			if (item != null)
@@ -820,7 +818,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		{
 			if (cclass.IsAbstract || cclass.Access != vsCMAccess.vsCMAccessPublic)
 				return false;
-			if (codeLanguage.Equals("{B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}")) // VS2005 SDK: VSConstants.CodeLanguage.CSharp_Str =  {B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}
+			if (codeLanguage.Equals(CodeModelLanguageConstants.vsCMLanguageCSharp)) // VS2005 SDK: VSConstants.CodeLanguage.CSharp_Str =  {B5E9BD34-6D3E-4B5D-925E-8A43B79820B4}
 			{
 				foreach (EnvDTE.CodeAttribute attribute in cclass.Attributes)
 				{
@@ -828,13 +826,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
 					{
 						// bool.Parse throws on a value that is not a plain true or false literal,
 						// e.g. a constant expression.
-						bool isComVisible = bool.Parse(attribute.Value);
-						return isComVisible;
+						return bool.Parse(attribute.Value);
 					}
 				}
 				return true;
 			}
-			else if (codeLanguage.Equals("{B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}")) // VS2005 SDK: VSConstants.CodeLanguage.VB_Str = {B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}
+			else if (codeLanguage.Equals(CodeModelLanguageConstants.vsCMLanguageVB)) // VS2005 SDK: VSConstants.CodeLanguage.VB_Str = {B5E9BD33-6D3E-4B5D-925E-8A43B79820B4}
 			{
 				foreach (EnvDTE.CodeAttribute attribute in cclass.Attributes)
 				{
@@ -968,19 +965,17 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		private static IVsHelpSystem GetVSHelp(DTE ide)
 		{
-			IVsHelpSystem helpSys = null;
-
 			// The package service provider is tried first; the DTE's own service provider is used
 			// only when that yields nothing.
-			helpSys = (IVsHelpSystem)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SVsHelpService));
+			IVsHelpSystem helpSys = (IVsHelpSystem)Microsoft.VisualStudio.Shell.Package.GetGlobalService(typeof(SVsHelpService));
 			if (helpSys == null && ide != null)
 			{
 				Microsoft.VisualStudio.OLE.Interop.IServiceProvider provider = (Microsoft.VisualStudio.OLE.Interop.IServiceProvider)ide;
-				Guid uiShellServiceId = typeof(SVsHelpService).GUID;
+				Guid helpServiceId = typeof(SVsHelpService).GUID;
 				IntPtr ppObj;
 				Guid iUnknownId = Microsoft.VisualStudio.VSConstants.IID_IUnknown;
 
-				int hr = provider.QueryService(ref uiShellServiceId, ref iUnknownId, out ppObj);
+				int hr = provider.QueryService(ref helpServiceId, ref iUnknownId, out ppObj);
 				if (hr == Microsoft.VisualStudio.VSConstants.S_OK)
 				{
 					try
@@ -1182,7 +1177,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
 		private static EnvDTE.ToolBoxTab GetToolboxTab(_DTE ide)
 		{
-			EnvDTE.ToolBox toolbox = (EnvDTE.ToolBox)ide.Windows.Item("{B1E99781-AB81-11D0-B683-00AA00A3EE26}").Object;
+			EnvDTE.ToolBox toolbox = (EnvDTE.ToolBox)ide.Windows.Item(EnvDTE.Constants.vsWindowKindToolbox).Object;
 			EnvDTE.ToolBoxTabs tabs = toolbox.ToolBoxTabs;
 			EnvDTE.ToolBoxTab ESRITab = null;
 			foreach (EnvDTE.ToolBoxTab tab in tabs)

@@ -605,8 +605,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				clbProducts.Items.Add(prodInfo);
 			}
 
-			ListBox controller = clbProducts;
-			controller.DisplayMember = "Name";
+			clbProducts.DisplayMember = "Name";
 		}
 
 		/// <summary>

@@ -477,14 +477,14 @@ namespace ESRI.ArcGIS.Integration.VS2005
             else
             {
                 string prjDir = Path.GetDirectoryName(prj.FullName);
-                int vsInt = 0;
+                int suffix = 0;
                 string itmName = LicenseFileName + ext;
                 // A new file gets a numbered name when the default name is already on disk, for
                 // example LicenseInitializer1.cs. The user is then told about the rename.
                 while (File.Exists(Path.Combine(prjDir, itmName)))
                 {
-                    vsInt++;
-                    itmName = string.Format("{0}{1}{2}", LicenseFileName, vsInt, ext);
+                    suffix++;
+                    itmName = string.Format("{0}{1}{2}", LicenseFileName, suffix, ext);
                 }
                 licInitItem = prj.ProjectItems.AddFromTemplate(fileName, itmName);
                 // C# and VB projects return null from the add call: the item is looked up by its file name.

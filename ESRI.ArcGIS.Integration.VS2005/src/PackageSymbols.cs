@@ -153,7 +153,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         if (EntryExitCodePointHelper.MatchEntryPoint(func))
         {
           EditPoint point = func.GetStartPoint(vsCMPart.vsCMPartBody).CreateEditPoint();
-          TextPoint test = func.GetEndPoint(vsCMPart.vsCMPartBody);
+          TextPoint ptFuncEnd = func.GetEndPoint(vsCMPart.vsCMPartBody);
 
           //Find a calling code
           EditPoint foundPoint = null;
@@ -161,7 +161,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
           // Matches are limited to this function body, for the same reason as in the shutdown
           // search.
           bool foundCode = (point.FindPattern(parseCalling, (int)vsFindOptions.vsFindOptionsRegularExpression, ref foundPoint, ref tags)
-                          && foundPoint.LessThan(test));
+                          && foundPoint.LessThan(ptFuncEnd));
           if (foundCode)
           {
             string[] prodCodes, extCodes;

@@ -37,10 +37,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		{
 			switch ((projectKind ?? "").ToUpperInvariant())
 			{
-				case "{FAE04EC0-301F-11D3-BF4B-00C04F79EFBC}":
+				case VSLangProj.PrjKind.prjKindCSharpProject:
 				case "{20D4826A-C6FA-45DB-90F4-C717570B9F32}":
 					return ".cs";
-				case "{F184B08F-C81C-45F6-A57F-5ABD9991F28F}":
+				case VSLangProj.PrjKind.prjKindVBProject:
 				case "{CB4CE8C6-1BDB-4DC7-A4D3-65A1999772F8}":
 					return ".vb";
 				default:

@@ -16,7 +16,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         /// </summary>
         public static List<CodeElement> GetCodeClasses(ProjectItem projItem, string filterName, StringMatchingOptions matchFlag)
         {
-            List<CodeElement> names = new List<CodeElement>();
+            List<CodeElement> classes = new List<CodeElement>();
             if (projItem.FileCodeModel != null)
             {
                 FileCodeModel2 fileCM = projItem.FileCodeModel as FileCodeModel2;
@@ -28,18 +28,18 @@ namespace ESRI.ArcGIS.Integration.VS2005
                         foreach (CodeElement ce_child in cns.Members)
                         {
                             if (PassClassNameFiltering(ce_child, filterName, matchFlag))
-                                names.Add(ce_child);
+                                classes.Add(ce_child);
                         }
                     }
                     else
                     {
                         if (PassClassNameFiltering(ce, filterName, matchFlag))
-                            names.Add(ce);
+                            classes.Add(ce);
                     }
                 }
             }
 
-            return names;
+            return classes;
         }
 
         public static bool PassClassNameFiltering(CodeElement testElement, string filterName, StringMatchingOptions matchFlag)

@@ -135,14 +135,14 @@ namespace ESRI.ArcGIS.Integration.VS2005
             #endregion
 
             // Set when references or license code were added. Only then are references collapsed.
-            bool seAction = false;
+            bool collapseReferences = false;
             #region Add Reference
             if (m_selectedAssemblies != null && m_selectedAssemblies.Length > 0)
             {
                 StringCollection selAssemblies = new StringCollection();
                 selAssemblies.AddRange(m_selectedAssemblies);
                 IDEWorker.AddReferences(project, selAssemblies, true/*IMPORTANT*/);
-                seAction = true;
+                collapseReferences = true;
             }
             #endregion
 
@@ -169,12 +169,12 @@ namespace ESRI.ArcGIS.Integration.VS2005
                 codeParts.StartUp.ExtensionCodes = m_selectedLicenseExtensions;
                 codeParts.StartUp.ShutdownWhenFail = m_LicenseFailShutDown;
                 iniSymbol.AddAOInitializeCode(project, codeParts);
-                seAction = true;
+                collapseReferences = true;
             }
             #endregion
 
             #region Collapse managed references
-            if (seAction)
+            if (collapseReferences)
             {
                 // A failure here is only traced, so it never aborts the project that has already
                 // been generated.

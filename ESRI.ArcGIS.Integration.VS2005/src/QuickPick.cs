@@ -35,8 +35,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		private void resetToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			// Names must match item text exactly; every unlisted item is unchecked.
-			string defaultBlockNames = "Analysis|Data Compilation|Framework|Geodatabase|Mapping|Geoprocessing|Language Utility";
-			List<string> defaultBlocks = new List<string>(defaultBlockNames.Split('|'));
+			List<string> defaultBlocks = new List<string>(ReferencePicker.DefaultBlocks.Split('|'));
 
 			foreach (ListViewItem itm in lvwBlocks.Items)
 				itm.Checked = defaultBlocks.Contains(itm.Text);
@@ -57,11 +56,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		{
 			get
 			{
-				List<string> unchecked_ = new List<string>();
+				List<string> uncheckedBlocks = new List<string>();
 				foreach (ListViewItem itm in lvwBlocks.Items)
 					if (!itm.Checked && Convert.ToBoolean(itm.Tag))
-						unchecked_.Add(itm.Text);
-				return unchecked_;
+						uncheckedBlocks.Add(itm.Text);
+				return uncheckedBlocks;
 			}
 			set
 			{
@@ -77,11 +76,11 @@ namespace ESRI.ArcGIS.Integration.VS2005
 		{
 			get
 			{
-				List<string> checked_ = new List<string>();
+				List<string> checkedBlocks = new List<string>();
 				foreach (ListViewItem itm in lvwBlocks.CheckedItems)
 					if (!Convert.ToBoolean(itm.Tag))
-						checked_.Add(itm.Text);
-				return checked_;
+						checkedBlocks.Add(itm.Text);
+				return checkedBlocks;
 			}
 			set
 			{

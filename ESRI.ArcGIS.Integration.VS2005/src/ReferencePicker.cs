@@ -35,8 +35,8 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
         public const string VarPersistFilter = "ArcGISReferenceFilter";
         public const string VarPersistFeatureProduct = "ArcGISReferenceFeatureProduct";
         public const string VarPersistBlockProduct = "ArcGISReferenceBlockProduct";
-        public const string VarPersisBlocks = "ArcGISReferenceBlocks";
-        public const string VarPersisFeatures = "ArcGISReferenceFeatures";
+        public const string VarPersistBlocks = "ArcGISReferenceBlocks";
+        public const string VarPersistFeatures = "ArcGISReferenceFeatures";
         public const string VarPersistRecent = "ArcGISReferenceRecent";
         public const string VarPersistGroup = "ArcGISReferenceGroup";
         
@@ -267,7 +267,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                     selectedBlocks.Add(blk.Name);
             }
             temp = string.Join(",", selectedBlocks.ToArray());
-            IDEWorker.SetDTEPersist(ide, VarPersisBlocks, temp);
+            IDEWorker.SetDTEPersist(ide, VarPersistBlocks, temp);
 
             // Persist Feature Products
             selectedBlockProducts.Clear();
@@ -289,7 +289,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
             IDEWorker.SetDTEPersist(ide, VarPersistFeatureProduct, temp);
             // Persist Features
             temp = string.Join(",", selectedFeatures.ToArray());
-            IDEWorker.SetDTEPersist(ide, VarPersisFeatures, temp);
+            IDEWorker.SetDTEPersist(ide, VarPersistFeatures, temp);
 
             // Current Assembly Filter option
             IDEWorker.SetDTEPersist(ide, VarPersistFilter, stripBtnFilter.Tag);
@@ -438,7 +438,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
             return null;
         }
 
-        private List<ArcGISProduct> PersistArray2(EnvDTE.DTE ide, string keyName) {
+        private List<ArcGISProduct> PersistProductArray(EnvDTE.DTE ide, string keyName) {
             List<string> prodList = PersistArray(ide, keyName);
             List<ArcGISProduct> curProductList = null;
             if (prodList != null) {
@@ -469,10 +469,10 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
             ViewSort curGroup = ViewSort.Group;
             // READ from persisted placed as stored via DTE
             if (ide != null) {
-                curFeatureProduct = PersistArray2(ide, VarPersistFeatureProduct);
-                curBlockProduct = PersistArray2(ide, VarPersistBlockProduct);
-                curFeatures = PersistArray(ide, VarPersisFeatures);
-                curBlocks = PersistArray(ide, VarPersisBlocks);
+                curFeatureProduct = PersistProductArray(ide, VarPersistFeatureProduct);
+                curBlockProduct = PersistProductArray(ide, VarPersistBlockProduct);
+                curFeatures = PersistArray(ide, VarPersistFeatures);
+                curBlocks = PersistArray(ide, VarPersistBlocks);
 
                 object filter = IDEWorker.GetDTEPersist(ide, VarPersistFilter);
                 // The filter and grouping were saved as enum objects and are read back by name
@@ -721,8 +721,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
         /// Event Handler to populate and adjust component when ArcGIS product is checked/unchecked.
         /// </summary>
         private void productToolStripMenuItem_CheckedChanged(object sender, EventArgs e) {
-            ArcGISProduct curProduct = ArcGISProduct.Unknown;
-            curProduct = (ArcGISProduct)((ToolStripItem)sender).Tag;
+            ArcGISProduct curProduct = (ArcGISProduct)((ToolStripItem)sender).Tag;
             if (curProduct == ArcGISProduct.Unknown) return;
             AssemblyFilter curFilter = (AssemblyFilter)stripBtnFilter.Tag;
             bool newChecked = ((ToolStripMenuItem)sender).Checked;
@@ -1147,8 +1146,8 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                     if (newBlocks.Contains(member.Name)) newBlocks.Remove(member.Name);
                 }
             }
-            foreach (string exblock in newBlocks) {
-                existingBlocks.Add(exblock);
+            foreach (string newBlock in newBlocks) {
+                existingBlocks.Add(newBlock);
             }
             existingBlocks.Sort();
             foreach (string newBlock in newBlocks) {
@@ -2161,18 +2160,18 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
         /// <summary>
         /// Returns namespaces residing in a DLL file, and the fullpath as an out parameter.
         /// </summary>
-        /// <param name="argisAssemblyName">Name of an ArcGIS assembly.</param>
+        /// <param name="arcgisAssemblyName">Name of an ArcGIS assembly.</param>
         /// <param name="getNamespaces">Switch whether to return namespaces.</param>
         /// <param name="fullPath">FullpPath to the targeted ArcGIS Desktop assembly.</param>
         /// <returns>list of namespaces.</returns>
-        private List<string> ResolveAssembly(string argisAssemblyName, bool getNamespaces, out string fullPath) {
+        private List<string> ResolveAssembly(string arcgisAssemblyName, bool getNamespaces, out string fullPath) {
             string filePath = string.Empty;
             // The node name may already be a usable path. In that case it is used as-is and not
             // combined with the install folder.
-            if (File.Exists(argisAssemblyName))
-                filePath = argisAssemblyName;
+            if (File.Exists(arcgisAssemblyName))
+                filePath = arcgisAssemblyName;
             else {
-                filePath = Path.Combine(ArcGISDotnetPath, argisAssemblyName);
+                filePath = Path.Combine(ArcGISDotnetPath, arcgisAssemblyName);
                 // Path.HasExtension alone is not enough here. For "ESRI.ArcGIS.Carto" it reports
                 // ".Carto" as an extension, so the code also checks that the extension is ".dll".
                 // That name becomes "<install>\ESRI.ArcGIS.Carto.dll".
@@ -2190,10 +2189,10 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                         // Reflection-only assemblies already present are searched first. Loading
                         // the same identity a second time with ReflectionOnlyLoadFrom throws, so
                         // an existing reflection-only copy is reused.
-                        foreach (Assembly asm1 in AppDomain.CurrentDomain.ReflectionOnlyGetAssemblies()) {
-                            Trace.WriteLine(asm1.FullName);
-                            if (asm1.FullName == asmName.FullName) {
-                                asm = asm1;
+                        foreach (Assembly curr in AppDomain.CurrentDomain.ReflectionOnlyGetAssemblies()) {
+                            Trace.WriteLine(curr.FullName);
+                            if (curr.FullName == asmName.FullName) {
+                                asm = curr;
                                 break;
                             }
                         }
@@ -2202,9 +2201,9 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
                             // Next, an assembly already loaded for execution with the same full
                             // name is accepted. Only when neither context has it is the file
                             // loaded reflection-only from disk.
-                            foreach (Assembly asm1 in AppDomain.CurrentDomain.GetAssemblies()) {
-                                if (asm1.FullName == asmName.FullName) {
-                                    asm = asm1;
+                            foreach (Assembly curr in AppDomain.CurrentDomain.GetAssemblies()) {
+                                if (curr.FullName == asmName.FullName) {
+                                    asm = curr;
                                     break;
                                 }
                             }
@@ -2239,7 +2238,7 @@ namespace ESRI.ArcGIS.Integration.VS2005 {
             else {
                 // When the file is missing, fullPath is the raw name. Such items are shown with
                 // the "not found" icon and are left out of SelectedAssemblies.
-                fullPath = argisAssemblyName;
+                fullPath = arcgisAssemblyName;
             }
             return result;
         }

@@ -243,7 +243,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
           //.NET IDE will treat a type with no toolboxitemattribute as an implict 'Default' ToolboxItemAttribute
           //hence setting this to None will cause the AttributeProvider based registration to ignore the dll
           ToolboxItemAttribute tbia = attrs[typeof(ToolboxItemAttribute)] as ToolboxItemAttribute;
-          ToolboxItem tempCtrlTbi = null;
+          ToolboxItem toolboxItem = null;
 
           // A missing attribute or ToolboxItemAttribute.None keeps the control out. The default
           // attribute gets a plain ToolboxItem, and any other attribute names a custom ToolboxItem
@@ -252,7 +252,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
           {
             if (!tbia.IsDefaultAttribute())
             {
-              tempCtrlTbi = null;
+              toolboxItem = null;
               Type toolboxItemType = tbia.ToolboxItemType;
 
               // A (Type) constructor is preferred; otherwise a parameterless one followed by
@@ -260,33 +260,33 @@ namespace ESRI.ArcGIS.Integration.VS2005
               ConstructorInfo ci = toolboxItemType.GetConstructor(new Type[] { typeof(System.Type) });
               if (ci != null && toolboxItemType != null)
               {
-                tempCtrlTbi = (ToolboxItem)ci.Invoke(new object[] { controlType });
+                toolboxItem = (ToolboxItem)ci.Invoke(new object[] { controlType });
               }
               else
               {
                 ci = toolboxItemType.GetConstructor(new Type[0]);
                 if (ci != null)
                 {
-                  tempCtrlTbi = (ToolboxItem)ci.Invoke(new object[] { });
-                  tempCtrlTbi.Initialize(controlType);
+                  toolboxItem = (ToolboxItem)ci.Invoke(new object[] { });
+                  toolboxItem.Initialize(controlType);
                 }
               }
             }
             else
             {
-              tempCtrlTbi = new ToolboxItem(controlType);
+              toolboxItem = new ToolboxItem(controlType);
             }
           }
 
-          if (tempCtrlTbi != null)
+          if (toolboxItem != null)
           {
             //allow the control to inspect the items inside it to look for particular .NET IDE environment clues
-            ConfigureToolboxItem(node.Attributes["configFilter"], tempCtrlTbi);
+            ConfigureToolboxItem(node.Attributes["configFilter"], toolboxItem);
 
             //specify default control company in case not specified in the attributes
-            if (String.IsNullOrEmpty(tempCtrlTbi.Company))
+            if (String.IsNullOrEmpty(toolboxItem.Company))
             {
-              tempCtrlTbi.Company = ControlCompany;
+              toolboxItem.Company = ControlCompany;
             }
 
             //Check for Description and DisplayName Attributes
@@ -295,19 +295,19 @@ namespace ESRI.ArcGIS.Integration.VS2005
 
             // Override the description and DisplayName only if specified in the ATTRIBUTE
             if (descAttribute != null)
-              tempCtrlTbi.Description = descAttribute.Value;
+              toolboxItem.Description = descAttribute.Value;
 
             // Display name precedence: the manifest displayName, then a non-default
             // DisplayNameAttribute on the type, then whatever the item set itself.
             if (dispAttribute != null)
-              tempCtrlTbi.DisplayName = dispAttribute.Value;
+              toolboxItem.DisplayName = dispAttribute.Value;
             else
             {
               //get the display name value configure in the control
               DisplayNameAttribute displayNameAttrib = attrs[typeof(DisplayNameAttribute)] as DisplayNameAttribute;
               if (displayNameAttrib != null && !displayNameAttrib.IsDefaultAttribute())
               {
-                tempCtrlTbi.DisplayName = displayNameAttrib.DisplayName;
+                toolboxItem.DisplayName = displayNameAttrib.DisplayName;
               }
             }
 
@@ -319,7 +319,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
               // Only the key's presence matters. Add throws when the key already exists or the
               // properties are locked. The item is then added untagged, and later cleanup treats
               // it as a user item.
-              tempCtrlTbi.Properties.Add(ToolboxItemHelper.TabIdentifier, "");
+              toolboxItem.Properties.Add(ToolboxItemHelper.TabIdentifier, "");
             }
             catch { }
 
@@ -334,7 +334,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
               m_tabControlsList.Add(tabName, new List<ToolboxItem>());
 
             List<ToolboxItem> tabitems = m_tabControlsList[tabName];
-            tabitems.Add(tempCtrlTbi);
+            tabitems.Add(toolboxItem);
 
           }
 
@@ -471,10 +471,10 @@ namespace ESRI.ArcGIS.Integration.VS2005
       }
 
       //add a toolboxitem to the toolbox UI
-      foreach (ToolboxItem tempCtrlToAdd in toolboxItemList)
+      foreach (ToolboxItem toolboxItem in toolboxItemList)
       {
-        toolboxService.AddToolboxItem(tempCtrlToAdd, tabName);
-        Trace.WriteLine(String.Format(CultureInfo.CurrentCulture, "Adding item {0} using control {1} to tab {2} on the Toolbox", tempCtrlToAdd.ToString(), tempCtrlToAdd.TypeName, tabName));
+        toolboxService.AddToolboxItem(toolboxItem, tabName);
+        Trace.WriteLine(String.Format(CultureInfo.CurrentCulture, "Adding item {0} using control {1} to tab {2} on the Toolbox", toolboxItem.ToString(), toolboxItem.TypeName, tabName));
       }
 
       //resets the underlying UUIDs (must be done after adding controls or tab will disappear on reboot)
@@ -596,20 +596,20 @@ namespace ESRI.ArcGIS.Integration.VS2005
     {
       // Returns true when no untagged item was seen, including for an empty tab. Tagged items are
       // removed either way.
-      bool keepTab = true;
+      bool allTagged = true;
       foreach (ToolboxItem tbItem in toolboxService.GetToolboxItems(category))
       {
         //could be more robust, in case we have two plugins, but that's unworkable with the toolbox anyway
         if (!tbItem.Properties.Contains(TabIdentifier))
         {
-          keepTab = false;
+          allTagged = false;
         }
         else
         {
           toolboxService.RemoveToolboxItem(tbItem, category);
         }
       }
-      return keepTab;
+      return allTagged;
     }
 
     /// <summary>
@@ -645,7 +645,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
           {
             // and our tab is valid (feature checks out)
             List<ToolboxItem> tabitems = m_tabControlsList[tabid];
-            UpdateToolboxTab(category, toolboxService, toolbox as IVsToolbox3, tabitems);
+            UpdateToolboxTab(category, toolboxService, toolbox3, tabitems);
             // Records the manifest tabs already present, so the final loop only creates the
             // missing ones.
             updatedIDs.Add(tabid);
@@ -669,7 +669,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
         if (!updatedIDs.Contains(tabname))
         {
           //this tab does not exist
-          InitiateToolboxTab(tabname, m_tabControlsList[tabname], toolboxService, toolbox as IVsToolbox3);
+          InitiateToolboxTab(tabname, m_tabControlsList[tabname], toolboxService, toolbox3);
         }
       }
       toolboxService.Refresh();
