@@ -270,7 +270,7 @@ namespace ESRI.ArcGIS.Integration.VS2005
 				}
 				string groupName = cboGroup.SelectedItem.ToString();
 
-					ArcGISProduct product = selectedProduct(cboProduct);
+				ArcGISProduct product = selectedProduct(cboProduct);
 				string baseComponentLabel = lstBases.SelectedItem.ToString();
 
 				CustomizationBase baseComponent = m_custHelper.GetCustomization(baseComponentLabel);
